@@ -1,0 +1,27 @@
+using GARLAVEX.RetailFramework;
+using GARLAVEX.RetailFramework.Xml;
+using GARLAVEX.RetailFramework.Logging;
+using GARLAVEX.RetailFramework.Resources;
+using GARLAVEX.RetailFramework.DB;
+using GARLAVEX.RetailFramework.BusinessTypes;
+using GARLAVEX.RetailFramework.Services.Import;
+using GARLAVEX.RetailFramework.Entities;
+
+namespace GARLAVEX.StoreConnector.Processes
+{
+	public class LocationSyncProcess : EntitySyncProcess
+	{
+		protected override Entity FindLocalEntity(Entity srcEntity)
+		{
+			Location srcLoc = (Location)srcEntity;
+			Entity dstLoc = base.FindLocalEntity(srcEntity);
+			
+			if ((dstLoc == null) && (BusinessType.IsNull(srcLoc.SystemId) == false))
+			{
+				dstLoc = EntityContext2.Find<Location>("SystemId", (int)srcLoc.SystemId);
+			}
+
+			return dstLoc;
+		}
+	}
+}

@@ -1,0 +1,40 @@
+namespace GARLAVEX.AppConnectors.HQ
+{
+    internal enum CaptionType
+    {
+        Unspecified,
+        CustomerText1,
+        CustomerText2,
+        CustomerText3,
+        CustomerText4,
+        CustomerText5,
+        CustomerNumeric1,
+        CustomerNumeric2,
+        CustomerNumeric3,
+        CustomerNumeric4,
+        CustomerNumeric5,
+        CustomerDate1,
+        CustomerDate2,
+        CustomerDate3,
+        CustomerDate4,
+        CustomerDate5,
+        ItemText1,
+        ItemText2,
+        ItemText3,
+        SupplierText1,
+        SupplierText2,
+        SupplierText3,
+        SupplierText4,
+        SupplierText5,
+        SupplierNumeric1,
+        SupplierNumeric2,
+        SupplierNumeric3,
+        SupplierNumeric4,
+        SupplierNumeric5,
+        SupplierDate1,
+        SupplierDate2,
+        SupplierDate3,
+        SupplierDate4,
+        SupplierDate5
+    }
+}

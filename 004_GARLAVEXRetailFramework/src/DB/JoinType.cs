@@ -1,0 +1,12 @@
+namespace GARLAVEX.RetailFramework.DB
+{
+	public enum JoinType
+	{
+		None,
+		PrimaryTable,
+		InnerJoin,
+		LeftOuterJoin,
+		RightOuterJoin,
+		FullOuterJoin
+	}
+}

@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.DB
+{
+	public enum OrderDirection
+	{
+		Ascending,
+		Descending
+	}
+}

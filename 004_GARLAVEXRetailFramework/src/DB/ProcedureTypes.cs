@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.DB
+{
+	public enum ProcedureTypes
+	{
+		Null,
+		IsSyncNeeded,
+		SyncUpdate
+	}
+}

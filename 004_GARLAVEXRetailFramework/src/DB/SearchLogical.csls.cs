@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.DB
+{
+	public enum SearchLogical
+	{
+		And,
+		Or
+	}
+}

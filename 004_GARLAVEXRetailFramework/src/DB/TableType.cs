@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.DB
+{
+	public enum TableType
+	{
+		Configuration,
+		Protocol,
+		Log
+	}
+}

@@ -1,0 +1,11 @@
+namespace GARLAVEX.RetailFramework.DataTransferObjects
+{
+    public class PackageTransferObject 
+    {
+
+        public PackageTransferObject()
+        {
+
+        }
+    }
+}

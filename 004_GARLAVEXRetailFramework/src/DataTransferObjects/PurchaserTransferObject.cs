@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.DataTransferObjects
+{
+    public class PurchaserTransferObject 
+    {
+        public PurchaserTransferObject()
+        {
+        }
+    }
+}

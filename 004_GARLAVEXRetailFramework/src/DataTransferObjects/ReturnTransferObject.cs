@@ -1,0 +1,10 @@
+namespace GARLAVEX.RetailFramework.DataTransferObjects
+{
+    public class ReturnTransferObject 
+    {
+        public ReturnTransferObject()
+        {
+
+        }
+    }
+}

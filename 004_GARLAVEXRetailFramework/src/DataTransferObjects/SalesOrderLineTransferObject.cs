@@ -1,0 +1,11 @@
+namespace GARLAVEX.RetailFramework.DataTransferObjects
+{
+    public class SalesOrderLineTransferObject 
+    {
+        public SalesOrderLineTransferObject()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public class BusinessFactory : VSFFactory
+	{	
+		public BusinessFactory() : base()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum ClubInterval {
+		Monthly					= 0,
+		Quarterly				= 1,
+		OnEvent					= 2
+	}
+}

@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum DiscountMode
+	{
+		Apply,
+		Exclude
+	}
+}

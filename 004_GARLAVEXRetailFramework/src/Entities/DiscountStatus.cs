@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+    public enum DiscountStatus
+    {
+        Active,
+        Inactive
+    }
+}

@@ -1,0 +1,10 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum DiscountTransAction
+	{
+		UpdateItemAmount,
+		UpdateItemQuantity,
+		UpdateLoyaltyAmount,
+		UpdateLoyaltyPoints
+	}
+}

@@ -1,0 +1,10 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+    public enum DiscountType
+    {
+        Amount,
+        Percent,
+        Qty,
+        SetPrice
+    }
+}

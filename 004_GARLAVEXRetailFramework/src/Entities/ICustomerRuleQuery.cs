@@ -1,0 +1,9 @@
+using System.Data;
+
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public interface ICustomerRuleQuery
+	{
+		DataSet GetActiveBalances(int customerId);
+	}
+}

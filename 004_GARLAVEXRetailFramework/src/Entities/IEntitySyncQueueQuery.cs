@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public interface IEntitySyncQueueQuery
+	{
+		List<EntitySyncQueue> GetReadyOps();
+	}
+}

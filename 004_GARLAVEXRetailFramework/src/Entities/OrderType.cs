@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum OrderType {
+		SalesOrder				= 0,
+		PurchaseOrder			= 1,
+		WorkOrder				= 2,
+		Other					= 3
+	}
+}

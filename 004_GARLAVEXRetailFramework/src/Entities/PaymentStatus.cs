@@ -1,0 +1,12 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum PaymentStatus
+	{   Open		= 0,
+		Pending		= 1,
+		Approved	= 2,
+		Canceled	= 3,
+		Closed		= 4,
+		Delivery	= 5,
+		Problem		= 6
+    }
+}

@@ -1,0 +1,7 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum ShippingPreference {
+		Ship				= 0,
+		Pickup				= 1
+	}
+}

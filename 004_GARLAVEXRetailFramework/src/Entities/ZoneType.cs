@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	public enum ZoneType
+	{
+		DefaultZone,
+		ZoneByZip,
+		ZoneByState
+	}
+}

@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.IO
+{
+	public enum ProtocolStreamDirection 
+	{
+		Read, 
+		Write
+	}
+}

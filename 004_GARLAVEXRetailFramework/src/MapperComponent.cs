@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework
+{
+	public abstract class MapperComponent
+	{
+		protected MapperComponent()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace GARLAVEX.RetailFramework.Services.Export
+{
+	public delegate void AddStatusMsg(string msg, Exception ex);
+
+	public delegate void RowCompleted(bool success);
+}

@@ -1,0 +1,7 @@
+namespace GARLAVEX.RetailFramework.Services.Export {
+	public enum ExportFileType {
+		Null,
+		Text,
+		Xml
+	}
+}

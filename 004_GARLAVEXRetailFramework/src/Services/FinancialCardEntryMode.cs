@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.Services
+{
+	public enum FinancialCardEntryMode
+	{
+		Manual,
+		Swiped
+	}
+}

@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.Services
+{
+	public enum GiftCardEntryMode
+	{
+		Manual,
+		Swiped
+	}
+}

@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.Services.Import {
+	public enum ConstraintOp {
+		Null,
+		Equals,
+		NotEquals,
+		StartsWith,
+		StartsWithout
+	}
+}

@@ -1,0 +1,8 @@
+namespace GARLAVEX.RetailFramework.Services.Import {
+	public enum DataConvertType {
+		Null,
+		Concatenate,
+		BooleanToSalesTaxId,
+		BooleanToBit
+	}
+}

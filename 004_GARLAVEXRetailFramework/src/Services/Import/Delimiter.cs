@@ -1,0 +1,6 @@
+namespace GARLAVEX.RetailFramework.Services.Import {
+	public enum Delimiter {
+		Comma,
+		Tab
+	}
+}

@@ -1,0 +1,6 @@
+namespace GARLAVEX.RetailFramework.Services.Import {
+	public enum ImportTargetType {
+		Local,
+		Director
+	}
+}

@@ -1,0 +1,7 @@
+namespace GARLAVEX.RetailFramework.Services.Import {
+	public enum MultipleRowAction {
+		Null,
+		UseFirst,
+		Fail
+	}
+}

@@ -1,0 +1,10 @@
+namespace GARLAVEX.RetailFramework.Services.Import
+{
+	public enum NotFoundAction
+	{
+		Null,
+		Insert, 
+		Fail,
+		None
+	}
+}

@@ -1,0 +1,10 @@
+namespace GARLAVEX.RetailFramework.Services.Import {
+	public enum PropSource {
+		Null,
+		Import,
+		Entity,
+		Constant,
+		Expression,
+		Function
+	}
+}

@@ -1,0 +1,4 @@
+namespace GARLAVEX.RetailFramework.Synchronization
+{
+	public delegate DTO CreateDTOCallback();
+}

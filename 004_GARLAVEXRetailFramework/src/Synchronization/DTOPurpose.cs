@@ -1,0 +1,13 @@
+using System;
+
+namespace GARLAVEX.RetailFramework.Synchronization
+{
+	[Flags]
+	public enum DTOPurpose : int
+	{
+		None = 0,
+		Payload = 0x0001,
+		Results = 0x0002,
+		Both = Payload | Results
+	}
+}

@@ -1,0 +1,6 @@
+namespace GARLAVEX.RetailFramework.Synchronization {
+	public enum SerializeDirection {
+		Serialize,
+		Deserialize
+	}
+}
