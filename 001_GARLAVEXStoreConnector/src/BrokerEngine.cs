@@ -117,7 +117,7 @@ namespace GARLAVEX.StoreConnector
 						break;
 				}
 
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CheckinThrottle", "Throttle = {0}", throttle);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CheckinThrottle", "Throttle = {0}", throttle);
 				return throttle;
 			}
 		}
@@ -184,7 +184,7 @@ namespace GARLAVEX.StoreConnector
 
 		public void SetSleepMode(bool fSleepMode)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.SetSleepMode", "fSleepMode = {0}", fSleepMode);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.SetSleepMode", "fSleepMode = {0}", fSleepMode);
 			MachineConfig.Current.SleepMode = fSleepMode;
 			MachineConfig.Current.SaveSettings();
 
@@ -199,31 +199,31 @@ namespace GARLAVEX.StoreConnector
 
 		public void InitializeEntity(string entityName)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.InitializeEntity", "Entity = {0}", entityName);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.InitializeEntity", "Entity = {0}", entityName);
 
 			EntitySyncStatus syncStatus = BusinessRegistry.Factory.Find<EntitySyncStatus>("Name", entityName);
 			if (syncStatus != null)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.InitializeEntity", "Deleting the sync status for entity = {0}", entityName);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.InitializeEntity", "Deleting the sync status for entity = {0}", entityName);
 				syncStatus.EntityMapper.DeleteEntity(syncStatus, false);
 			}
 			else
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.InitializeEntity", "sync status does not exist for entity = {0}", entityName);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.InitializeEntity", "sync status does not exist for entity = {0}", entityName);
 			}
 
 			EntitySyncConfig config = BrokerProfile.Current.GetEntitySyncConfigByType(entityName);
 			if (config != null)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.InitializeEntity", "Resetting sync counter for {0}", config.SyncCount);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.InitializeEntity", "Resetting sync counter for {0}", config.SyncCount);
 				_lastSyncCounts[config.SyncCount] = -1;
 
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.InitializeEntity", "Clearing Active ops for {0}", config.EntityToken);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.InitializeEntity", "Clearing Active ops for {0}", config.EntityToken);
 				BrokerOperation.ClearActiveOperationsForEntityToken(config.EntityToken);
 			}
 			else
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.InitializeEntity", "Config not found for enitty = {0}", entityName);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.InitializeEntity", "Config not found for enitty = {0}", entityName);
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace GARLAVEX.StoreConnector
 					BrokerEventHandler handler = (BrokerEventHandler)del;
 					try
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Normal, "BrokerEngine.RaiseEventNotification", "Event notification for {0}, message = {1}", handler.Method.Name, message);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RaiseEventNotification", "Event notification for {0}, message = {1}", handler.Method.Name, message);
 						handler(this, args);
 					}
 					catch (Exception)
@@ -263,7 +263,7 @@ namespace GARLAVEX.StoreConnector
 					EventHandler handler = (EventHandler)del;
 					try
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.BrokerStateChange", "Broker state change notification for {0}", handler.Method.Name);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.BrokerStateChange", "Broker state change notification for {0}", handler.Method.Name);
 						handler(this, args);
 					}
 					catch (Exception)
@@ -295,7 +295,7 @@ namespace GARLAVEX.StoreConnector
 			// only perform disabled check once
 			if (_checkForDisabled)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Checking for disabled broker");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Checking for disabled broker");
 
 				_checkForDisabled = false;	// clear the check flag
 
@@ -322,34 +322,34 @@ namespace GARLAVEX.StoreConnector
 
 			try
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Running on site processes");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Running on site processes");
 				RunOnSiteProcesses();
 
 				if (!processCentralOps)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "processCentralOps = false");
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "processCentralOps = false");
 					if (DateTime.Now.CompareTo(_nextControlTime) > 0)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Passed next control time - so registering");
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Passed next control time - so registering");
 						if (RegisterWithCentral(false))
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Registered - calling control");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Registered - calling control");
 							CTRLControl result = CentralProtocol.Control();
 							if (result == CTRLControl.DoCheckIn)
 							{
-								Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Control returned checkin - processing ops");
+								Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Control returned checkin - processing ops");
 								RaiseEventNotification(BrokerEventType.Information, "Central requested an ASAP Checkpoint");
 								processCentralOps = true;
 							}
 
 							_nextControlTime = DateTime.Now.AddSeconds(ControlThrottle);
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Next procesing time = {0}", _nextControlTime);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Next procesing time = {0}", _nextControlTime);
 						}
 					}
 
 					if (!processCentralOps)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Not processing ops right now");
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Not processing ops right now");
 						return;
 					}
 				}
@@ -357,28 +357,28 @@ namespace GARLAVEX.StoreConnector
 				//--- Either central was forced or it's time to checkin.  Lets get it over with ---//
 				if (!RegisterWithCentral(false))
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Register failed");
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Register failed");
 					return;
 				}
 
 				if (_activeCheckinTries > 0)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "activeCheckinTries = {0}", _activeCheckinTries);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "activeCheckinTries = {0}", _activeCheckinTries);
 					_activeCheckinTries--;
 				}
 
 				//--- If we processed control requests, then we may need to do an initialization ---//
 				if (BrokerState == BrokerState.ActiveIdle || BrokerState == BrokerState.NormalIdle)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Before ProcessIdleState - Currently in {0} state", BrokerState);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Before ProcessIdleState - Currently in {0} state", BrokerState);
 					// 4/29/2007 - Moved call to ProcessIdleState here so that we will initialize as soon as we get notice from 
 					//  Central that we are ready for initialization or other state chances.
 					ProcessIdleState();
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "After ProcessIdleState - Current in {0} state", BrokerState);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "After ProcessIdleState - Current in {0} state", BrokerState);
 
 					if (BrokerState == BrokerState.ActiveIdle || BrokerState == BrokerState.NormalIdle)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Still in {0} state - returning", BrokerState);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Still in {0} state - returning", BrokerState);
 						return;
 					}
 				}
@@ -394,20 +394,20 @@ namespace GARLAVEX.StoreConnector
 
 				if (checkOut != null)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute",
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute",
 						"Checkin (1) returned {0} - {1} SiteOps, {2} Requests", checkOut.ResultCode,
 						(checkOut.SiteOps == null) ? 0 : checkOut.SiteOps.Length, checkOut.Requests);
 
 					if (checkOut.Requests != 0)
 					{
 						ProcessControlRequests(checkOut.Requests, inputOps);
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "After processing control requesst - {0} inputOps", (inputOps == null) ? 0 : inputOps.Count);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "After processing control requesst - {0} inputOps", (inputOps == null) ? 0 : inputOps.Count);
 						checkMoreInput = true;
 
 						//--- Go into Initializing right now if a request like ResetPos happened! ---//
 						if (_forceInitialize)
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Forcing initialize");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Forcing initialize");
 							SetBrokerState(BrokerState.Initializing);
 						}
 					}
@@ -421,7 +421,7 @@ namespace GARLAVEX.StoreConnector
 						{
 							_activeCheckinTries = BrokerEngine.MaxActiveCheckins;
 							SetBrokerState(BrokerState.Processing);
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Found site ops, so changing broker state to Processing, ActiveCheckinTries = {0}", _activeCheckinTries);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Found site ops, so changing broker state to Processing, ActiveCheckinTries = {0}", _activeCheckinTries);
 						}
 					}
 				}
@@ -429,7 +429,7 @@ namespace GARLAVEX.StoreConnector
 				//--- set/reset the next checkin time ---//
 				CheckAndSetSyncMode(WakeOnNextExecute);
 
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Processing in state {0}", BrokerState);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Processing in state {0}", BrokerState);
 				switch (BrokerState)
 				{
 
@@ -469,14 +469,14 @@ namespace GARLAVEX.StoreConnector
 						SetBrokerState(BrokerState.Processing);
 					}
 
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Pending {0} input ops, checking in again in state {1}", inputOps.Count, BrokerState);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Pending {0} input ops, checking in again in state {1}", inputOps.Count, BrokerState);
 					checkOut = Checkin(inputOps, checkMoreInput);
 
 					//--- On very rare occasions, the initialization process may detect we were lost/etc and needs to return stuff
 					//--- on RetDat - so process control and check again. ---//
 					if ((checkOut != null) && checkOut.Requests != 0)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Checking (2) found {0} requests - processing control requests again", checkOut.Requests);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Checking (2) found {0} requests - processing control requests again", checkOut.Requests);
 						inputOps = new List<CSiteOp>();
 						ProcessControlRequests(checkOut.Requests, inputOps);
 
@@ -488,7 +488,7 @@ namespace GARLAVEX.StoreConnector
 
 						if (inputOps.Count > 0)
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Found {0} input ops, checking in (3rd time)", inputOps.Count);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Found {0} input ops, checking in (3rd time)", inputOps.Count);
 							checkOut = Checkin(inputOps, checkMoreInput);
 						}
 
@@ -505,7 +505,7 @@ namespace GARLAVEX.StoreConnector
 						//--- If it's time to go to sleep, then Initializing/Sleeping will leave w/out checkin ---//
 						if (BrokerState != BrokerState.Initializing && BrokerState != BrokerState.Sleeping)
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Execute", "Setting state back to Normal Idle");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Execute", "Setting state back to Normal Idle");
 							SetBrokerState(BrokerState.NormalIdle);
 							List<CSiteOp> lastInput = new List<CSiteOp>();
 							checkOut = Checkin(lastInput, false);
@@ -542,7 +542,7 @@ namespace GARLAVEX.StoreConnector
 					_nextCheckinTime = DateTime.Now.AddSeconds(this.CheckinThrottle);
 				}
 
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Execute", "Finishing in {0} state, next checkin at {1}", BrokerState, _nextCheckinTime);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Execute", "Finishing in {0} state, next checkin at {1}", BrokerState, _nextCheckinTime);
 				CloseProtocol();
 
 			}
@@ -559,48 +559,48 @@ namespace GARLAVEX.StoreConnector
 				SetBrokerState(BrokerState.Processing);
 			}
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessIdleState", "Now in {0} state", this.BrokerState);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessIdleState", "Now in {0} state", this.BrokerState);
 
 		}
 
 		private void ProcessProcessingState(List<CSiteOp> inputOps, CCheckOut checkOut)
 		{
 			//--- Switch our process priority to LOWER ---//
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Lowering Thread Priority to Lowest - current number processed {0}", _numProcessing);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Lowering Thread Priority to Lowest - current number processed {0}", _numProcessing);
 			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Lowest;
 
 			_numProcessing++;
 			if (_numProcessing >= int.MaxValue)
 				_numProcessing = 0;
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Lowering Thread Priority to Lowest - current number processing {0}", _numProcessing);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Lowering Thread Priority to Lowest - current number processing {0}", _numProcessing);
 
 			if (((_numProcessing - 1) % 200) == 0)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Cleaning up dependents");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Cleaning up dependents");
 				CleanUpDependentEntities();
 			}
 
 			//--- Process site operations ---//
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Processing site ops - requests {0}", checkOut.Requests);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Processing site ops - requests {0}", checkOut.Requests);
 			ProcessSiteOperations(checkOut);
 
 			//--- Build central request operations (shipping, registration, etc) ---//
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Building CentralProcessRequests");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Building CentralProcessRequests");
 			BuildCentralProcessRequests(inputOps);
 
 			//--- Do file store and entity sync checks if we are in a check-in where I got counters ---//
 			if (checkOut != null && checkOut.SyncCnt != null)
 			{
 				//--- Build download entity operations ---//
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessProcessingState", "Building up download requests");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessProcessingState", "Building up download requests");
 				CreateDownloadEntityRequests(checkOut.SyncCnt, inputOps, checkOut);
 				CreateDeleteEntityDownloadOperations(checkOut.SyncCnt, inputOps, checkOut);
 				BuildDownloadManifestRequests(checkOut.SyncCnt, inputOps);
 			}
 
 			//--- Build upload entity and file store operations ---//
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessProcessingState", "Building up upload requests");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessProcessingState", "Building up upload requests");
 			CreateUploadEntityRequests(inputOps, checkOut);
 			CreateUploadEntityRequestsFromFiles(inputOps);
 			CreateDeleteEntityUploadOperations(inputOps, checkOut);
@@ -608,7 +608,7 @@ namespace GARLAVEX.StoreConnector
 			//--- Build download fileStore operations ---//
 			BuildDownloadFileStoreRequests(inputOps);
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Complete");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Complete");
 		}
 
 		private void CheckAndSetSyncMode(bool wakeOnNextExecute)
@@ -652,22 +652,22 @@ namespace GARLAVEX.StoreConnector
 					Logger.LogNotice(LogCategory.Application, "BrokerEngine.CheckAndSetSyncMode - Broker going from OffHours Sync Mode to Processing state");
 				}
 			}
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessProcessingState", "Leaving");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessProcessingState", "Leaving");
 		}
 
 		private void ProcessSleepingState(List<CSiteOp> inputOps, CCheckOut checkOut)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessSleepingState", "Entering/Leaving");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessSleepingState", "Entering/Leaving");
 		}
 
 		private void ProcessOffHoursState(List<CSiteOp> inputOps, CCheckOut checkOut)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessOffHoursState", "Entering/Leaving");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessOffHoursState", "Entering/Leaving");
 		}
 
 		private void ProcessInitializingState(List<CSiteOp> inputOps, CCheckOut checkOut)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessInitializingState", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessInitializingState", "Entering");
 			if (_initializationProcess == null)
 			{
 				Logger.LogNotice(LogCategory.Application, "Starting Initialization process");
@@ -678,13 +678,13 @@ namespace GARLAVEX.StoreConnector
 				return;
 			}
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessingInitializingState", "Continuing {0} input ops", inputOps.Count);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessingInitializingState", "Continuing {0} input ops", inputOps.Count);
 			_initializationProcess.Execute(inputOps, checkOut);
 			if (_initializationProcess.IsProcessComplete())
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessInitializingState", "Process is complete");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessInitializingState", "Process is complete");
 				_initializationProcess = null;
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessInitializingState", "Clean up dependents");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessInitializingState", "Clean up dependents");
 				CleanUpDependentEntities();
 				Logger.LogNotice(LogCategory.Application, "Initialization process Complete");
 				_activeCheckinTries = BrokerEngine.MaxActiveCheckins;
@@ -695,7 +695,7 @@ namespace GARLAVEX.StoreConnector
 
 		private void ProcessControlRequests(int requestMask, List<CSiteOp> inputOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessingControlRequests", "Entering with mask {0}", requestMask);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessingControlRequests", "Entering with mask {0}", requestMask);
 
 			int nextRequest = 1;
 			foreach (CTRLRequests request in Enum.GetValues(typeof(CTRLRequests)))
@@ -715,23 +715,23 @@ namespace GARLAVEX.StoreConnector
 							break;
 
 						case CTRLRequests.SleepMode:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Go to Sleep");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Go to Sleep");
 							SetSleepMode(true);
 							break;
 
 						case CTRLRequests.WakeMode:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Wake-up call");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Wake-up call");
 							SetSleepMode(false);
 							break;
 
 						case CTRLRequests.ImportDebugLog:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Import debug log request");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Import debug log request");
 
 							inputOps.Add(CreateLogImportOperation());
 							break;
 
 						case CTRLRequests.ClearSyncCount:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests",
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests",
 								"Clear sync counters");
 							ProcessClearSyncCountRequest();
 							break;
@@ -745,17 +745,17 @@ namespace GARLAVEX.StoreConnector
 							break;
 
 						case CTRLRequests.Initialize:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Initialize request");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Initialize request");
 							this.Initialize();
 							break;
 
 						case CTRLRequests.ImportDB:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Import DB request");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Import DB request");
 							ProcessImportDBRequest(inputOps);
 							break;
 
 						case CTRLRequests.RunSelfTest:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Run self-test");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Run self-test");
 							PerformBrokerSelfTest();
 
 							//--- Also import debug file so that self test information gets updated ---//
@@ -763,7 +763,7 @@ namespace GARLAVEX.StoreConnector
 							break;
 
 						case CTRLRequests.RegisterNow:
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessControlRequests", "Register now");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessControlRequests", "Register now");
 
 							RegisterWithCentral(true);
 							break;
@@ -780,10 +780,10 @@ namespace GARLAVEX.StoreConnector
 
 		private void ProcessClearSyncCountRequest()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessClearSyncCountRequest", "Clear sync counters");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessClearSyncCountRequest", "Clear sync counters");
 			ClearSyncCounters();
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessClearSyncCountRequest", "Clear sync status table");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessClearSyncCountRequest", "Clear sync status table");
 			EntitySyncStatus entitySyncStatus = new EntitySyncStatus();
 
 			try
@@ -803,22 +803,22 @@ namespace GARLAVEX.StoreConnector
 			string DatabaseBackupFile = string.Format("DbBackup_{0}.bck", GlobalRegistry.SiteId.ToString());
 			string databaseBackupPath = System.IO.Path.Combine(MachineConfig.Current.MachinePath, DatabaseBackupFile);
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessImportDBRequest", "File = {0}", databaseBackupPath);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessImportDBRequest", "File = {0}", databaseBackupPath);
 
 			//--- Always overwrite it if it exists ---//
 			try
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessImportDBRequest", "Deleting file");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessImportDBRequest", "Deleting file");
 				File.Delete(databaseBackupPath);
 			}
 			catch { }
 
 			try
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessImportDBRequest", "Backup Database");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessImportDBRequest", "Backup Database");
 				DBHelper.BackupDatabase(databaseBackupPath);
 
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessImportDBRequest", "Add upload operation");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessImportDBRequest", "Add upload operation");
 				inputOps.Add(_protocol.NewUploadFileStoreOperation(CentralTokens.FileStore.Custom_Bin));
 			}
 			catch (Exception e)
@@ -830,7 +830,7 @@ namespace GARLAVEX.StoreConnector
 
 		private CSiteOp CreateLogImportOperation()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CreateLogImportOperation", "Upload logs");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CreateLogImportOperation", "Upload logs");
 		    return _protocol.NewUploadFileStoreOperation(CentralTokens.FileStore.Custom_Debug);
         }
 
@@ -923,11 +923,11 @@ namespace GARLAVEX.StoreConnector
 
 		private bool RegisterWithCentral(bool fForceRegistration)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.RegisterWithCentral", "Forced = {0}", fForceRegistration);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RegisterWithCentral", "Forced = {0}", fForceRegistration);
 
 			if (fForceRegistration)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Clearing central timers on force");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Clearing central timers on force");
 				ClearCentralTimers();
 			}
 			else
@@ -941,16 +941,16 @@ namespace GARLAVEX.StoreConnector
 				{
 					if (_centralRegisterRetries > MaxCentralRegisterAttempts)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Tried {0} times, next try after {1}", _centralRegisterRetries, _nextCentralRegistrationDate);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Tried {0} times, next try after {1}", _centralRegisterRetries, _nextCentralRegistrationDate);
 						if (DateTime.Compare(DateTime.Now, _nextCentralRegistrationDate) > 0)
 						{
 							//--- Time to try again - even if we've exceeded the limit ---//
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Time to retry");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Time to retry");
 							ClearCentralTimers();
 						}
 						else
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Still not registered");
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Still not registered");
 							return false;
 						}
 					}
@@ -962,16 +962,16 @@ namespace GARLAVEX.StoreConnector
 					//--- CHANGE 05/2009 - we do not conform to central state anymore, so we will always do register so changes
 					//--- to sync on site change will be picked up and other important process to activate.
 					DateTime now = DateTime.Now;
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Register once a day - now = {0}, next registration = {1}", now, _nextCentralRegistrationDate);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Register once a day - now = {0}, next registration = {1}", now, _nextCentralRegistrationDate);
 					if (now > _nextCentralRegistrationDate)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Clearing protocol and timers to force re-register");
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Clearing protocol and timers to force re-register");
 						ClearCentralTimers();
 						_protocol = null;
 					}
 					else
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Registration is still good");
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Registration is still good");
 						return true;
 					}
 				}
@@ -983,7 +983,7 @@ namespace GARLAVEX.StoreConnector
 				_centralRegisterRetries++;
 				RaiseEventNotification(BrokerEventType.Information, string.Format("Registering SiteId {0} with Central. Attempt #{1}", GlobalRegistry.SiteId, _centralRegisterRetries));
 				_protocol = new CentralProtocol(this, WebServiceTimeout);
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Registering broker {0}", _protocol.BrokerId);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Registering broker {0}", _protocol.BrokerId);
 				CRegOut registerOut = _protocol.Register(VSFStatus.GetCurrent());
 				_brokerId = registerOut.BrokerID;
 				_throttleActive = registerOut.ThrottleActive;
@@ -997,7 +997,7 @@ namespace GARLAVEX.StoreConnector
 				string strResult = string.Format("Central Registration Successful!  TimeDifference={0}", _protocol.TimeDifference);
 				RaiseEventNotification(BrokerEventType.Trace, strResult);
 				fSuccessful = true;
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RegisterWithCentral", "Registered successfully");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RegisterWithCentral", "Registered successfully");
 			}
 			catch (Exception ex)
 			{
@@ -1017,13 +1017,13 @@ namespace GARLAVEX.StoreConnector
 
 		private void CloseProtocol()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CloseProtocol", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CloseProtocol", "Entering");
 			if (_protocol != null)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CloseProtocol", "Failures {0} - Limit {1}", _protocol.FailureCount, CheckinFailureLimit);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CloseProtocol", "Failures {0} - Limit {1}", _protocol.FailureCount, CheckinFailureLimit);
 				if (_protocol.FailureCount >= CheckinFailureLimit)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CloseProtocol", "Initializing Central Data");
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CloseProtocol", "Initializing Central Data");
 					_protocol = null;
 					InitCentralData();
 				}
@@ -1032,13 +1032,13 @@ namespace GARLAVEX.StoreConnector
 
 		private void ClearSyncCounters()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ClearSyncCounters", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ClearSyncCounters", "Entering");
 
 			lock (_lastSyncCounts)
 			{
 				foreach (CTRLSyncItem item in Enum.GetValues(typeof(CTRLSyncItem)))
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ClearSyncCounters", "Clearing item {0}", item);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ClearSyncCounters", "Clearing item {0}", item);
 					_lastSyncCounts[item] = -1;
 				}
 			}
@@ -1046,7 +1046,7 @@ namespace GARLAVEX.StoreConnector
 
 		public void ClearSyncCounter(CentralTokens.Entities entityToken)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ClearSyncCounter", "Entering for entity {0}", entityToken);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ClearSyncCounter", "Entering for entity {0}", entityToken);
 
 			EntitySyncConfig config = BrokerProfile.Current.GetEntitySyncConfig(entityToken.ToString());
 			_lastSyncCounts[config.SyncCount] = -1;
@@ -1055,7 +1055,7 @@ namespace GARLAVEX.StoreConnector
 
 		private void ClearCentralTimers()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ClearCentralTimers", "Resetting all throttles to {0}", DefaultThrottle);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ClearCentralTimers", "Resetting all throttles to {0}", DefaultThrottle);
 			_throttleControl = DefaultThrottle;
 			_throttleNormal = DefaultThrottle;
 			_throttleActive = DefaultThrottle;
@@ -1065,7 +1065,7 @@ namespace GARLAVEX.StoreConnector
 
 		private void InitCentralData()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.InitCentralData", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.InitCentralData", "Entering");
 
 			this._exportOps = null;
 			this.ClearSyncCounters();
@@ -1074,7 +1074,7 @@ namespace GARLAVEX.StoreConnector
 
 		protected CCheckOut Checkin(List<CSiteOp> inputOps, bool returnOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.Checkin", "Entering with input ops count = {0}, returnOps = {1}", inputOps.Count, returnOps);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.Checkin", "Entering with input ops count = {0}, returnOps = {1}", inputOps.Count, returnOps);
 
 			if (inputOps.Count > 0)
 			{
@@ -1085,7 +1085,7 @@ namespace GARLAVEX.StoreConnector
 				this.RaiseEventNotification(BrokerEventType.Trace, "Checking in with Central");
 			}
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.Checkin", "centralProtocol.Checkin");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.Checkin", "centralProtocol.Checkin");
 			CCheckOut rtnOps = _protocol.Checkin(inputOps, true, returnOps);
 			if (rtnOps == null)
 			{
@@ -1100,7 +1100,7 @@ namespace GARLAVEX.StoreConnector
 
 			//--- This seems to be necessary because the inputOps is different than what is in the _checkinQueue any more and we
 			//--- can duplicate things on checkin
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ClearSyncCounters", "Checkin succeeded, clearing inputOps");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ClearSyncCounters", "Checkin succeeded, clearing inputOps");
 
 			inputOps.Clear();
 
@@ -1109,25 +1109,25 @@ namespace GARLAVEX.StoreConnector
 
 		private void CleanUpDependentEntities()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CleanUpDependentEntities", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CleanUpDependentEntities", "Entering");
 
 			this.RaiseEventNotification(BrokerEventType.Trace, "Cleaning up dependent entities");
 			DependentEntityCleanupProcess cleanupProcess = new DependentEntityCleanupProcess();
 			cleanupProcess.Execute();
 			this.RaiseEventNotification(BrokerEventType.Trace, "Dependent entity cleanup finished.");
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CleanUpDependentEntities", "Leaving");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CleanUpDependentEntities", "Leaving");
 		}
 
 		private void ProcessSiteOperations(CCheckOut checkOut)
 		{
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessSiteOperations", "Checkout requests = {0}", checkOut.Requests);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessSiteOperations", "Checkout requests = {0}", checkOut.Requests);
 
 			CSiteOp[] siteOps = checkOut.SiteOps;
 			if (siteOps == null)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessSiteOperations", "No siteOps to process - returning");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessSiteOperations", "No siteOps to process - returning");
 				return;
 			}
 
@@ -1137,12 +1137,12 @@ namespace GARLAVEX.StoreConnector
 			{
 				if (siteOp == null)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessSiteOperations", "siteOp is null - skipping");
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessSiteOperations", "siteOp is null - skipping");
 					continue;
 				}
 
 				//--- Get processing Status ---//
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessSiteOperations", "FindBrokerOperation for {0}", siteOp.RemoteKey);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessSiteOperations", "FindBrokerOperation for {0}", siteOp.RemoteKey);
 				BrokerOperation brokerOp = _protocol.FindBrokerOperation(siteOp.RemoteKey);
 
 				OperationState nextState;
@@ -1155,11 +1155,11 @@ namespace GARLAVEX.StoreConnector
 				}
 				else
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessSiteOperations", "Found broker opid = {0}", brokerOp.OperationId);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessSiteOperations", "Found broker opid = {0}", brokerOp.OperationId);
 					nextState = _protocol.GetNextOperationState(siteOp, brokerOp);
 				}
 
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessSiteOperations", "Broker op in state {0}", nextState);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessSiteOperations", "Broker op in state {0}", nextState);
 				OperationHandler opHandler = null;
 				string logMsg = "";
 				switch (nextState)
@@ -1170,19 +1170,19 @@ namespace GARLAVEX.StoreConnector
 						//---  other way of doing watchdog timer/etc
 						if (brokerOp.NextRetryTime > DateTime.Now)
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.ProcessSiteOperations",
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessSiteOperations",
 								"Operation waiting for retry time: {0}", brokerOp.NextRetryTime);
 						}
 						else
 						{
 							try
 							{
-								Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessSiteOperations",
+								Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessSiteOperations",
 									"Calling handler execute");
 								opHandler = OperationHandler.CreateHandler(checkOut, siteOp, this, _protocol, false);
 								opHandler.Execute();
 
-								Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessSiteOperations",
+								Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessSiteOperations",
 										"Calling handler confirm");
 								opHandler.ConfirmOperationSuccess(siteOp, null);
 
@@ -1234,7 +1234,7 @@ namespace GARLAVEX.StoreConnector
 						break;
 
 					case OperationState.Succeeded:
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Normal, "BrokerEngine.ProcessSiteOperations", "Close operation OpId {0}, RemoteKey {1}",
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessSiteOperations", "Close operation OpId {0}, RemoteKey {1}",
 							siteOp.OperationID, siteOp.RemoteKey);
 						try
 						{
@@ -1275,24 +1275,24 @@ namespace GARLAVEX.StoreConnector
 
 		private void CreateUploadEntityRequests(List<CSiteOp> siteOps, CCheckOut checkOut)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CreateUploadEntityRequests", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CreateUploadEntityRequests", "Entering");
 
 			foreach (EntitySyncConfig config in BrokerProfile.Current.EntitiesToSync)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateUploadEntityRequests", "Checking {0}, direction = {1}", config.EntityType.Name, config.Direction);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateUploadEntityRequests", "Checking {0}, direction = {1}", config.EntityType.Name, config.Direction);
 
 				if ((config.Direction & SyncDir.Import) != SyncDir.None)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateUploadEntityRequests", "{0} is import", config.EntityType.Name);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateUploadEntityRequests", "{0} is import", config.EntityType.Name);
 
 					EntitySyncProcess process = EntitySyncProcess.CreateProcess(this, config);
 					if (process.IsProcessReady())
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateUploadEntityRequests", "Process ready for {0}, checking for active ops", config.EntityType.Name);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateUploadEntityRequests", "Process ready for {0}, checking for active ops", config.EntityType.Name);
 						if (!BrokerOperation.IsActiveOperation(config.EntityToken, EntityOperation.Import, checkOut)
 							&& !BrokerOperation.IsActiveOperation(config.EntityToken, EntityOperation.Export, checkOut))
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateUploadEntityRequests", "Adding operation {0}", config.EntityType.Name);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateUploadEntityRequests", "Adding operation {0}", config.EntityType.Name);
 
 							siteOps.Add(_protocol.NewUploadEntityOperation(config.EntityToken, config.Owner, config.UpdateFormat, process.LastCentralImport));
 						}
@@ -1303,13 +1303,13 @@ namespace GARLAVEX.StoreConnector
 
 		private void CreateUploadEntityRequestsFromFiles(List<CSiteOp> siteOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CreateUploadEntityRequestFromFiles", "Entering with {0} siteOps", siteOps.Count);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CreateUploadEntityRequestFromFiles", "Entering with {0} siteOps", siteOps.Count);
 			CentralDataImportProcess.ProcessImportRequest(this, siteOps);
 		}
 
 		private bool IsEntityDownloadRefreshNeeded(string entityName)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.IsEntityDownloadRefreshNeeded", "Checking {0}", entityName);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.IsEntityDownloadRefreshNeeded", "Checking {0}", entityName);
 			EntitySyncStatus status = BusinessRegistry.Factory.Find<EntitySyncStatus>("Name", entityName);
 			if ((status != null) && (!BusinessType.IsNull(status.CentralLastExport)))
 				return false;
@@ -1322,23 +1322,23 @@ namespace GARLAVEX.StoreConnector
 
 		private void CreateDownloadEntityRequests(int[] syncCounters, List<CSiteOp> siteOps, CCheckOut checkOut)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CreateDownloadEntityRequest", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CreateDownloadEntityRequest", "Entering");
 
 			foreach (EntitySyncConfig config in BrokerProfile.Current.EntitiesToSync)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDownloadEntityRequest", "Checking {0}, direction = {1}", config.EntityType.Name, config.Direction);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDownloadEntityRequest", "Checking {0}, direction = {1}", config.EntityType.Name, config.Direction);
 
 				int counter = syncCounters[(int)config.SyncCount];
 				if ((config.Direction & (SyncDir.Export | SyncDir.ExportHeaders)) != SyncDir.None)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDownloadEntityRequests", "{0} is download - central ctr {1}, local ctr {2}", config.EntityType.Name, counter, _lastSyncCounts[config.SyncCount]);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDownloadEntityRequests", "{0} is download - central ctr {1}, local ctr {2}", config.EntityType.Name, counter, _lastSyncCounts[config.SyncCount]);
 					if (_lastSyncCounts[config.SyncCount] != counter)
 					{
 						//--- Changes - make sure there are no operations open for this entity before requesting another
 						if ((!BrokerOperation.IsActiveOperation(config.EntityToken, EntityOperation.Import, checkOut))
 									&& (!BrokerOperation.IsActiveOperation(config.EntityToken, EntityOperation.Export, checkOut)))
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDownloadEntityRequests", "No active ops found for {0}", config.EntityToken);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDownloadEntityRequests", "No active ops found for {0}", config.EntityToken);
 
 							EntitySyncProcess process = EntitySyncProcess.CreateProcess(this, config);
 							
@@ -1360,7 +1360,7 @@ namespace GARLAVEX.StoreConnector
 
 							string msg = string.Format("Requesting central download ({4}) of {2} since {3} (central sync counter {0}, local sync counter {1})",
 								counter, _lastSyncCounts[config.SyncCount], config.EntityToken.ToString(), lastExport.ToString("M/d/yyyy hh:mm:ss.fff tt"), action);
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.CreateDownloadEntityRequests", config.SyncCount.ToString(), msg);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.CreateDownloadEntityRequests", config.SyncCount.ToString(), msg);
 							this.RaiseEventNotification(BrokerEventType.Trace, msg);
 
 							string logInfo = string.Format("SyncCounter={0}", counter);
@@ -1376,19 +1376,19 @@ namespace GARLAVEX.StoreConnector
 
 		private void CreateDeleteEntityUploadOperations(List<CSiteOp> siteOps, CCheckOut checkOut)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CreateDeleteEntityUploadOperations", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CreateDeleteEntityUploadOperations", "Entering");
 			foreach (EntitySyncConfig config in BrokerProfile.Current.EntitiesToSync)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDeleteEntityUploadOperations", "Checking {0} - direction {1}, delete = {2}", config.EntityToken, config.Direction, config.Delete);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDeleteEntityUploadOperations", "Checking {0} - direction {1}, delete = {2}", config.EntityToken, config.Direction, config.Delete);
 				if (((config.Direction & SyncDir.Import) != SyncDir.None) && (config.Delete & SyncDelete.Import) != SyncDelete.None)
 				{
 					EntitySyncProcess process = EntitySyncProcess.CreateProcess(this, config);
 					if (process.IsDeletesPending())
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDeleteEntityUploadOperations", "Deletes are pending for {0}, checking for active ops", config.EntityToken);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDeleteEntityUploadOperations", "Deletes are pending for {0}, checking for active ops", config.EntityToken);
 						if (!BrokerOperation.IsActiveOperation(config.EntityToken, EntityOperation.ImportDelete, checkOut))
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDeleteEntityUploadOperations", "Deletes are pending for {0}, no active ops exist, creating", config.EntityToken);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDeleteEntityUploadOperations", "Deletes are pending for {0}, no active ops exist, creating", config.EntityToken);
 							siteOps.Add(_protocol.NewUploadEntityOperation(config.EntityToken, config.Owner, config.DeleteFormat, CentralTokens.Actions.Delete, process.LastCentralImport));
 						}
 					}
@@ -1399,17 +1399,17 @@ namespace GARLAVEX.StoreConnector
 		private void CreateDeleteEntityDownloadOperations(int[] syncCounters, List<CSiteOp> siteOps, CCheckOut checkOut)
 		{
 			bool needsClear = false;
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Entering with {0} counters", syncCounters.Length);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Entering with {0} counters", syncCounters.Length);
 			foreach (EntitySyncConfig config in BrokerProfile.Current.EntitiesToSync)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Checking {0} - direction {1}, delete = {2}", config.EntityToken, config.Direction, config.Delete);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Checking {0} - direction {1}, delete = {2}", config.EntityToken, config.Direction, config.Delete);
 				if (((config.Direction & (SyncDir.Export | SyncDir.ExportHeaders)) != SyncDir.None) && (config.Delete != SyncDelete.None))
 				{
 					int counter = syncCounters[(int)config.DelSyncCount];
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Checking {0} downloads deletes - central ctr {1}, local ctr {2}", config.EntityToken, counter, _lastSyncCounts[config.DelSyncCount]);
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Checking {0} downloads deletes - central ctr {1}, local ctr {2}", config.EntityToken, counter, _lastSyncCounts[config.DelSyncCount]);
 					if (_lastSyncCounts[config.DelSyncCount] != counter)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.CreateDeleteEntityDownloadOperations", "{0} needs download, checking for active ops", config.EntityToken);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.CreateDeleteEntityDownloadOperations", "{0} needs download, checking for active ops", config.EntityToken);
 						if (!BrokerOperation.IsActiveOperation(config.EntityToken, EntityOperation.ExportDelete, checkOut))
 						{
 							EntitySyncProcess process = EntitySyncProcess.CreateProcess(this, config);
@@ -1418,7 +1418,7 @@ namespace GARLAVEX.StoreConnector
 							siteOps.Add(_protocol.NewDownloadEntityOperation(config.DelSyncCount, config.Owner, config.EntityToken,
 								config.DeleteFormat, CentralTokens.Actions.Delete, process.LastCentralDeleteExport, msg));
 							needsClear = true;
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Requested download for {0}", config.EntityToken);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.CreateDeleteEntityDownloadOperations", "Requested download for {0}", config.EntityToken);
 						}
 					}
 				}
@@ -1435,7 +1435,7 @@ namespace GARLAVEX.StoreConnector
 				{
 					if ((config.Direction & (SyncDir.Export | SyncDir.ExportHeaders)) != SyncDir.None)
 					{
-						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Low, "BrokerEngine.CreateDeleteEntityDownloadOperations", "{0} delete sync counter cleared", config.EntityToken);
+						Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.CreateDeleteEntityDownloadOperations", "{0} delete sync counter cleared", config.EntityToken);
 						_lastSyncCounts[config.DelSyncCount] = syncCounters[(int)config.DelSyncCount];
 					}
 				}
@@ -1444,22 +1444,22 @@ namespace GARLAVEX.StoreConnector
 
 		private void BuildUploadFileStoreRequests(List<CSiteOp> siteOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildUploadFileStoreRequests", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildUploadFileStoreRequests", "Entering");
 			if (_protocol != null)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.BuildUploadFileStoreRequests", "Adding Op");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.BuildUploadFileStoreRequests", "Adding Op");
 				siteOps.Add(_protocol.NewUploadFileStoreOperation(CentralTokens.FileStore.Custom_Debug));
 			}
 		}
 
 		private void BuildCentralProcessRequests(List<CSiteOp> inputOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildCentralProcessRequests", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildCentralProcessRequests", "Entering");
 
 			//--- ShippedOrders - Do if our profile says we should ---//
 			if (BrokerProfile.Current.IsProcessHandled(WebServiceProcess.SalesOrderShipped))
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildCentralProcessRequests", "Sales Order Shipped");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildCentralProcessRequests", "Sales Order Shipped");
 				ProcessShippedSalesOrders shippedProc = new ProcessShippedSalesOrders(this.CentralProtocol);
 				this.ExecuteProcess("ProcessShippedOrders", shippedProc);
 			}
@@ -1467,7 +1467,7 @@ namespace GARLAVEX.StoreConnector
 			//--- Import Registrations - ---//
 			if (BrokerProfile.Current.IsProcessHandled(TransferProcessType.Registration))
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildCentralProcessRequests", "Customer Registrations");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildCentralProcessRequests", "Customer Registrations");
 				ImportCustomerRegistrations regProcess = new ImportCustomerRegistrations(_protocol, true);
 				if (regProcess.IsProcessReady())
 				{
@@ -1478,7 +1478,7 @@ namespace GARLAVEX.StoreConnector
 			//--- Process Loyalty transactions up to central server ---//
 			if (BrokerProfile.Current.IsProcessHandled(WebServiceProcess.DiscountTrans))
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildCentralProcessRequests", "Executing Process Loyalty Transactions");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildCentralProcessRequests", "Executing Process Loyalty Transactions");
 				ProcessDiscountTransactions processDiscTransactions = new ProcessDiscountTransactions(this.CentralProtocol);
 				this.ExecuteProcess("ProcessLoyaltyTransactions", processDiscTransactions);
 			}
@@ -1486,7 +1486,7 @@ namespace GARLAVEX.StoreConnector
 
 		private void BuildDownloadFileStoreRequests(List<CSiteOp> siteOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildDownloadFileStoreRequests", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildDownloadFileStoreRequests", "Entering");
 			if (BrokerProfile.Current.IsProcessHandled(TransferProcessType.ExportFileStores))
 			{
 				if (_exportOps != null && _exportOps.Count > 0)
@@ -1495,7 +1495,7 @@ namespace GARLAVEX.StoreConnector
 					{
 						if (exportOp != null)
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.BuildDownloadFileStoreRequests", "Adding {0}", exportOp.Name);
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.BuildDownloadFileStoreRequests", "Adding {0}", exportOp.Name);
 							siteOps.Add(_protocol.NewDownloadFileStoreOperation(null, 0, exportOp.FileStoreToken, false, exportOp.Name));
 						}
 					}
@@ -1507,10 +1507,10 @@ namespace GARLAVEX.StoreConnector
 
 		private void ExecuteProcess(string processName, BusinessProcess process)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ExecuteProcess", "Checking process {0}", processName);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ExecuteProcess", "Checking process {0}", processName);
 			if (process.IsProcessReady())
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ExecuteProcess", "Executing process {0}", processName);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ExecuteProcess", "Executing process {0}", processName);
 				this.RaiseEventNotification(BrokerEventType.Trace, "Executing Process " + processName);
 				try
 				{
@@ -1525,13 +1525,13 @@ namespace GARLAVEX.StoreConnector
 			}
 			else
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ExecuteProcess", "Process {0} - not ready", processName);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ExecuteProcess", "Process {0} - not ready", processName);
 			}
 		}
 
 		private void RunOnSiteProcesses()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.RunOnSiteProcesses", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RunOnSiteProcesses", "Entering");
 
 			//--- Do housekeeping - cleanup broker operations
 			OperationCleanupProcess cleanupProcess = new OperationCleanupProcess();
@@ -1539,28 +1539,28 @@ namespace GARLAVEX.StoreConnector
 
 			if (BrokerProfile.Current.IsProcessHandled(OnSiteProcess.BackupProcess))
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.RunOnSiteProcesses", "Executing BackupProcess");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RunOnSiteProcesses", "Executing BackupProcess");
 				BackupProcess backup = new BackupProcess();
 				this.ExecuteProcess("BackupProcess", backup);
 			}
 
 			if (MachineConfig.Current.ImportData)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.RunOnSiteProcesses", "Executing LocalDataImportProcess");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RunOnSiteProcesses", "Executing LocalDataImportProcess");
 				LocalDataImportProcess processLocalData = new LocalDataImportProcess();
 				this.ExecuteProcess("LocalImportProcess", processLocalData);
 			}
 
 			if (MachineConfig.Current.ExportData)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.RunOnSiteProcesses", "Executing LocalDataExportProcess");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RunOnSiteProcesses", "Executing LocalDataExportProcess");
 				LocalDataExportProcess exportProcess = new LocalDataExportProcess();
 				this.ExecuteProcess("LocalExportProcess", exportProcess);
 			}
 
 			if (BrokerProfile.Current.IsProcessHandled(TransferProcessType.Registration))
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.RunOnSiteProcesses", "Executing Kiosk Registration");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.RunOnSiteProcesses", "Executing Kiosk Registration");
 
 				try
 				{
@@ -1580,7 +1580,7 @@ namespace GARLAVEX.StoreConnector
 				catch (FileNotFoundException)
 				{
 					//--- Not a problem - just return ---//
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.RunOnSiteProcesses", "Kiosk Registration not found");
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.RunOnSiteProcesses", "Kiosk Registration not found");
 				}
 				catch (Exception e)
 				{
@@ -1591,18 +1591,18 @@ namespace GARLAVEX.StoreConnector
 
 		private void BuildDownloadManifestRequests(int[] syncCounters, List<CSiteOp> siteOps)
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.BuildDownloadManifestRequests", "Entering");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.BuildDownloadManifestRequests", "Entering");
 			if (BrokerProfile.Current.IsProcessHandled(TransferProcessType.ExportFileStores))
 			{
 				//--- Build up all the common one download operations --//
 
 				int counter = syncCounters[(int)CTRLSyncItem.FileStores];		// all handled under one
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.BuildDownloadManifestRequests",
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.BuildDownloadManifestRequests",
 					"Download File Stores is handled - check counters, central ctr {0}, local ctr {1}", counter, _lastSyncCounts[CTRLSyncItem.FileStores]);
 
 				if (_lastSyncCounts[CTRLSyncItem.FileStores] != counter)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.BuildDownloadManifestRequests",
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.BuildDownloadManifestRequests",
 						"Download File Stores counters changed - adding download ops");
 
 					siteOps.Add(this._protocol.NewDownloadFileStoreOperation(syncCounters, (int)CTRLSyncItem.FileStores, CentralTokens.FileStore.Common_Bin, true, null));
@@ -1624,10 +1624,10 @@ namespace GARLAVEX.StoreConnector
 
 		private void SwitchToInitializingStateIfNeeded()
 		{
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.SwitchToInitializingStateIfNeeded", "Entering with BrokerState = {0}", brokerState);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.SwitchToInitializingStateIfNeeded", "Entering with BrokerState = {0}", brokerState);
 			if (brokerState == BrokerState.Initializing)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.SwitchToInitializingStateIfNeeded", "Already in  initialization state, remove the forceInitialization flag");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.SwitchToInitializingStateIfNeeded", "Already in  initialization state, remove the forceInitialization flag");
 				this.RaiseEventNotification(BrokerEventType.Trace, string.Format("Broker is Initializing"));
 				_forceInitialize = false;
 				return;
@@ -1635,7 +1635,7 @@ namespace GARLAVEX.StoreConnector
 
 			if (_forceInitialize)
 			{
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.SwitchToInitializingStateIfNeeded", "User initiated initialization, remove the forceInitialization flag");
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.SwitchToInitializingStateIfNeeded", "User initiated initialization, remove the forceInitialization flag");
 				_forceInitialize = false;
 				string msg = "Initializing Broker.  User initiated.";
 				Logger.LogNotice(LogCategory.Application, msg);
@@ -1658,7 +1658,7 @@ namespace GARLAVEX.StoreConnector
 				return;
 			}
 
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.SwitchToInitializingStateIfNeeded", "Check for database request to initialize");
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.SwitchToInitializingStateIfNeeded", "Check for database request to initialize");
 			VSFStatus vsfStatus = VSFStatus.GetCurrent();
 			if (vsfStatus != null && vsfStatus.InitializeBroker)
 			{
@@ -1720,11 +1720,11 @@ namespace GARLAVEX.StoreConnector
 			EntitySyncService entitySyncService = new EntitySyncService();
 
 			int count = 0;
-			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Medium, "BrokerEngine.ProcessRetryQueue", "Processing {0} queue items", retryQueue.Count);
+			Logger.LogTrace(LogCategory.Application, LogTraceLevel.Basic, "BrokerEngine.ProcessRetryQueue", "Processing {0} queue items", retryQueue.Count);
 			foreach (EntitySyncQueue retryItem in retryQueue)
 			{
 				count++;
-				Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}", count);
+				Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}", count);
 
 				if ((count % 10) == 0)
 					// give up some cpu time every 10 entities - no logic to this, but I was seeing a corrupt data file while I was processing
@@ -1734,7 +1734,7 @@ namespace GARLAVEX.StoreConnector
 
 				if (retryItem != null)
 				{
-					Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessRetryQueue",
+					Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessRetryQueue",
 						"Entity {0}: {1} (evtid {2}) - NextAttempt: {3}, Last Attempt: {4}, Expiration: {5}, Retry Count: {6}, OpId: {7}",
 						count, retryItem.EntityName, retryItem.EntityGarlavexId, retryItem.NextAttempt, retryItem.LastAttempt,
 						retryItem.Expiration, retryItem.RetryCount, retryItem.OpId);
@@ -1747,7 +1747,7 @@ namespace GARLAVEX.StoreConnector
 
 						if (entity != null)
 						{
-							Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessRetryQueue",
+							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessRetryQueue",
 								"Request entity {0} found id {1}, evtid {2}, globalid {3} for opId {4}",
 								retryItem.Name, entity.Id, entity.GarlavexId, entity.GlobalId, opId);
 
@@ -1765,13 +1765,13 @@ namespace GARLAVEX.StoreConnector
 							EntitySyncProcess syncProcess = EntitySyncProcess.CreateProcess(this, config);
 							if (syncProcess.IsEntityDeleted(entity))
 							{
-								Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}: evtid {1} was deleted", count, retryItem.EntityGarlavexId);
+								Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}: evtid {1} was deleted", count, retryItem.EntityGarlavexId);
 								retryItem.EntityMapper.DeleteEntity(retryItem, false);
-								entity.SetSyncResult(DataSyncResult.Skip, "Entity already deleted locally");
+								entity.SetSyncResult(DataSyncResult.AlreadyDone, "Entity already deleted locally");
 							}
 							else if (entity.SyncResult == DataSyncResult.None && syncProcess.ProcessDownloadObject(entity))
 							{
-								Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}: evtid {1} was successfully processed", count, retryItem.EntityGarlavexId);
+								Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}: evtid {1} was successfully processed", count, retryItem.EntityGarlavexId);
 
 								string successMessage = string.Format("Retry Sync Successful for {0} (GarlavexId={1})", entity.GetType().Name, entity.GarlavexId);
 								Logger.LogNotice(LogCategory.Sync, successMessage);
@@ -1780,7 +1780,7 @@ namespace GARLAVEX.StoreConnector
 							}
 							else if (retryItem.NextAttempt >= retryItem.LastAttempt)
 							{
-								Logger.LogTrace(LogCategory.Application, LogTraceLevel.High, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}: evtid {1} failed - next attempt {2} >= expiration {3}", count, retryItem.EntityGarlavexId, retryItem.NextAttempt, retryItem.LastAttempt);
+								Logger.LogTrace(LogCategory.Application, LogTraceLevel.Expanded, "BrokerEngine.ProcessRetryQueue", "Retry Entity {0}: evtid {1} failed - next attempt {2} >= expiration {3}", count, retryItem.EntityGarlavexId, retryItem.NextAttempt, retryItem.LastAttempt);
 
 								string failureMessage = string.Format("Retry Sync Failed for {0} (GarlavexId={1})", entity.GetType().Name, entity.GarlavexId);
 								Logger.LogError(LogCategory.Sync, "ProcessRetryQueue", failureMessage);

@@ -21,7 +21,7 @@ namespace GARLAVEX.AppConnectors.HQ
 
         public override bool AllowSyncInsert(Entity entity)
         {
-            Logger.LogTrace(LogCategory.EntityMapper, LogTraceLevel.Trace, "CustomerMapper.AllowSyncInsert",
+            Logger.LogTrace(LogCategory.EntityMapper, LogTraceLevel.Debug, "CustomerMapper.AllowSyncInsert",
                 "Checking {0}", entity.EntityName);
 
             Customer cust = entity as Customer;
@@ -58,7 +58,7 @@ namespace GARLAVEX.AppConnectors.HQ
 
         public override void Save(Entity entity, Boolean isEntitySync, EntitySaveType saveType)
         {
-            Logger.LogTrace(LogCategory.EntityMapper, LogTraceLevel.Trace, "CustomerMapper.Save",
+            Logger.LogTrace(LogCategory.EntityMapper, LogTraceLevel.Debug, "CustomerMapper.Save",
                 "Entering for save type {0}, entity sync {1}", saveType, isEntitySync);
 
             Customer cust = entity as Customer;

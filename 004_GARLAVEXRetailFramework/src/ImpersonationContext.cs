@@ -4,6 +4,16 @@ using System.Security.Principal;
 
 namespace GARLAVEX.RetailFramework
 {
+    public enum LogonType
+    {
+        LOGON32_LOGON_NEW_CREDENTIALS = 9
+    }
+
+    public enum LogonProvider
+    {
+        LOGON32_PROVIDER_DEFAULT = 0
+    }
+
     public class ImpersonationContext: IDisposable
     {
         #region Pinvoke 

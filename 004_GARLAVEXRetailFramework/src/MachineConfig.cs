@@ -7,7 +7,6 @@ using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.Serialization;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.VSF;
 
 namespace GARLAVEX.RetailFramework
 {
@@ -204,7 +203,7 @@ namespace GARLAVEX.RetailFramework
             {
                 if (noCache || !settings.ContainsKey(setting))
                 {
-                    RegistryKey rKey = Registry.LocalMachine.OpenSubKey(regPathSettings);
+                    RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regPathSettings);
                     settings[setting] = rKey.GetValue(setting.ToString(), defaultValue);
                 }
 
@@ -218,7 +217,7 @@ namespace GARLAVEX.RetailFramework
             {
                 if (!settings.ContainsKey(setting))
                 {
-                    RegistryKey rKey = (RegistryKey)Registry.LocalMachine.OpenSubKey(regPathSettings);
+                    RegistryKey rKey = (RegistryKey)Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regPathSettings);
                     object regValue = rKey.GetValue(setting.ToString(), defaultValue);
 
                     string plain = null;
@@ -249,7 +248,7 @@ namespace GARLAVEX.RetailFramework
 
         private void SaveSetting(SettingsNames setting, object value)
         {
-            RegistryKey rKey = Registry.LocalMachine.CreateSubKey(regPathSettings);
+            RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(regPathSettings);
             rKey.SetValue(setting.ToString(), value);
             settings[setting] = value;
         }
@@ -260,7 +259,7 @@ namespace GARLAVEX.RetailFramework
 
             EncryptDecrypt cryptTool = new EncryptDecrypt();
             string encrypted = cryptTool.EncryptData(value);
-            RegistryKey rKey = Registry.LocalMachine.CreateSubKey(regPathSettings);
+            RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(regPathSettings);
             rKey.SetValue(setting.ToString(), encrypted);
             settings[setting] = value;
         }
@@ -268,7 +267,7 @@ namespace GARLAVEX.RetailFramework
 
         private void DeleteSetting(SettingsNames setting)
         {
-            RegistryKey rKey = Registry.LocalMachine.CreateSubKey(regPathSettings);
+            RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(regPathSettings);
             rKey.DeleteValue(setting.ToString(), false);
         }
 

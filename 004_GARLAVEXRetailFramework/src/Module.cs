@@ -471,7 +471,7 @@ namespace GARLAVEX.RetailFramework
         /// <param name="layer">VSF Layer</param>
         private void RemoveModules(VSFLayer layer)
         {
-            Logger.LogNotice(LogCategory.Install, "Removing all modules for layer {0}", layer);
+            Logger.LogNotice(LogCategory.Install, "Module.RemoveModules", "Removing all modules for layer {0}", layer);
 
             Collection<ModuleConfiguration> list = GetModuleList(layer);
 

@@ -118,7 +118,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
         public void InstallDatabase()
         {
-            Logger.LogNotice(LogCategory.Database, "=============== Installing database {0} on server {1} ===============", MachineConfig.Current.DatabaseConfig.Database, MachineConfig.Current.DatabaseConfig.Server);
+            Logger.LogNotice(LogCategory.DB, "=============== Installing database {0} on server {1} ===============", MachineConfig.Current.DatabaseConfig.Database, MachineConfig.Current.DatabaseConfig.Server);
 
             if (GlobalRegistry.AppConnector == null)
             {
@@ -179,13 +179,13 @@ namespace GARLAVEX.AppConnectors.RMS
 				DBStoredProc spName = proc.FindProcedure(preUpgradeSPName);
 				if(spName != null)
 				{
-					Logger.LogNotice(LogCategory.Database, "Executing pre-upgrade script");
+					Logger.LogNotice(LogCategory.DB, "Executing pre-upgrade script");
 					using(DataAccess da = new DataAccess(DbTransactionScope.Connection))
 					{
 						da.CommandTimeout = 300; // 5 minutes
 						da.Execute(spName.Procedure);
 					}
-					Logger.LogNotice(LogCategory.Database, "pre-upgrade script complete");
+					Logger.LogNotice(LogCategory.DB, "pre-upgrade script complete");
 				}
 				// +-----------------------------------+
 				// | Run pre-upgrade script            |
@@ -236,13 +236,13 @@ namespace GARLAVEX.AppConnectors.RMS
 				spName = proc.FindProcedure("garlavex_postUpgrade");
 				if(spName != null)
 				{
-					Logger.LogNotice(LogCategory.Database, "Executing post-upgrade script");
+					Logger.LogNotice(LogCategory.DB, "Executing post-upgrade script");
 					using(DataAccess da = new DataAccess(DbTransactionScope.Connection))
 					{
 						da.CommandTimeout = 300; // 5 minutes
 						da.Execute(spName.Procedure);
 					}
-					Logger.LogNotice(LogCategory.Database, "post-upgrade script complete");
+					Logger.LogNotice(LogCategory.DB, "post-upgrade script complete");
 				}
 				// +-----------------------------------+
 				// | Run post-upgrade script           |
@@ -256,7 +256,7 @@ namespace GARLAVEX.AppConnectors.RMS
 				vsfStatus.Save();
             }
 
-			Logger.LogNotice(LogCategory.Database, "=============== Database Installation Complete ===============");
+			Logger.LogNotice(LogCategory.DB, "=============== Database Installation Complete ===============");
         }
 
 		private void AddStatesToDatabase()

@@ -97,7 +97,7 @@ namespace GARLAVEX.AppConnectors.RMS
         public override void Save(Entity entity, bool isEntitySync, EntitySaveType saveType)
         {
             Customer customer = entity as Customer;
-            Logger.LogTrace(LogCategory.Customer, LogTraceLevel.Trace, "Customer.Save", "Saving (entitysync {4}, savetype {5}) {0} - Id ({1}, GarlavexId ({2}), GlobalId ({3}), AccountNumber ({6})",
+            Logger.LogTrace(LogCategory.Customer, LogTraceLevel.Debug, "Customer.Save", "Saving (entitysync {4}, savetype {5}) {0} - Id ({1}, GarlavexId ({2}), GlobalId ({3}), AccountNumber ({6})",
                 entity.EntityName, BusinessId.ToString(entity.Id), BusinessId.ToString(entity.GarlavexId), BusinessString.ToString(entity.GlobalId), isEntitySync, saveType, BusinessString.ToString(customer.AccountNumber));
 
             // Don't allow save if entity sync and customer was created here
@@ -122,7 +122,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 if (BusinessString.IsNullOrEmpty(customer.AccountNumber))
                 {
                     customer.AccountNumber = GetNextAccountNumber();
-                    Logger.LogTrace(LogCategory.Customer, LogTraceLevel.Trace, "Customer.Save", "New account number {0}", customer.AccountNumber);
+                    Logger.LogTrace(LogCategory.Customer, LogTraceLevel.Debug, "Customer.Save", "New account number {0}", customer.AccountNumber);
                 }
 
                 if (BusinessId.IsNull(customer.Id))

@@ -354,14 +354,14 @@ namespace GARLAVEX.AppConnectors.RMS
  
                 if (je.ProductId == productId)
                 {
-                    Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Detail,
+                    Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Verbose,
                         "FindOrderLineByLookupCode", "Found {0} in {1} ",
                         je.ProductId, je.Id);
                     return je;
                 }
             }
 
-            Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Detail,
+            Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Verbose,
                 "FindOrderLineByLookupCode", "Did not find {0} in {1} items", productId, list.Count);
             
             return null;
@@ -384,14 +384,14 @@ namespace GARLAVEX.AppConnectors.RMS
 
                 if (je.LookupCode == lookupCode)
                 {
-                    Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Detail,
+                    Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Verbose,
                         "FindOrderLineByLookupCode", "Found {0} in {1} ",
                         je.LookupCode, je.Id);
                     return je;
                 }
             }
 
-            Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Detail,
+            Logger.LogTrace(LogCategory.POSLibrary | LogCategory.AdoConnection, LogTraceLevel.Verbose,
                 "FindOrderLineByLookupCode", "Did not find {0} in {1} items", lookupCode, list.Count);
             
             return null;

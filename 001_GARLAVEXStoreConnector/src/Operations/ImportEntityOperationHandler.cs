@@ -74,7 +74,7 @@ namespace GARLAVEX.StoreConnector.Operations
             }
             catch (System.Exception ex)
             {
-                Logger.LogException(LogCategory.Broker, ex, "SendResultsFile");
+                Logger.LogException(LogCategory.ServiceBroker, ex, "SendResultsFile");
                 isResultsFileSent = false;
             }
         }

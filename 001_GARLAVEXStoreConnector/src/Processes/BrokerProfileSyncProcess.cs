@@ -10,7 +10,7 @@ namespace GARLAVEX.StoreConnector.Processes
 			BrokerProfile brokerProfile = centralEntity as BrokerProfile;
 
 			brokerProfile.Save( );
-			centralEntity.SetSyncResult( DataSyncResult.Passed );
+			centralEntity.SetSyncResult( DataSyncResult.Success );
 
 			return true;
 		}

@@ -67,7 +67,7 @@ namespace GARLAVEX.StoreConnector.Processes
 			{
 				string entityName = srcEntity.EntityContext;
 				string garlavexId = BusinessId.NullId(srcEntity.GarlavexId) ? "{NullGarlavexId}" : srcEntity.GarlavexId.ToString();
-				Logger.LogError(LogCategory.EntityImport, "EntitySyncProcess.LoadEntity", "Failed Old Entity Load Entity Name='{0}' GarlavexId={1}.  Exception={2}", entityName, garlavexId,  ex.Message);
+				Logger.LogError(LogCategory.Import, "EntitySyncProcess.LoadEntity", "Failed Old Entity Load Entity Name='{0}' GarlavexId={1}.  Exception={2}", entityName, garlavexId,  ex.Message);
 			}
 
 			return null;

@@ -22,7 +22,7 @@ namespace GARLAVEX.StoreConnector.Processes
             Site site = new Site();
             if (site.LoadByGarlavexId(new BusinessId(localSiteId)) == false)
             {
-                clientProfile.SetSyncResult(DataSyncResult.Fail, "Dependent entity not found: Site");
+                clientProfile.SetSyncResult(DataSyncResult.Failure, "Dependent entity not found: Site");
                 return false;
             }
             site.ComplianceEnabled = ((clientProfile.ProviderTypes & ClientProfile.ProviderType.ID_Compliance) == ClientProfile.ProviderType.ID_Compliance);
@@ -54,7 +54,7 @@ namespace GARLAVEX.StoreConnector.Processes
             catch (Exception e1)
             {
                 Logger.LogException(LogCategory.ImportExport, e1, "ClientProfileSyncProcess:ImportObject - Unable to save Client Profile to file.");
-                clientProfile.SetSyncResult(DataSyncResult.Fail, e1.Message);
+                clientProfile.SetSyncResult(DataSyncResult.Failure, e1.Message);
             }
             finally
             {

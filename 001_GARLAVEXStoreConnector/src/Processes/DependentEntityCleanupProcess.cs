@@ -61,7 +61,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             catch (Exception ex)
             {
-                Logger.LogException(LogCategory.Broker, ex, "DependentEntityCleanup");
+                Logger.LogException(LogCategory.ServiceBroker, ex, "DependentEntityCleanup");
                 return false;
             }
         }

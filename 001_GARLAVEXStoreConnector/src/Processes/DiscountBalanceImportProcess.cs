@@ -13,7 +13,7 @@ namespace GARLAVEX.StoreConnector.Processes
 
 			if( RetailFramework.BusinessTypes.BusinessType.IsNull(discountBalance.CustomerId) )
 			{
-				Logger.LogTrace(LogCategory.Broker,
+				Logger.LogTrace(LogCategory.ServiceBroker,
 					"DiscountBalanceImportProcess.ImportObject",
 					"Discount balance import with GarlavexId={0} was ignored.  The record did not contain a valid customerId.",
 					(int)discountBalance.GarlavexId);
@@ -24,7 +24,7 @@ namespace GARLAVEX.StoreConnector.Processes
 
 			if( RetailFramework.BusinessTypes.BusinessType.IsNull(discountBalance.ProductId) )
 			{
-				Logger.LogTrace(LogCategory.Broker,
+				Logger.LogTrace(LogCategory.ServiceBroker,
 					"DiscountBalanceImportProcess.ImportObject",
 					"Discount balance import with GarlavexId={0} was ignored.  The record did not contain a valid productId.",
 					(int)discountBalance.GarlavexId);

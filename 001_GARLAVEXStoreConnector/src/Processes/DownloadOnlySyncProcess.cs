@@ -17,7 +17,7 @@ namespace GARLAVEX.StoreConnector.Processes
 		internal override void BeginUploadDataSync(RetailFramework.DataSyncType synctype, DateTime sinceDateTime)
 		{
 			Logger.LogWarning(
-				LogCategory.Broker,
+				LogCategory.ServiceBroker,
                 "ImportOnlySyncProcess.BeginUploadDataSync",
                 "Imports not supported for this EntitySyncProcess. Entity={0}",
                 EntitySyncConfig.EntityType.Name);
@@ -30,7 +30,7 @@ namespace GARLAVEX.StoreConnector.Processes
         internal override bool UploadEntities(DataSyncType synctype, DateTime sinceDateTime, string outputFileName)
         {
             Logger.LogWarning(
-                LogCategory.Broker,
+                LogCategory.ServiceBroker,
                 "ImportOnlySyncProcess.ExportEntities",
                 "Imports not supported for this EntitySyncProcess. Entity={0}",
                 EntitySyncConfig.EntityType.Name);
@@ -41,7 +41,7 @@ namespace GARLAVEX.StoreConnector.Processes
         internal override bool UploadDeletedEntities(string outputFileName, CSiteOp siteOp)
 		{
             Logger.LogWarning(
-                LogCategory.Broker,
+                LogCategory.ServiceBroker,
                 "ImportOnlySyncProcess.ExportDeletedEntities",
                 "Imports not supported for this EntitySyncProcess. Entity={0}",
                 EntitySyncConfig.EntityType.Name);

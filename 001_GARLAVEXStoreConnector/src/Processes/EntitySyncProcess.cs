@@ -95,17 +95,17 @@ namespace GARLAVEX.StoreConnector.Processes
         /// <returns></returns>
         private EntitySyncConfig GetEntitySyncConfig(string entityName)
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Detail, "EntitySyncProcess.GetEntitySyncConfig", "Entity = '{0}'", entityName);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.GetEntitySyncConfig", "Entity = '{0}'", entityName);
             foreach (EntitySyncConfig ec in BrokerProfile.Current.EntitiesToSync)
             {
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.GetEntitySyncConfig", "Comparing to entity '{0}'", ec.EntityType.Name);
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.GetEntitySyncConfig", "Comparing to entity '{0}'", ec.EntityType.Name);
                 if (ec.EntityType.Name == entityName)
                 {
-                    Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Detail, "EntitySyncProcess.GetEntitySyncConfig", "Found config");
+                    Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.GetEntitySyncConfig", "Found config");
                     return ec;
                 }
             }
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Detail, "EntitySyncProcess.GetEntitySyncConfig", "Not found");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.GetEntitySyncConfig", "Not found");
             return null;
         }
 
@@ -117,7 +117,7 @@ namespace GARLAVEX.StoreConnector.Processes
         /// <param name="args"></param>
         private void CheckProfileEvent(object src, CheckProfileEventArgs args)
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Detail, "EntitySyncProcess.CheckProfileEvent", "Entity = '{0}', Flags = '{1}'", args.EntityName, args.Flags);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.CheckProfileEvent", "Entity = '{0}', Flags = '{1}'", args.EntityName, args.Flags);
             SyncDir flags = SyncDir.None;
             if((args.Flags & CentralTokens.CheckProfile.Import) == CentralTokens.CheckProfile.Import)
             {
@@ -131,7 +131,7 @@ namespace GARLAVEX.StoreConnector.Processes
             {
                 flags |= SyncDir.ExportHeaders;
             }
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.CheckProfileEvent", "args.Flags = '{0}'", flags);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.CheckProfileEvent", "args.Flags = '{0}'", flags);
 
             foreach (EntitySyncConfig ec in BrokerProfile.Current.EntitiesToSync)
             {
@@ -144,7 +144,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     }
                 }
             }
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Detail, "EntitySyncProcess.CheckProfileEvent", "Complete: args.Passed = {0}", args.Passed);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.CheckProfileEvent", "Complete: args.Passed = {0}", args.Passed);
         }
 
 
@@ -155,23 +155,23 @@ namespace GARLAVEX.StoreConnector.Processes
         /// <param name="args"></param>
         protected void RequestEntityEvent(object src, RequestEntityEventArgs args)
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Detail, "EntitySyncProcess.RequestEntityEvent", "EntityName = '{0}'", args.EntityName);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.RequestEntityEvent", "EntityName = '{0}'", args.EntityName);
             EntitySyncConfig downloadSyncConfig = GetEntitySyncConfig(args.EntityName);
             if (downloadSyncConfig == null)
             {
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Warning, "EntitySyncProcess.RequestEntityEvent", "Config not found");
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Whisper, "EntitySyncProcess.RequestEntityEvent", "Config not found");
                 return;
             }
 
             // Only entities configured for export (download) may be requested
             if ((downloadSyncConfig.Direction & (SyncDir.Export | SyncDir.ExportHeaders)) == 0)
             {
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Warning, "EntitySyncProcess.RequestEntityEvent", "Download not allowed on this entity");
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Whisper, "EntitySyncProcess.RequestEntityEvent", "Download not allowed on this entity");
                 return;
             }
 
             // Create among other things, the working (remote) entity.
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.RequestEntityEvent", "Creating broker process");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.RequestEntityEvent", "Creating broker process");
             EntitySyncProcess downloadProcess = EntitySyncProcess.CreateProcess(broker, downloadSyncConfig);
             int msgType = 0;
 
@@ -180,7 +180,7 @@ namespace GARLAVEX.StoreConnector.Processes
             // Retries here will prevent work getting rolled back on the central DLL if there is
             // a transient error hitting either our DB or the central webserver on this remote request.
             // This is extremely important for sequential data sync.
-            Logger.LogTrace(LogCategory.Diagnostic | LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.RequestEntityEvent", "Requesting entity ({0}) for evtid {1}", args.EntityName, args.GarlavexId);
+            Logger.LogTrace(LogCategory.Diagnostic | LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.RequestEntityEvent", "Requesting entity ({0}) for evtid {1}", args.EntityName, args.GarlavexId);
             int retry = 3;
             Entity centralEntity = null;
             do
@@ -195,7 +195,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     retry--;
                     if (retry > 0)
                     {
-                        Logger.LogException(LogCategory.DataSync | LogCategory.Diagnostic, innerException, "EntitySyncProcess.RequestEntityEvent - RequestEntity Failed and will be retried.");
+                        Logger.LogException(LogCategory.Sync | LogCategory.Diagnostic, innerException, "EntitySyncProcess.RequestEntityEvent - RequestEntity Failed and will be retried.");
                         Thread.Sleep(250);
                     }
                     else
@@ -423,7 +423,7 @@ namespace GARLAVEX.StoreConnector.Processes
         /// </remarks>
         public override bool IsProcessReady()
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.IsProcessReady", "Entering");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.IsProcessReady", "Entering");
 
             // Get the deleted entities
             int numberSyncRecords = 0;
@@ -431,14 +431,14 @@ namespace GARLAVEX.StoreConnector.Processes
 
             try
             {
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Getting deleted external entities for {0}", EntityMapper.EntityType.Name);
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Getting deleted external entities for {0}", EntityMapper.EntityType.Name);
                 DataSet deletedEntityDataSet = EntityMapper.GetDeletedExternalEntities() as DataSet;
                 if (deletedEntityDataSet != null)
                 {
                     DataTable deletedEntityTable = deletedEntityDataSet.Tables[0] as DataTable;
                     if (deletedEntityTable != null)
                     {
-                        Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.IsProcessReady",
+                        Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.IsProcessReady",
                             "GetDeletedExternalEntities returned {0} for {1}", deletedEntityTable.Rows.Count, EntityMapper.EntityType.Name);
                         int evtid = 0;
                         foreach (DataRow dataRow in deletedEntityTable.Rows)
@@ -455,39 +455,39 @@ namespace GARLAVEX.StoreConnector.Processes
                                 deleteEntity.GlobalId = new BusinessString((string)dataRow["GlobalId"]);
                             }
                             deleteEntity.Id = new BusinessId(id);
-                            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady",
+                            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady",
                                 "Creating entity {0} for delete - id = '{1}', evtid = '{2}', globalid = '{3}'",
                                 deleteEntity.EntityName, deleteEntity.Id, deleteEntity.GarlavexId, deleteEntity.GlobalId);
                             deleteEntity.LoadAssociations();
                             deleteEntity.EntityMapper.DeleteEntity(deleteEntity, true);
-                            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Entity deleted {0}", deleteEntity.EntityName);
+                            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Entity deleted {0}", deleteEntity.EntityName);
                         }
                     }
                 }
                 else
                 {
-                    Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.IsProcessReady", "GetDeletedExternalEntities returned null for {0}",
+                    Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.IsProcessReady", "GetDeletedExternalEntities returned null for {0}",
                         EntityMapper.EntityType.Name);
                 }
 
             }
             catch (Exception innerException)
             {
-                Logger.LogException(LogCategory.DataSync, innerException, "EntitySyncProcess.IsProcessReady (GetDeletedExternalEntities)");
+                Logger.LogException(LogCategory.Sync, innerException, "EntitySyncProcess.IsProcessReady (GetDeletedExternalEntities)");
             }
 
             // Get updated entities
             try
             {
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Checking for new rows for {0}", EntityMapper.EntityType.Name);
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Checking for new rows for {0}", EntityMapper.EntityType.Name);
 
                 numberSyncRecords = numberSyncRecords + EntityMapper.IsDataSyncNeeded(out sinceDate);
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Found {0} rows, lastCentralSyncDate = '{1}' for {2}",
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.IsProcessReady", "Found {0} rows, lastCentralSyncDate = '{1}' for {2}",
                     numberSyncRecords, sinceDate, EntityMapper.EntityType.Name);
 
                 if (numberSyncRecords > 0)
                 {
-                    Logger.LogTrace(LogCategory.Statistics, LogTraceLevel.Minimal, "EntitySyncConfig.IsProcessReady", "EntityToken={0}. Records to sync={1}. CentralTime={2}",
+                    Logger.LogTrace(LogCategory.Statistics, LogTraceLevel.Whisper, "EntitySyncConfig.IsProcessReady", "EntityToken={0}. Records to sync={1}. CentralTime={2}",
                         syncConfig.EntityToken.ToString(), numberSyncRecords, sinceDate);
 
                 }
@@ -496,7 +496,7 @@ namespace GARLAVEX.StoreConnector.Processes
             catch (Exception innerException)
             {
                 numberSyncRecords = 0;
-                Logger.LogException(LogCategory.DataSync, innerException, "EntitySyncProcess.IsProcessReady (IsDataSyncNeeded)");
+                Logger.LogException(LogCategory.Sync, innerException, "EntitySyncProcess.IsProcessReady (IsDataSyncNeeded)");
             }
 
             if (numberSyncRecords > 0)
@@ -509,31 +509,31 @@ namespace GARLAVEX.StoreConnector.Processes
 
         internal virtual void BeginUploadDataSync(DataSyncType synctype, DateTime sinceDateTime)
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.BeginUploadDataSync", "Entering - Sync type = {0}, Since = {1}", synctype, sinceDateTime);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.BeginUploadDataSync", "Entering - Sync type = {0}, Since = {1}", synctype, sinceDateTime);
             EntityMapper.BeginDataSync(synctype, sinceDateTime);
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.BeginUploadDataSync", "Complete");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.BeginUploadDataSync", "Complete");
         }
 
 
         internal virtual void EndUploadDataSync()
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.EndUploadDataSync", "Entering");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.EndUploadDataSync", "Entering");
             EntityMapper.EndDataSync(syncConfig.EntityType.Name, CentralDateTime);
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.EndUploadDataSync", "Complete");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.EndUploadDataSync", "Complete");
         }
 
 
 
         internal virtual void OnBeforeDownloadSync()
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.OnBeforeDownloadSync", "SyncConfig process {0}, direction {1}", syncConfig.SyncProcess.Name, syncConfig.Direction);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.OnBeforeDownloadSync", "SyncConfig process {0}, direction {1}", syncConfig.SyncProcess.Name, syncConfig.Direction);
             deleteOnFullSync = false;
             if (syncConfig.Direction == SyncDir.Export)
             {
                 if (syncConfig.SyncProcess == typeof(DownloadOnlySyncProcess) ||
                     syncConfig.SyncProcess == typeof(DownloadOnlyMembershipSyncProcess))
                 {
-                    Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.OnBeforeDownloadSync", "Special handling for export with type {0}, Central entity {1}", syncConfig.SyncProcess.Name, syncConfig.EntityToken);
+                    Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.OnBeforeDownloadSync", "Special handling for export with type {0}, Central entity {1}", syncConfig.SyncProcess.Name, syncConfig.EntityToken);
                     CentralTokens.Entities syncController = syncConfig.EntityToken;
                     if ( syncController == CentralTokens.Entities.SalesOrder || syncController == CentralTokens.Entities.BrokerProfile)
                     {
@@ -547,12 +547,12 @@ namespace GARLAVEX.StoreConnector.Processes
                     }
                 }
             }
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.OnBeforeDownloadSync", "deleteOnFullSync = {0}", deleteOnFullSync);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.OnBeforeDownloadSync", "deleteOnFullSync = {0}", deleteOnFullSync);
         }
 
         internal void OnAfterDownloadSync()
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.OnAfterDownloadSync", "Entering/Leaving");
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.OnAfterDownloadSync", "Entering/Leaving");
         }
 
 
@@ -562,7 +562,7 @@ namespace GARLAVEX.StoreConnector.Processes
         /// <param name="sinceDateTime">Sync all entities updated since this date.  Can be used for incremental or full syncs.</param>
         internal virtual bool UploadEntities(DataSyncType syncType, DateTime sinceDateTime, string outputPath)
         {
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.UploadEntities", "Entering for sync type '{0}', since '{1}' for output = '{2}'", syncType, sinceDateTime, outputPath);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.UploadEntities", "Entering for sync type '{0}', since '{1}' for output = '{2}'", syncType, sinceDateTime, outputPath);
 
             // Do any pre-processing now
             BeginUploadDataSync(syncType, sinceDateTime);
@@ -574,7 +574,7 @@ namespace GARLAVEX.StoreConnector.Processes
             if (outputDTO == null)
                 throw new Exception("No DTO has been defined for the entity: " + syncConfig.EntityType.ToString());
 
-            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "DTO {0} created for entity {1}", syncConfig.DtoType.Name, outputDTO.EntityType == null ? "<null>" : outputDTO.EntityType.Name);
+            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "DTO {0} created for entity {1}", syncConfig.DtoType.Name, outputDTO.EntityType == null ? "<null>" : outputDTO.EntityType.Name);
 
             // Event notifications for DTOs to switch output streams, or skip serialization all together
             outputDTO.CheckProfileEvents += new EventHandler<CheckProfileEventArgs>(this.CheckProfileEvent);
@@ -587,7 +587,7 @@ namespace GARLAVEX.StoreConnector.Processes
             // Serialize all the found BusinessObjects
             using (Stream stream = new ProtocolStream(ProtocolStreamDirection.Write, outputPath, false, true))
             {
-                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.ExportEntities", "Created Protocol Stream {0}", outputPath);
+                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.ExportEntities", "Created Protocol Stream {0}", outputPath);
                 outputDTO.BeginSerialization(stream, this.TimeDifference, opComments);
 
                 try
@@ -603,12 +603,12 @@ namespace GARLAVEX.StoreConnector.Processes
                             refEntity = EntityMapper.GetNextDataSyncEntity();
                             if (refEntity == null)
                             {
-                                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.ExportEntities", "Finished getting entities (found {0})", numFound);
+                                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.ExportEntities", "Finished getting entities (found {0})", numFound);
                                 break;
                             }
                             numFound++;
 
-                            Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "Loading associations & checking CanSynchronize for entity {0} (id = {1}, evtid = {2}, globalid = {3}",
+                            Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "Loading associations & checking CanSynchronize for entity {0} (id = {1}, evtid = {2}, globalid = {3}",
                                 refEntity.EntityName, refEntity.Id, refEntity.GarlavexId, refEntity.GlobalId);
 
                             // You could subclass this & override this to load or do clean-up if this is not sufficient to load only the properties needed...
@@ -617,11 +617,11 @@ namespace GARLAVEX.StoreConnector.Processes
                                 // Fix any bad globalId's before exporting - (Cost Centers have only one per client,
                                 // if the Client was imported after the cost center, then the LoadAssociations will set it correctly now.)
                                 refEntity.VerifyGlobalId();
-                                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities",
+                                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities",
                                     "After globalid verification - globalid = '{0}'", refEntity.GlobalId);
 
                                 outputDTO.SerializeObject(refEntity);
-                                Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "Entity serialized");
+                                Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "Entity serialized");
                                 _numProcessed++;
                             }
                             else
@@ -629,7 +629,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                 // This is an edge case and will most likely never happen.
                                 // At the time of writing, it cannot happen without causing other errors in the application as well.
                                 msg = String.Format("Unable to upload entity ({0}, Id={1}).  Dependent entity not found", refEntity.GetType().Name, refEntity.Id);
-                                Logger.LogWarning(LogCategory.DataSync, "EntitySyncProcess.ExportEntities", msg);
+                                Logger.LogWarning(LogCategory.Sync, "EntitySyncProcess.ExportEntities", msg);
                                 this.Broker.RaiseEventNotification(BrokerEventType.Warning, msg);
                             }
                         }
@@ -638,7 +638,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             numFailed++;
                             msg = String.Format("Error uploading {0} (Entity number={1})", syncConfig.EntityToken, numFound);
                             Broker.RaiseEventNotification(BrokerEventType.Warning, msg);
-                            Logger.LogException(LogCategory.DataSync, ex, msg);
+                            Logger.LogException(LogCategory.Sync, ex, msg);
                         }
 
                         if (numFound % 25 == 0)				// Sleep every 25 entities to throttle the requests to central
@@ -650,13 +650,13 @@ namespace GARLAVEX.StoreConnector.Processes
                             Broker.RaiseEventNotification(BrokerEventType.Information, String.Format("Export {0} {1} records to file.", numFound, syncConfig.EntityToken));
                         }
 
-                        Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Normal, "EntitySyncProcess.ExportEntities",
+                        Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Basic, "EntitySyncProcess.ExportEntities",
                             "ExportEntity status (Success: {0}, Failure: {1}, Count: {2}", _numProcessed, numFailed, numFound);
                     }
                 }
                 finally
                 {
-                    Logger.LogTrace(LogCategory.DataSync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "Finally block - ending serialization");
+                    Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.ExportEntities", "Finally block - ending serialization");
                     outputDTO.EndSerialization();
                 }
             }
@@ -825,7 +825,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             {
                                 if (entity != null)
                                 {
-                                    if (entity.SyncResult != DataSyncResult.Uninitialized)
+                                    if (entity.SyncResult != DataSyncResult.None)
                                     {
                                         allSuccessful = false;
                                     }
@@ -846,7 +846,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             {
                                 entity.SetSyncResult(DataSyncResult.AlreadyDone, "Entity already deleted locally");
                             }
-                            else if (entity != null && entity.SyncResult != DataSyncResult.Uninitialized)
+                            else if (entity != null && entity.SyncResult != DataSyncResult.None)
                             {
                                 // This is delayed exception caught below, just create the entity and resubmit it
                                 if (!BusinessType.IsNull(entity.GarlavexId))
@@ -883,7 +883,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                     queue.EntityMapper.Save(queue);
                                 }
                             }
-                            else if (entity != null && entity.SyncResult == DataSyncResult.Uninitialized)
+                            else if (entity != null && entity.SyncResult == DataSyncResult.None)
                             {
                                 entity.SetSyncResult(DataSyncResult.Failure, "Internal Error");
                                 Logger.LogError(LogCategory.Diagnostic, "EntitySyncProcess.ImportObjects - ImportObject failed without a reason. centralEntity {0} (Id {1}, GarlavexId {2}, GlobalId {3})",
@@ -892,7 +892,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         }
                         catch (VSFApplicationException ex)
                         {
-                            Logger.LogException(LogCategory.DataSync, ex, "Error importing {0} (Entity number={1})", syncConfig.EntityToken, numDeserialized);
+                            Logger.LogException(LogCategory.Sync, ex, "Error importing {0} (Entity number={1})", syncConfig.EntityToken, numDeserialized);
                             allSuccessful = false;
                             if(entity != null)
                             {
@@ -1051,7 +1051,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         localEntity.DomainId = new BusinessString(centralEntity.DomainId);
                         localEntity.DataSyncCopyTo(centralEntity);
                         centralEntity.EntityMapper.Save(centralEntity, true, notOnPremiseSaveMode);
-                        centralEntity.SetSyncResult(DataSyncResult.Successful);
+                        centralEntity.SetSyncResult(DataSyncResult.Success);
                     }
                 }
                 else if (CentralCrossCheckOk(centralEntity, ref localEntity))
@@ -1067,7 +1067,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             if (localEntity == null)
                             {
                                 centralEntity.SetSyncResult(DataSyncResult.Failure, "Local entity not found.");
-                                Logger.LogWarning(LogCategory.DataSync, "EntitySyncProcess.ImportObject", "Unable to update GARLAVEX only data. Entity not found.  EntityName={0}.  Central (GarlavexId={1}, GlobalId={2} DomainId={3})",
+                                Logger.LogWarning(LogCategory.Sync, "EntitySyncProcess.ImportObject", "Unable to update GARLAVEX only data. Entity not found.  EntityName={0}.  Central (GarlavexId={1}, GlobalId={2} DomainId={3})",
                                     centralEntity.GetType().Name, centralEntity.GarlavexId.Value, (string)centralEntity.GlobalId, centralEntity.DomainId);
                                 return false;
                             }
@@ -1084,14 +1084,14 @@ namespace GARLAVEX.StoreConnector.Processes
                         if (!fAllowInserts)
                         {
                             centralEntity.SetSyncResult(DataSyncResult.Failure, "Inserts not supported for local entity");
-                            Logger.LogWarning(LogCategory.DataSync, "EntitySyncProcess.ImportObject", "Unable to insert entity. EntityName={0}.  Central (GarlavexId={1}, GlobalId={2} DomainId={3})",
+                            Logger.LogWarning(LogCategory.Sync, "EntitySyncProcess.ImportObject", "Unable to insert entity. EntityName={0}.  Central (GarlavexId={1}, GlobalId={2} DomainId={3})",
                                 centralEntity.GetType().Name, centralEntity.GarlavexId.Value, (string)centralEntity.GlobalId, centralEntity.DomainId);
                             return false;
                         }
                         else if (!centralEntity.EntityMapper.AllowSyncInsert(centralEntity))
                         {
                             centralEntity.SetSyncResult(DataSyncResult.Failure, "Local entity not found.");
-                            Logger.LogWarning(LogCategory.DataSync, "EntitySyncProcess.ImportObject", "Unable to update entity.  HQ hasn't replicated it yet.  EntityName={0}.  Central (GarlavexId={1}, GlobalId={2} DomainId={3})",
+                            Logger.LogWarning(LogCategory.Sync, "EntitySyncProcess.ImportObject", "Unable to update entity.  HQ hasn't replicated it yet.  EntityName={0}.  Central (GarlavexId={1}, GlobalId={2} DomainId={3})",
                                 centralEntity.GetType().Name, centralEntity.GarlavexId.Value, (string)centralEntity.GlobalId, centralEntity.DomainId);
                             return false;
                         }
@@ -1101,14 +1101,14 @@ namespace GARLAVEX.StoreConnector.Processes
                     else if (this.EntityOwner == SyncOwner.Central)
                     {
                         centralEntity.EntityMapper.Save(centralEntity, true, notOnPremiseSaveMode);
-                        centralEntity.SetSyncResult(DataSyncResult.Successful);
+                        centralEntity.SetSyncResult(DataSyncResult.Success);
                     }
                     else if (this.EntityOwner == SyncOwner.Shared)
                     {
                         if(IsNewerDownloadEntity(centralEntity, localEntity))
                         {
                             centralEntity.EntityMapper.Save(centralEntity, true, notOnPremiseSaveMode);
-                            centralEntity.SetSyncResult(DataSyncResult.Successful);
+                            centralEntity.SetSyncResult(DataSyncResult.Success);
                         }
                         else
                         {
@@ -1147,19 +1147,19 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             catch (SqlException ex)
             {
-                Logger.LogException(LogCategory.Diagnostic | LogCategory.DataSync, ex, "SQL error importing {0} (GarlavexId={1},GlobalId={2}).", this.EntitySyncConfig.EntityToken.ToString(), (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId);
+                Logger.LogException(LogCategory.Diagnostic | LogCategory.Sync, ex, "SQL error importing {0} (GarlavexId={1},GlobalId={2}).", this.EntitySyncConfig.EntityToken.ToString(), (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId);
                 centralEntity.SetSyncResult(DataSyncResult.Failure, ex.Message);
                 return false;
             }
             catch (VSFApplicationException ex)
             {
-                Logger.LogException(LogCategory.DataSync, ex, "Error importing {0} (GarlavexId={1},GlobalId={2}).", this.EntitySyncConfig.EntityToken.ToString(), (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId);
+                Logger.LogException(LogCategory.Sync, ex, "Error importing {0} (GarlavexId={1},GlobalId={2}).", this.EntitySyncConfig.EntityToken.ToString(), (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId);
                 centralEntity.SetSyncResult(DataSyncResult.Failure, ex.Message);
                 return false;
             }
             catch (Exception ex)
             {
-                Logger.LogException(LogCategory.DataSync, ex, "Error importing {0} (GarlavexId={1},GlobalId={2}).", this.EntitySyncConfig.EntityToken.ToString(), (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId);
+                Logger.LogException(LogCategory.Sync, ex, "Error importing {0} (GarlavexId={1},GlobalId={2}).", this.EntitySyncConfig.EntityToken.ToString(), (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId);
                 throw;
             }
             return importedOk;
@@ -1185,7 +1185,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             catch (Exception ex)
             {
-                Logger.LogException(LogCategory.DataSync, ex, "EntitySyncProcess.IsDeletesPending- Entity={0}.", this.syncConfig.EntityType.Name);
+                Logger.LogException(LogCategory.Sync, ex, "EntitySyncProcess.IsDeletesPending- Entity={0}.", this.syncConfig.EntityType.Name);
                 return false;
             }
         }
@@ -1246,7 +1246,7 @@ namespace GARLAVEX.StoreConnector.Processes
                 {
                     currEntity.GarlavexId = new BusinessId(0);
                     currEntity.GlobalId = new BusinessString("");
-                    Logger.LogNotice(LogCategory.DataSync, "DeleteEntity - Id's being reset on Entity {0}. Central requested a Delete on a broker owned entity.  GarlavexId={1}, GlobalId={2}",
+                    Logger.LogNotice(LogCategory.Sync, "DeleteEntity - Id's being reset on Entity {0}. Central requested a Delete on a broker owned entity.  GarlavexId={1}, GlobalId={2}",
                                      syncConfig.EntityType.Name, centralEntity.GarlavexId, currEntity.GlobalId);
                     currEntity.EntityMapper.Save(currEntity);
                     centralEntity.SetSyncResult(DataSyncResult.AlreadyDone, "Locally owned data. Only GARLAVEX data updated.");
@@ -1317,14 +1317,14 @@ namespace GARLAVEX.StoreConnector.Processes
                             }
                             else
                             {
-                                Logger.LogError(LogCategory.DataSync, "EntitySyncProcess.ImportDeletedEntities", "OpId {0} : Failure attempting to delete entity.", this.SiteOperation.OperationID);
+                                Logger.LogError(LogCategory.Sync, "EntitySyncProcess.ImportDeletedEntities", "OpId {0} : Failure attempting to delete entity.", this.SiteOperation.OperationID);
 
                             }
                     
                         }
                         catch (VSFApplicationException ex)
                         {
-                            Logger.LogWarning(LogCategory.DataSync, ex.Message, null);
+                            Logger.LogWarning(LogCategory.Sync, ex.Message, null);
                             if (entity != null)
                             {
                                 entity.SetSyncResult(DataSyncResult.Failure, ex.Message);
@@ -1344,7 +1344,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             catch (Exception ex)
             {
-                Logger.LogException(LogCategory.DataSync, ex, "EntitySyncProcess.ImportDeletedEntities");
+                Logger.LogException(LogCategory.Sync, ex, "EntitySyncProcess.ImportDeletedEntities");
             }
             finally
             {
@@ -1475,7 +1475,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         }
                         catch (VSFApplicationException ex)
                         {
-                            Logger.LogException(LogCategory.Diagnostic | LogCategory.DataSync, ex, "Error importing Results Entity for {0} (Entity number={1})", syncConfig.EntityToken, numDeserialized);
+                            Logger.LogException(LogCategory.Diagnostic | LogCategory.Sync, ex, "Error importing Results Entity for {0} (Entity number={1})", syncConfig.EntityToken, numDeserialized);
                         }
 
                         _numProcessed++;
@@ -1489,12 +1489,12 @@ namespace GARLAVEX.StoreConnector.Processes
                 {
                     if (entity != null)
                     {
-                        Logger.LogException(LogCategory.DataSync, ex, "EntitySyncProcess.ProcessUploadResults - centralEntity {0} (Id {1}, GarlavexId {2}, GlobalId {3})",
+                        Logger.LogException(LogCategory.Sync, ex, "EntitySyncProcess.ProcessUploadResults - centralEntity {0} (Id {1}, GarlavexId {2}, GlobalId {3})",
                             entity.EntityName, (int)entity.Id, (int)entity.GarlavexId, (string)entity.GlobalId);
                     }
                     else
                     {
-                        Logger.LogException(LogCategory.DataSync, ex, "EntitySyncProcess.ProcessUploadResults - centralEntity unavailable");
+                        Logger.LogException(LogCategory.Sync, ex, "EntitySyncProcess.ProcessUploadResults - centralEntity unavailable");
                     }
                     resultsFailure = true;
                 }
@@ -1563,7 +1563,7 @@ namespace GARLAVEX.StoreConnector.Processes
             {
                 string context = srcEntity.EntityContext;
                 string id = srcEntity.GarlavexId.ToString();
-                Logger.LogException(LogCategory.Diagnostic | LogCategory.DataSync, ex, "FindLocalEntity: Name='{0}' GarlavexId={1}.", context, id);
+                Logger.LogException(LogCategory.Diagnostic | LogCategory.Sync, ex, "FindLocalEntity: Name='{0}' GarlavexId={1}.", context, id);
             }
             return null;
         }
@@ -1599,7 +1599,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             else
             {
-                Logger.LogWarning(LogCategory.DataSync, 
+                Logger.LogWarning(LogCategory.Sync, 
                     "EntitySyncProcess.ImportDeletedEntities", 
                     "OpId {0} : Unable to find broker operation.  LastCentralDeleteExport will not be set.", this.SiteOperation.OperationID);
             }
@@ -1619,7 +1619,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             else
             {
-                Logger.LogWarning(Logger.SERVICE | LogCategory.DataSync,
+                Logger.LogWarning(Logger.SERVICE | LogCategory.Sync,
                     "EntitySyncProcess.ImportDeletedEntities",
                     "OpId {0} : Unable to find broker operation.  LastCentralDeleteExport will not be set.", this.SiteOperation.OperationID);
             }
@@ -1653,7 +1653,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         string opId = "(Sync Op)";
                         if (this.SiteOperation != null)
                             opId = this.SiteOperation.OperationID.ToString();
-                        Logger.LogError(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.CentralCrossCheckOk",
+                        Logger.LogError(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.CentralCrossCheckOk",
                             "OpId# {0} - {1} import failed.  GarlavexId mismatch. CentralEntity (GarlavexId={2},GlobalId={3}) - LocalEntity (GarlavexId={4},GlobalId={5})",
                             opId, this.EntitySyncConfig.EntityType.Name, (int)centralEntity.GarlavexId, (string)centralEntity.GlobalId, (int)localEntity.GarlavexId,
                             (string)localEntity.GlobalId);
@@ -1670,7 +1670,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
             catch (Exception ex)
             {
-                Logger.LogException(Logger.SERVICE | LogCategory.DataSync, ex, "EntitySyncProcess.CentralCrossCheck");
+                Logger.LogException(Logger.SERVICE | LogCategory.Sync, ex, "EntitySyncProcess.CentralCrossCheck");
                 localEntity = null;
                 return false;
             }
@@ -1698,7 +1698,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         if (this.SiteOperation != null)
                             opId = this.SiteOperation.OperationID.ToString();
 
-                        Logger.LogWarning(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsNewerDownloadEntity",
+                        Logger.LogWarning(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsNewerDownloadEntity",
                             "OpId# {0} Entity: {1} - Discarding Central Updates for Entity={2}.  Newer update locally.",
                             opId, this.syncConfig.EntityType.Name, localEntity.Id.Value);
                     }
@@ -1720,7 +1720,7 @@ namespace GARLAVEX.StoreConnector.Processes
             // NOTE: Can't currently return false to import unless it is a fatal error!  We need to signal success, AND Fail (ignore but don't die).
             if (BusinessId.NullId(centralEntity.GarlavexId))
             {
-                Logger.LogError(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded", "Update not accepted.  GarlavexId is blank from Central");
+                Logger.LogError(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded", "Update not accepted.  GarlavexId is blank from Central");
                 return false;
             }
 
@@ -1748,7 +1748,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     Entity checkEntity = (Entity)BusinessRegistry.Factory.CreateEntity(this.EntitySyncConfig.EntityType);
                     if ((currEntity.GlobalId != centralEntity.GlobalId) && checkEntity.LoadByGlobalId(centralEntity.GlobalId))
                     {
-                        Logger.LogError(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
+                        Logger.LogError(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
                             "FullSyncCrossCheckOk - Duplicate GlobalId check failed.  GARLAVEXGarlavexId's match, but GlobalId's don't.  Cannot update. EntityName={0}.  Current (GarlavexId={1}, GlobalId={2} DomainId={3}) Central (GarlavexId={4}, GlobalId={5} DomainId={6})",
                             currEntity.GetType().Name, currEntity.GarlavexId.Value, (string)currEntity.GlobalId, currEntity.DomainId, centralEntity.GarlavexId.Value, (string)centralEntity.GlobalId, centralEntity.DomainId);
                         currEntity = null;
@@ -1756,13 +1756,13 @@ namespace GARLAVEX.StoreConnector.Processes
                     }
                     if ((currEntity.DomainId != centralEntity.DomainId) && checkEntity.EntityMapper.LoadByDomainId(currEntity, (string)centralEntity.DomainId))
                     {
-                        Logger.LogError(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
+                        Logger.LogError(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
                             "FullSyncCrossCheckOk - Duplicate DomainId check failed.  GARLAVEXGarlavexId's match, but DomainId's don't.  Cannot update. EntityName={0}.  Current (GarlavexId={1}, GlobalId={2} DomainId={3}) Central (GarlavexId={4}, GlobalId={5} DomainId={6})",
                             currEntity.GetType().Name, currEntity.GarlavexId.Value, (string)currEntity.GlobalId, currEntity.DomainId, centralEntity.GarlavexId.Value, (string)centralEntity.GlobalId, centralEntity.DomainId);
                         currEntity = null;
                         return false;
                     }
-                    Logger.LogWarning(LogCategory.Diagnostic|LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
+                    Logger.LogWarning(LogCategory.Diagnostic|LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
                         "Id's don't match.  Updating with CentralIds.  EntityName={0}.  Current (GarlavexId={1}, GlobalId={2} DomainId={3}) Central (GarlavexId={4}, GlobalId={5} DomainId={6})",
                         currEntity.GetType().Name, currEntity.GarlavexId.Value, (string)currEntity.GlobalId, currEntity.DomainId, centralEntity.GarlavexId.Value, (string)centralEntity.GlobalId, centralEntity.DomainId);
                     return true;
@@ -1776,14 +1776,14 @@ namespace GARLAVEX.StoreConnector.Processes
                 {
                     if (currEntity.GlobalId != centralEntity.GlobalId)
                     {
-                        Logger.LogWarning(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
+                        Logger.LogWarning(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
                             "FullSyncCrossCheckOk - RemoteId's don't match.  Updating with CentralIds.  EntityName={0}.  Current (GlobalId={1} DomainId={2}) Central (GlobalId={3} DomainId={4})",
                             currEntity.GetType().Name, (string) currEntity.GlobalId, currEntity.DomainId, (string)centralEntity.GlobalId, centralEntity.DomainId);
 
                     }
                     return true;
                 }
-                Logger.LogError(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
+                Logger.LogError(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
                     "FullSyncCrossCheckOk - GarlavexId's don't match, but DomainId's do.  Cannot update. EntityName={0}.  Current (GarlavexId={1}, GlobalId={2} DomainId={3}) Central (GarlavexId={4}, GlobalId={5} DomainId={6})",
                     currEntity.GetType().Name, currEntity.GarlavexId.Value, (string) currEntity.GlobalId, currEntity.DomainId, centralEntity.GarlavexId.Value, (string) centralEntity.GlobalId, centralEntity.DomainId);
                 currEntity = null;
@@ -1796,7 +1796,7 @@ namespace GARLAVEX.StoreConnector.Processes
                 {
                     currGarlavexId = (int) currEntity.GarlavexId.Value;
                 }
-                Logger.LogError(LogCategory.Diagnostic | LogCategory.DataSync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
+                Logger.LogError(LogCategory.Diagnostic | LogCategory.Sync, "EntitySyncProcess.IsExternalIdUpdateNeeded",
                     "FullSyncCrossCheckOk - RemoteId's match but GarlavexId's and DomainId's don't.  Cannot update. EntityName={0}.  Current (GarlavexId={1}, GlobalId={2} DomainId={3}) Central (GarlavexId={4}, GlobalId={5} DomainId={6})",
                     currEntity.GetType().Name, currGarlavexId, (string) currEntity.GlobalId, currEntity.DomainId, centralEntity.GarlavexId.Value, (string) centralEntity.GlobalId, centralEntity.DomainId);
                 currEntity = null;

@@ -67,7 +67,7 @@ namespace GARLAVEX.StoreConnector.Processes
             if (!allComplete && numIterations > 50)
             {
                 allComplete = true;
-                Logger.LogError(LogCategory.Broker, "InitializationProcess.IsProcessComplete", "Initializing failed.  Max iterations ({0}) exceeded.", numIterations);
+                Logger.LogError(LogCategory.ServiceBroker, "InitializationProcess.IsProcessComplete", "Initializing failed.  Max iterations ({0}) exceeded.", numIterations);
             }
 
             return allComplete;
@@ -179,7 +179,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             {
                                 protocol.ConfirmOperationFail(siteOp, "Broker Initializating", false, 0, 0);
                                 message = string.Format("OpId {0} : Received operation is not valid during broker initializtion.  Operation ignored.", siteOp.OperationID);
-                                Logger.LogNotice(LogCategory.Broker, message);
+                                Logger.LogNotice(LogCategory.ServiceBroker, message);
                                 broker.RaiseEventNotification(BrokerEventType.Information, message);
                                 break;
                             }
@@ -207,7 +207,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                     message = string.Format("OpId {0} :  Operation Failed with Exception = {1}", siteOp.OperationID, ex.Message);
 
                                 broker.RaiseEventNotification( BrokerEventType.Warning, message );                                
-                                Logger.LogError(LogCategory.Broker, "InitializationProcess.ProcessInitializationOps", message);
+                                Logger.LogError(LogCategory.ServiceBroker, "InitializationProcess.ProcessInitializationOps", message);
 
                                 if (opHandler != null)
                                     opHandler.ConfirmOperationFail(siteOp, ex.Message);
@@ -219,7 +219,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             }							
                             break;
                         case OperationState.Succeeded:  //successfully completed the action
-                            Logger.LogTrace(LogCategory.Broker, LogTraceLevel.Verbose, "BrokerEngine.ProcessInitializationOps",
+                            Logger.LogTrace(LogCategory.ServiceBroker, LogTraceLevel.Verbose, "BrokerEngine.ProcessInitializationOps",
                                 "Close operation OpId {0}, RemoteKey {1}", siteOp.OperationID, siteOp.RemoteKey);
 
                             try
@@ -235,7 +235,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             }
                             catch (Exception ex)
                             {
-                                Logger.LogException(LogCategory.Broker, ex, "BrokerEngine.ProcessInitializationOps (OpId={0})", siteOp.OperationID);
+                                Logger.LogException(LogCategory.ServiceBroker, ex, "BrokerEngine.ProcessInitializationOps (OpId={0})", siteOp.OperationID);
 
                                 message = string.Format("OpId {0} :  Operation Failed.  See ServiceBroker.log for details", siteOp.OperationID );
                                 broker.RaiseEventNotification( BrokerEventType.Warning, message );
@@ -251,7 +251,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             }
                             
                             message = string.Format("OpId {0} : Operation Failed.  See ServiceBroker.log for details.", siteOp.OperationID);
-                            Logger.LogWarning(LogCategory.Broker, "InitializationProcess.ProcessInitializationOps", message);
+                            Logger.LogWarning(LogCategory.ServiceBroker, "InitializationProcess.ProcessInitializationOps", message);
                             broker.RaiseEventNotification( BrokerEventType.Error, message );
                             protocol.CloseOperationFail(siteOp, null);
                             break;
@@ -261,12 +261,12 @@ namespace GARLAVEX.StoreConnector.Processes
                                 {
                                     protocol.ConfirmOperationFail(siteOp, "Broker Initializating", false, 0, 0);
                                     message = string.Format("OpId {0} : Received operation is not valid during broker initializtion.  Operation ignored.", siteOp.OperationID);
-                                    Logger.LogNotice(LogCategory.Broker, message);
+                                    Logger.LogNotice(LogCategory.ServiceBroker, message);
                                 }
                                 else
                                 {//still waiting for central's queue to procss it.
                                     message = string.Format("Central still processing OpId {0} for {1}.", siteOp.OperationID, op.EntityToken);
-                                    Logger.LogNotice(LogCategory.Broker, message);
+                                    Logger.LogNotice(LogCategory.ServiceBroker, message);
                                     broker.RaiseEventNotification(BrokerEventType.Information, message);
                                 }
                             }
@@ -279,7 +279,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             }
                             protocol.CloseOperationFail(siteOp, null);
                             message = string.Format("OpId {0} : ProcessInitializationOps - OperationState '{1}' not recognized.", siteOp.OperationID, opState.ToString());
-                            Logger.LogNotice(LogCategory.Broker, message);
+                            Logger.LogNotice(LogCategory.ServiceBroker, message);
                             broker.RaiseEventNotification(BrokerEventType.Error, message);
                             break;
                     }

@@ -95,15 +95,15 @@ namespace GARLAVEX.StoreConnector.Processes
                         string opId = "<Sync Op>";
                         if (this.SiteOperation != null)
                             opId = this.SiteOperation.OperationID.ToString();
-                        Logger.LogWarning(LogCategory.Synchronization, "MembershipSyncProcess.ImportEntity",
+                        Logger.LogWarning(LogCategory.Sync, "MembershipSyncProcess.ImportEntity",
                                             "OpId {0} : Skipping Load of Memberships since parent entity doesn't exist.  GarlavexId={1}",
                                             opId, (int)membership.GarlavexId);
-                        membership.SetSyncResult(DataSyncResult.ImportErrorRetry, "Dependent entity not found:  Group");
+                        membership.SetSyncResult(DataSyncResult.Failure, "Dependent entity not found:  Group");
                         return false;
                     }
                 }
                 else
-                    membership.SetSyncResult(DataSyncResult.Imported);
+                    membership.SetSyncResult(DataSyncResult.Success);
 
                 // Delete Existing Memberships on Upload
                 if (syncType == DataSyncType.Upload)
@@ -127,7 +127,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             if (entity.Member != null && entity.Member.GarlavexId != null)
                                 accountId = (int)entity.Member.GarlavexId;
                             Logger.LogNotice(LogCategory.Communications, "MembershipSyncProcess.ImportObject - Error importing {0}.  Customer (GarlavexId={1}) does not exist.", EntitySyncConfig.EntityType.Name, accountId);
-                            entity.SetSyncResult(DataSyncResult.ImportErrorRetry, "Dependent entity not found: Customer=" + accountId.ToString());
+                            entity.SetSyncResult(DataSyncResult.Failure, "Dependent entity not found: Customer=" + accountId.ToString());
                             continue;
                         }
 
@@ -193,14 +193,14 @@ namespace GARLAVEX.StoreConnector.Processes
                         Logger.LogException(LogCategory.Communications, ex, "Error importing {0} (Entity number={1})", membership.GetType().Name, (int)membership.GarlavexId);
                         ret = false;
                         if (entity != null)
-                            entity.SetSyncResult(DataSyncResult.ImportErrorRetry, ex.Message);
+                            entity.SetSyncResult(DataSyncResult.Failure, ex.Message);
                     }
                     catch (SqlException ex)
                     {
                         Logger.LogException(LogCategory.Communications, ex, "Error importing {0} (GarlavexId={1}).", entity.GetType().Name, (int)entity.GarlavexId); ;
                         ret = false;
                         if (entity != null)
-                            entity.SetSyncResult(DataSyncResult.ImportErrorRetry, ex.Message);
+                            entity.SetSyncResult(DataSyncResult.Failure, ex.Message);
                     }
 
                     saveCount++;
@@ -211,7 +211,7 @@ namespace GARLAVEX.StoreConnector.Processes
                 Logger.LogException(LogCategory.Communications, ex, "Error importing {0} (GarlavexId={1}).", membership.GetType().Name, (int)membership.GarlavexId);
                 ret = false;
                 if (membership != null)
-                    membership.SetSyncResult(DataSyncResult.ImportErrorRetry, ex.Message);
+                    membership.SetSyncResult(DataSyncResult.Failure, ex.Message);
             }
             return ret;
         }
@@ -248,7 +248,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     ownerParam == SyncOwner.Broker)
                 {
                     // Clear out the GARLAVEX Id and GlobalId
-                    entity.SetSyncResult(DataSyncResult.ImportErrorNoRetry, "Locally owned data. Only GARLAVEX data updated.");
+                    entity.SetSyncResult(DataSyncResult.AlreadyDone, "Locally owned data. Only GARLAVEX data updated.");
                     localEntity.GarlavexId = new BusinessId(0);
                     localEntity.GlobalId = new BusinessString("");
                     localEntity.EntityMapper.Save(localEntity);
@@ -262,7 +262,7 @@ namespace GARLAVEX.StoreConnector.Processes
 
             else
             {
-                entity.SetSyncResult(DataSyncResult.ImportErrorNoRetry, "Local entity not found.  No Retry");
+                entity.SetSyncResult(DataSyncResult.AlreadyDone, "Local entity not found.  No Retry");
             }
 
             return true;

@@ -7,7 +7,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.BeldaVex.com/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class COrderOut {
         
         private CTRLResult m_ResultCodeField;

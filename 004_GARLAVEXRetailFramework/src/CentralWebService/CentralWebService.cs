@@ -5,7 +5,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CCTRLEnums {
         
         private CTRLResult m_ResultCodeField;
@@ -233,7 +233,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CDiscountTransOut {
         
         private CTRLResult m_ResultCodeField;
@@ -274,7 +274,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CItemTrans {
         
         private int itemIDField;
@@ -326,7 +326,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CDiscountTransIn {
         
         private int siteIDField;
@@ -411,7 +411,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CComplianceOut {
         
         private CTRLResult m_ResultCodeField;
@@ -551,7 +551,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CComplianceIn {
         
         private string m_ActionField;
@@ -625,7 +625,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CShipOptions {
         
         private int m_ServiceIDField;
@@ -787,7 +787,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CShipOptionsOut {
         
         private CTRLResult m_ResultCodeField;
@@ -839,7 +839,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CShipOptionsIn {
         
         private int siteIDField;
@@ -902,7 +902,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CDiscountOut {
         
         private CTRLResult m_ResultCodeField;
@@ -976,7 +976,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CDiscountIn {
         
         private int siteIDField;
@@ -1083,7 +1083,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CCreditCardOut {
         
         private CTRLResult m_ResultCodeField;
@@ -1223,7 +1223,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CCreditCardIn {
         
         private int m_SiteIDField;
@@ -1539,7 +1539,7 @@ namespace GARLAVEX.RetailFramework.CentralWebService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.retailhost.example/CentralV18")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace=Central.XmlNamespace)]
     public partial class CGiftCardOut {
         
         private CTRLResult m_ResultCodeField;

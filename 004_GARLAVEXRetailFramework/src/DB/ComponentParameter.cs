@@ -99,7 +99,7 @@ namespace GARLAVEX.RetailFramework.DB
 			}
 			set
 			{
-				if(Type != ParameterTypes.Unknown)
+				if(Type != ParameterTypes.Null)
 				{
 					Logger.LogError(LogCategory.Component, "ComponentParameter.set_Constant", 
 						"Constant overwriting previously defined parameter type {0} with '{1}'!", Type, value);
@@ -126,7 +126,7 @@ namespace GARLAVEX.RetailFramework.DB
 			}
 			set
 			{
-				if(Type != ParameterTypes.Unknown)
+				if(Type != ParameterTypes.Null)
 				{
 					Logger.LogError(LogCategory.Component, "ComponentParameter.set_Field", 
 						"Field overwriting previously defined parameter type {0} with {1}!", Type, value);
@@ -152,7 +152,7 @@ namespace GARLAVEX.RetailFramework.DB
 			}
 			set
 			{
-				if(Type != ParameterTypes.Unknown)
+				if(Type != ParameterTypes.Null)
 				{
 					Logger.LogError(LogCategory.Component, "ComponentParameter.set_Property", 
 						"Property overwriting previously defined parameter type {0} with '{1}'", Type, value);

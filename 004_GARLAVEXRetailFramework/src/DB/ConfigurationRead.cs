@@ -6,9 +6,7 @@ using System.Xml.Serialization;
 
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.General;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Exception;
 using GARLAVEX.RetailFramework.Serialization;
 
 namespace GARLAVEX.RetailFramework.DB

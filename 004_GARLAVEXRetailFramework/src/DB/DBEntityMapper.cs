@@ -928,7 +928,7 @@ namespace GARLAVEX.RetailFramework.DB
         {
             if ( entity == null )
                 throw new ArgumentNullException( "entity" );
-            return GetPropertyValue( entity, DomainIdPropertyName );
+            return GetPropertyValue( entity, DomainIdPropertyName, null );
         }
 
         /// <summary>
@@ -1908,7 +1908,7 @@ namespace GARLAVEX.RetailFramework.DB
                     {
                         if ( saveType == EntitySaveType.GARLAVEXOnly && table.TableType == TableType.External )
                         {
-                            entity.SetSyncResult(DataSyncResult.Ignored, "Locally owned data. Only GARLAVEX data updated.");
+                            entity.SetSyncResult(DataSyncResult.AlreadyDone, "Locally owned data. Only GARLAVEX data updated.");
                             continue;
                         }
                         sqlCmd = null;
@@ -1918,7 +1918,7 @@ namespace GARLAVEX.RetailFramework.DB
                             sqlCmd = CreateInsertCommand( entity, table );
                             if ( entity.SyncResult == DataSyncResult.None )
                             {
-                                entity.SetSyncResult( DataSyncResult.Inserted );
+                                entity.SetSyncResult( DataSyncResult.Added );
                             }
                         }
                         else
@@ -1959,7 +1959,7 @@ namespace GARLAVEX.RetailFramework.DB
                 }
                 catch ( Exception e )
                 {
-                    entity.SetSyncResult( DataSyncResult.Failed, e.Message );
+                    entity.SetSyncResult( DataSyncResult.Failure, e.Message );
                     throw;
                 }
                 finally
@@ -2001,7 +2001,7 @@ namespace GARLAVEX.RetailFramework.DB
                 }
                 catch ( Exception e )
                 {
-                    entity.SetSyncResult( DataSyncResult.Failed, e.Message );
+                    entity.SetSyncResult( DataSyncResult.Failure, e.Message );
                     Logger.LogException( LogCategory.DB, e, "DBEntityMapper.DeleteEntity" );
                     throw;
                 }
@@ -2299,7 +2299,7 @@ namespace GARLAVEX.RetailFramework.DB
                 {
                     if ( componentMap.IsAlwaysDirective() || ( componentMap.IsExportDirective() && this.IsExportComponent() ) )
                     {
-                        componentProcessor.ExecuteComponent( ComponentDirections.Save, componentMap, entity, this );
+                        componentProcessor.ExecuteComponent( ComponentDirections.Save, componentMap, entity, this, null );
                     }
                 }
             }

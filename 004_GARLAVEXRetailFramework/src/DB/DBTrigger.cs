@@ -301,7 +301,7 @@ namespace GARLAVEX.RetailFramework.DB
             }
 
             // NotDefined means no event was configured, so the trigger would never fire.
-            if (Action == TriggerAction.NotDefined)
+            if (Action == TriggerAction.None)
             {
                 string msg = String.Format("Trigger action is required for trigger {0}.", Name);
                 Logger.LogError(LogCategory.DB, "DBTrigger.CreateTriggerQuery", msg, new object[0]);

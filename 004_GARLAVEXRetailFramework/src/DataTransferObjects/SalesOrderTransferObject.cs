@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.Security;
-using GARLAVEX.RetailFramework.Interfaces;
 namespace GARLAVEX.RetailFramework.DataTransferObjects
 {
     public class SalesOrderTransferObject

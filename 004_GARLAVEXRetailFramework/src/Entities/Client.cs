@@ -1,6 +1,4 @@
-using GARLAVEX.RetailFramework.Configuration;
  
-using GARLAVEX.RetailFramework.Core.Data;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Synchronization;
 

@@ -707,7 +707,7 @@ namespace GARLAVEX.RetailFramework.Entities
 							continue;
 						if(rule.TimeFrame != TimeFrameType.Forever && (DateTime)rule.EndDate < DateTime.Today)
 							continue;
-						if(rule.Status != DiscountRuleStatus.Active)
+						if(rule.Status != DiscountStatus.Active)
 							continue;
 						// Rules with no notification text are skipped, since the text is what gets
 						// returned.

@@ -4,7 +4,6 @@ using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Data;
-using GARLAVEX.RetailFramework.General;
 using System.Data;
 
 namespace GARLAVEX.RetailFramework.Entities

@@ -1,6 +1,4 @@
-using GARLAVEX.RetailFramework.Configuration;
  
-using GARLAVEX.RetailFramework.Core.Data;
 using GARLAVEX.RetailFramework.BusinessTypes;
 
 namespace GARLAVEX.RetailFramework.Entities

@@ -1,4 +1,3 @@
-using GARLAVEX.RetailFramework.Core.Data;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Synchronization;
  

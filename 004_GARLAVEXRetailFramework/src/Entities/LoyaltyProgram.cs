@@ -2,8 +2,6 @@ using System.Collections;
 using System.Xml.Serialization;
 using System.Data;
  
-using GARLAVEX.RetailFramework.Core.Data;
-using GARLAVEX.RetailFramework.Core;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Synchronization;
 

@@ -1,6 +1,5 @@
 using System;
 
-using GARLAVEX.RetailFramework.Core.Data;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Synchronization;
 using System.Xml.Serialization;
@@ -22,7 +21,7 @@ namespace GARLAVEX.RetailFramework.Entities
 
         public NoteHistory(string title, string message)
         {
-            this.Created = DateTime.Now;
+            this.Created = new BusinessDateTime(DateTime.Now);
             this.Title = new BusinessString(title);
             this.Message = new BusinessString(message);
         }

@@ -2,12 +2,8 @@ using System;
 using System.Xml.Serialization;
 using System.Collections;
 
-using GARLAVEX.RetailFramework.Core;
  
-using GARLAVEX.RetailFramework.Core.Structs;
-using GARLAVEX.RetailFramework.Core.Data;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.Events;
 
 namespace GARLAVEX.RetailFramework.Entities
 {

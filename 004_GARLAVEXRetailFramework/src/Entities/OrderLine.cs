@@ -40,7 +40,7 @@ namespace GARLAVEX.RetailFramework.Entities
         BusinessMoney overrideAmount = null;
 
         string              _key            = null;
-		DiscountSource		_discountSource = DiscountSource.Unknown;
+		DiscountSource		_discountSource = DiscountSource.None;
 		public OrderLine() : base()
 		{
 		}

@@ -8,8 +8,6 @@ using System;
 using System.Data.SqlTypes;
 using System.Xml.Serialization;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.DataTypes;
-using GARLAVEX.RetailFramework.Security;
 
 namespace GARLAVEX.RetailFramework.Entities
 {

@@ -1,7 +1,5 @@
 using System;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.Utility;
-using GARLAVEX.RetailFramework.Configuration;
 
 namespace GARLAVEX.RetailFramework.Entities
 {

@@ -2,9 +2,6 @@ namespace GARLAVEX.RetailFramework.Entities
 {
 	#region Using directives..
 
-	using GARLAVEX.RetailFramework.Business;
-	using GARLAVEX.RetailFramework.BusinessException;
-	using GARLAVEX.RetailFramework.Config;
 	#endregion
 
 	/// <summary>

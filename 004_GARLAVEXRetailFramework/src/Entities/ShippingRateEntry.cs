@@ -1,5 +1,4 @@
 using GARLAVEX.RetailFramework.Data;
-using GARLAVEX.RetailFramework.General;
 using GARLAVEX.RetailFramework.BusinessTypes;
 
 namespace GARLAVEX.RetailFramework.Entities

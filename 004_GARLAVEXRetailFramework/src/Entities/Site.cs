@@ -1,5 +1,4 @@
 using GARLAVEX.RetailFramework.Data;
-using GARLAVEX.RetailFramework.General;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Synchronization;
 

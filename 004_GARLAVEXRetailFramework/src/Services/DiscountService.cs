@@ -43,7 +43,7 @@ namespace GARLAVEX.RetailFramework.Services
                                 (left.DiscountSource != DiscountSource.POS && right.DiscountSource != DiscountSource.POS))
                             {
                                 left.QuantityOrdered += right.QuantityOrdered;
-                                right.QuantityOrdered = 0;
+                                right.QuantityOrdered = new BusinessQuantity(0);
                             }
                         }
                     }

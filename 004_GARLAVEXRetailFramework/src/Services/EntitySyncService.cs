@@ -89,7 +89,7 @@ namespace GARLAVEX.RetailFramework.Services
             ExportDeletedEntity(entity, attrs[0].EntityName);
         }
 
-        public void ExportMembership(Group group)
+        public void ExportMembership(Entities.Group group)
         {
             if (group == null)
             {

@@ -1,7 +1,6 @@
 using System;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.LocalDataAccess;
 
 
 namespace GARLAVEX.RetailFramework.Services

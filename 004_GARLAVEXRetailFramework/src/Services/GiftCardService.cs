@@ -1,7 +1,6 @@
 using System;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.LocalDataAccess;
 using GARLAVEX.RetailFramework.CentralWebService;
 
 namespace GARLAVEX.RetailFramework.Services

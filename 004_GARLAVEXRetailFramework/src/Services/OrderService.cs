@@ -188,7 +188,7 @@ namespace GARLAVEX.RetailFramework.Services
 
                 string strTransInfo = (orderOut.TransInfo == null ? "{NullTransInfo}" : "Info = " + orderOut.TransInfo);
 
-                if (orderOut.ResultCode != BeldaVexResultCode.Success)
+                if (orderOut.ResultCode != CTRLResult.Success)
                 {
                     string msgErr = string.Format("BeldaVex ProcessOrder web service failed for Order ID '{0}'. Server returned ResultCode = {1} for action {2}. {3}", orderIn.OrderID, orderOut.ResultCode, orderIn.Action, strTransInfo);
                     Logger.LogError(LogCategory.Central, "OrderService.ProcessOrder", msgErr);

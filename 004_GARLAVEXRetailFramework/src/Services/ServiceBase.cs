@@ -437,7 +437,7 @@ namespace GARLAVEX.RetailFramework.Services
             {
                 string errorInfo = string.Format("Error processing synchronous operation results." +
                     "  Operation={0}, Entity={1}, Entity Id={2}, FormatRev={3}).  Central returned {4}",
-                    ri.OperationID, entity.GetType().Name, entity.GarlavexId, entity.FormatRev, res.ToString());
+                    ri.OperationID, entity.GetType().Name, entity.GarlavexId, GlobalRegistry.CentralProtocolVersion, res.ToString());
 
                 Logger.LogError(LogCategory.Export, "ServiceBase.ProcessResults", errorInfo);
             }

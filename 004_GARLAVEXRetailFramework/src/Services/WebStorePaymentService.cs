@@ -70,7 +70,7 @@ namespace GARLAVEX.RetailFramework.Services
                         transInfo = "";
                     }
 
-                    if (centralOut.ResultCode != CTRLBoolean.Yes)
+                    if (centralOut.ResultCode != CTRLResult.Success)
                     {
                         alert.Message = string.Format("Result:{0} - Id={1}", transInfo, centralIn.OrderID.ToString());
                     }

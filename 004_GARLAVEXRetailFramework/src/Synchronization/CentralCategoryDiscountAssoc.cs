@@ -1,9 +1,6 @@
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.BusinessRules;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.ErrorHandling;
-using GARLAVEX.RetailFramework.Interfaces;
 using GARLAVEX.RetailFramework.Synchronization;
 
 namespace GARLAVEX.RetailFramework.Synchronization

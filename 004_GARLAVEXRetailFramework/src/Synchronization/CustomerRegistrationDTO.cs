@@ -1,11 +1,8 @@
 using System;
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.BusinessRules;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.ErrorHandling;
-using GARLAVEX.RetailFramework.Interfaces;
 using GARLAVEX.RetailFramework.Synchronization;
 
 namespace GARLAVEX.RetailFramework.Synchronization

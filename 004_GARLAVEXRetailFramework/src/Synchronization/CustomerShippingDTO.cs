@@ -41,7 +41,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
             BusinessTypes.BusinessId linkId = cust.Query.CustomerLinkIdForGarlavexId(new BusinessTypes.BusinessId (Convert.ToInt32(value)));
             if (linkId == null)
             {
-                loc.SetSyncResult(DataSyncResult.Failed, String.Format("Customer ({0}) Not Found", value));
+                loc.SetSyncResult(DataSyncResult.Failure, String.Format("Customer ({0}) Not Found", value));
                     return;
             }
             loc.SetPropertyValue(mapEntry.PropertyName, linkId);

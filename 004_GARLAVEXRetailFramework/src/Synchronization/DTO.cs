@@ -507,7 +507,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
                     }
                     catch (VSFApplicationException e)
                     {
-                        ((Entity)obj).SetSyncResult(DataSyncResult.Failed, e.Message);
+                        ((Entity)obj).SetSyncResult(DataSyncResult.Failure, e.Message);
                     }
                 }
 
@@ -635,7 +635,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
                                     Entity chEntity = (Entity)nextObj;
                                     Logger.LogTrace(LogCategory.DTO, LogTraceLevel.Debug, "DTO.DeserializeNextObject", "Found {0} at {1} - Id ({2}), GarlavexId ({3}), GlobalId ({4})",
                                         chEntity.EntityName, CurrentContainerElement, chEntity.Id, chEntity.GarlavexId, chEntity.GlobalId);
-                                    if (chEntity.SyncResult != DataSyncResult.NoSync)
+                                    if (chEntity.SyncResult != DataSyncResult.None)
                                     {
                                         // The child element came back with a fail status
                                         if (nextMap.StrongAssociation)
@@ -648,7 +648,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
                                             }
 
                                             // Fail the object containing the child
-                                            ((Entity)obj).SetSyncResult(DataSyncResult.Failed, sb.ToString());
+                                            ((Entity)obj).SetSyncResult(DataSyncResult.Failure, sb.ToString());
                                         }
                                         // else ignore failed results
                                     }
@@ -715,7 +715,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
 
                                         if (id.Required && BusinessType.IsNull(garlavexId) && globalId != 0)
                                         {
-                                            ((Entity)obj).SetSyncResult(DataSyncResult.Failed,
+                                            ((Entity)obj).SetSyncResult(DataSyncResult.Failure,
                                                 "Dependent entity not found: " + id.ObjectType.Name + " (" + id.ElementName + "=" + globalId + ")");
                                         }
                                         else
@@ -788,7 +788,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
 
         private bool CheckSyncResult(object checkObject, out DataSyncResult syncResult, out string syncReason)
         {
-            syncResult = DataSyncResult.NoSync;
+            syncResult = DataSyncResult.None;
             syncReason = "";
             if (checkObject is IEnumerable)
             {
@@ -804,7 +804,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
             {
                 syncResult = ((Entity)checkObject).SyncResult;
                 syncReason = ((Entity)checkObject).SyncReason;
-                if (syncResult != DataSyncResult.NoSync)
+                if (syncResult != DataSyncResult.None)
                 {
                     return true;
                 }
@@ -1029,7 +1029,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
             try
             {
                 Entity entity = obj as Entity;
-                if (entity != null && entity.SyncResult != DataSyncResult.NoSync)
+                if (entity != null && entity.SyncResult != DataSyncResult.None)
                 {
                     m_xmlWriter.WriteElementString("Id", entity.GarlavexId.ToString());
                     m_xmlWriter.WriteElementString("RemoteId", entity.GlobalId.ToString());

@@ -75,7 +75,7 @@ public class DiscountRuleDTO : DTO
                         Category category = BusinessRegistry.Factory.CreateEntity<Category>();
                         if( !category.LoadByGarlavexId(categoryId) )
                         {
-                            discAssoc.SetSyncResult(DataSyncResult.Failed, string.Format("Category ({0}) Not Found", categoryId));
+                            discAssoc.SetSyncResult(DataSyncResult.Failure, string.Format("Category ({0}) Not Found", categoryId));
                         }
                         discAssoc.Category = category;
                     }
@@ -93,7 +93,7 @@ public class DiscountRuleDTO : DTO
                         GARLAVEX.RetailFramework.Entities.Product product = BusinessRegistry.Factory.CreateEntity<GARLAVEX.RetailFramework.Entities.Product>();
                         if( !product.LoadByGarlavexId(productId) )
                         {
-                            discAssoc.SetSyncResult(DataSyncResult.Failed, string.Format("Product ({0}) Not Found", productId));
+                            discAssoc.SetSyncResult(DataSyncResult.Failure, string.Format("Product ({0}) Not Found", productId));
                         }
                         discAssoc.Product = product;
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using GARLAVEX.RetailFramework.Transactions;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.BusinessTypes;
 

@@ -2,8 +2,6 @@ using System;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Transactions;
-using GARLAVEX.RetailFramework.Exceptions;
 
 namespace GARLAVEX.RetailFramework.Synchronization
 {

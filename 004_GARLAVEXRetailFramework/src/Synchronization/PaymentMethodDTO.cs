@@ -85,7 +85,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
                         GARLAVEX.RetailFramework.Entities.Customer cust = GARLAVEX.RetailFramework.Entities.BusinessRegistry.Factory.Load<GARLAVEX.RetailFramework.Entities.Customer>(new GARLAVEX.RetailFramework.BusinessTypes.BusinessId ( Id) ); 
                         if (cust == null)
                         {
-                           pt.SetSyncResult (DataSyncResult.Failed, string.Format("Customer ({0}) Not Found", pt.CustomerId));
+                           pt.SetSyncResult (DataSyncResult.Failure, string.Format("Customer ({0}) Not Found", pt.CustomerId));
                         }
                         else
                         {
@@ -128,7 +128,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
                             if (cust == null)
                             {
                                 GARLAVEX.RetailFramework.Entities.PaymentMethod pt = obj as GARLAVEX.RetailFramework.Entities.PaymentMethod;
-                                pt.SetSyncResult(DataSyncResult.Failed, string.Format("Customer ({0}) Not Found", Id));
+                                pt.SetSyncResult(DataSyncResult.Failure, string.Format("Customer ({0}) Not Found", Id));
                                 propValue = null;
                             }
                             else

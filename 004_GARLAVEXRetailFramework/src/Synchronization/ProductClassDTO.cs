@@ -1,7 +1,6 @@
 using System;
 
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.ComponentModel;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
 

@@ -2,9 +2,7 @@ using System;
 
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.ComponentModel;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Transactions;
 
 namespace GARLAVEX.RetailFramework.Synchronization
 {
@@ -76,7 +74,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
 				}
 				case "IsTaxable":
 				{
-					if (BusinessRegistry.LocalConfiguration.TaxBasis == TaxBasis.Items)
+					if (BusinessRegistry.LocalConfiguration.TaxBasis == TaxBasis.PerItem)
 					{
 						propValue = BusinessId.NullId(entry.TaxId);
 					}
@@ -106,7 +104,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
 				Category cat = BusinessRegistry.Factory.CreateEntity<Category>();
 				if (!cat.LoadByGarlavexId(category))
 				{
-					product.SetSyncResult(DataSyncResult.Failed,
+					product.SetSyncResult(DataSyncResult.Failure,
 						String.Format("Category ({0}) Not Found", category));
 				}
 

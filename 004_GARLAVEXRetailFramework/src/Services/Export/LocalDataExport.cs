@@ -8,7 +8,6 @@ using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.RetailFramework.Serialization;
 using GARLAVEX.RetailFramework.Synchronization;
-using GARLAVEX.RetailFramework.LocalDataAccess;
 
 
 namespace GARLAVEX.RetailFramework.Services.Export

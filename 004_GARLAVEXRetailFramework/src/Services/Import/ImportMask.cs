@@ -198,7 +198,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
                 throw new VSFApplicationException(message);
             }
 
-            if (_fileType == ImportFileType.None)
+            if (_fileType == ImportFileType.Null)
             {
                 string message = string.Format("{0} must have a file type defined.", DisplayName);
                 throw new VSFApplicationException(message);

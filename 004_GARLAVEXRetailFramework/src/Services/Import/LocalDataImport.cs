@@ -7,10 +7,8 @@ using System.Text.RegularExpressions;
 
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.Configuration;
 using GARLAVEX.RetailFramework.Synchronization;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Util;
 using GARLAVEX.RetailFramework.BusinessTypes;
 
 
@@ -290,7 +288,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
                     // process file
                     try
                     {
-                        if (importFile.Target != ProcessTarget.Local)
+                        if (importFile.Target != ImportTargetType.Local)
                         {
                             continue;
                         }
@@ -543,7 +541,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
             using (System.IO.Stream streamIn = new IO.ProtocolStream(
                 IO.ProtocolStreamDirection.Read, fileDef.Name, false, encrypted, encrypted))
             {
-                dto.BeginDeserialization(streamIn);
+                dto.BeginDeserialization(streamIn, TimeSpan.Zero);
                 Entity readEntity;
                 while (true)
                 {

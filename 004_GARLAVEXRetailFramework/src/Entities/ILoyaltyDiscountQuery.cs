@@ -1,0 +1,9 @@
+namespace GARLAVEX.RetailFramework.Entities
+{
+	/// <summary>
+	/// Queries an application connector's mapper offers for LoyaltyDiscountAssoc.
+	/// </summary>
+	public interface ILoyaltyDiscountQuery
+	{
+	}
+}
