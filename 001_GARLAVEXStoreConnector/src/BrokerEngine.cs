@@ -15,7 +15,6 @@ using GARLAVEX.RetailFramework.DB;
 
 namespace GARLAVEX.StoreConnector
 {
-    public delegate void BrokerEventHandler(object sender, BrokerEventArgs e);
 
     public class BrokerEngine : MarshalByRefObject, IServiceBroker
     {
@@ -630,7 +629,7 @@ namespace GARLAVEX.StoreConnector
 			}
 
 			//--- If we are in Active Mode - go into sync mode ---//
-			if (BrokerProfile.Current.SyncMode == SyncMode.Normal)
+			if (BrokerProfile.Current.SyncMode == SyncMode.AllHours)
 			{
 				if (BrokerState == BrokerState.OffHours)
 				{
@@ -1168,7 +1167,7 @@ namespace GARLAVEX.StoreConnector
 					case OperationState.Processing:
 						//--- This part can be a little risky if the datetime is off between machines, but we have no 
 						//---  other way of doing watchdog timer/etc
-						if (brokerOp.NextRetryTime > DateTime.Now)
+						if ((DateTime)brokerOp.NextRetryTime > DateTime.Now)
 						{
 							Logger.LogTrace(LogCategory.Application, LogTraceLevel.Whisper, "BrokerEngine.ProcessSiteOperations",
 								"Operation waiting for retry time: {0}", brokerOp.NextRetryTime);
@@ -1214,7 +1213,7 @@ namespace GARLAVEX.StoreConnector
 										else
 										{
 											// Keep the operation open and queued for retry, 2 hours from now.
-											brokerOp.NextRetryTime = DateTime.Now.AddHours(2);
+											brokerOp.NextRetryTime = new BusinessDateTime(DateTime.Now.AddHours(2));
 											brokerOp.EntityMapper.Save(brokerOp);
 										}
 									}
@@ -1345,7 +1344,7 @@ namespace GARLAVEX.StoreConnector
 							if ((config.Direction & SyncDir.ExportHeaders) != SyncDir.None)
 								process.IsProcessReady();
 
-							DateTime lastExport = BusinessDateTime.NullDate;
+							DateTime lastExport = (DateTime)BusinessDateTime.NullDate;
 							CentralTokens.Actions action;
 
 							if (IsEntityDownloadRefreshNeeded(config.EntityType.Name))

@@ -104,7 +104,7 @@ namespace GARLAVEX.StoreConnector
 			DateTime now = DateTime.Now;
 			DateTime oldest = now.Subtract(TimeSpan.FromDays(daysToKeep));
 			string expression = string.Format("Delete from garlavex_BrokerOperation where LastUpdated < '{0}'", oldest.ToString());
-			using (DataAccess da = new DataAccess(DbTransactionScope.Inline))
+			using (DataAccess da = new DataAccess(DbTransactionScope.Ambient))
 			{
 				da.Execute(expression);
 				da.Complete();
@@ -118,7 +118,7 @@ namespace GARLAVEX.StoreConnector
 		{
 			string expression = string.Format("Delete from garlavex_BrokerOperation where EntityToken='{0}' AND OpState<>'{1}' AND OpState<>'{2}'",
 				entityToken.ToString(), ((int)OperationState.Succeeded).ToString(), ((int)OperationState.Failed).ToString());
-			using (DataAccess da = new DataAccess(DbTransactionScope.Inline))
+			using (DataAccess da = new DataAccess(DbTransactionScope.Ambient))
 			{
 				da.Execute(expression);
 				da.Complete();
@@ -141,20 +141,20 @@ namespace GARLAVEX.StoreConnector
 						if (centralParam != null && centralParam.EntityToken == entityToken)
 						{
 							if (entityOp == EntityOperation.Export && 
-								siteOp.Operation == CTRLOperation.ExportEntity.ToString())
+								siteOp.Operation == CentralTokens.Operations.Export_Entity.ToString())
 								return true;
 
 							if (entityOp == EntityOperation.Import &&
-								siteOp.Operation == CTRLOperation.ImportEntity.ToString())
+								siteOp.Operation == CentralTokens.Operations.Import_Entity.ToString())
 								return true;
 
 							if(entityOp == EntityOperation.ExportDelete && 
-								siteOp.Operation == CTRLOperation.ExportEntity.ToString() &&
+								siteOp.Operation == CentralTokens.Operations.Export_Entity.ToString() &&
 								centralParam.ActionToken == CentralTokens.Actions.Delete)
 								return true;
 
 							if(entityOp == EntityOperation.ImportDelete && 
-								siteOp.Operation == CTRLOperation.ImportEntity.ToString() &&
+								siteOp.Operation == CentralTokens.Operations.Import_Entity.ToString() &&
 								centralParam.ActionToken == CentralTokens.Actions.Delete)
 								return true;
 						}

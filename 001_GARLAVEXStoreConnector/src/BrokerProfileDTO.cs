@@ -1,4 +1,3 @@
-using GARLAVEX.RetailFramework.Config;
 using GARLAVEX.RetailFramework.Synchronization;
 
 namespace GARLAVEX.StoreConnector

@@ -8,16 +8,16 @@ namespace GARLAVEX.StoreConnector
 	// 2.0.4303.X
 	public class CentralParameters
 	{
-		public CentralTokens.Entities EntityToken = CentralTokens.Entities.Unknown;
-		public CentralTokens.Formats FormatToken = CentralTokens.Formats.Unknown;
-		public CentralTokens.Actions ActionToken = CentralTokens.Actions.Unknown;
-		public CentralTokens.FileStore FileStoreToken = CentralTokens.FileStore.Unknown;
-		public CentralTokens.Options OptionToken = CentralTokens.Options.None;
-		public SyncOwner SyncOwnerToken = SyncOwner.Unknown;
+		public CentralTokens.Entities EntityToken = CentralTokens.Entities.NullToken;
+		public CentralTokens.Formats FormatToken = CentralTokens.Formats.NullToken;
+		public CentralTokens.Actions ActionToken = CentralTokens.Actions.NullToken;
+		public CentralTokens.FileStore FileStoreToken = CentralTokens.FileStore.NullToken;
+		public CentralTokens.Options OptionToken = CentralTokens.Options.NullToken;
+		public SyncOwner SyncOwnerToken = SyncOwner.None;
 		public DateTime SinceDate = Timeline.NullDate;
 		public bool SyncManifest = false;
 		public string MaskFile = null;
-		public CentralTokens.Processes ProcessToken = CentralTokens.Processes.Unknown;
+		public CentralTokens.Processes ProcessToken = CentralTokens.Processes.NullToken;
 
 		public CentralParameters(string paramStr)
 		{

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.DB.QueryBuilder.QComparison;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.Logging;
 #endregion
@@ -189,7 +188,7 @@ namespace GARLAVEX.StoreConnector
                 // Check Register Validation Results
                 if (rtnInfo == null)
                     throw new VSFException(VSFLayer.Broker, "Central registration failed.  Central returned NULL!");
-                else if (rtnInfo.ResultCode != CTRLResult.OK)
+                else if (rtnInfo.ResultCode != CTRLResult.Success)
                 {
                     if ((rtnInfo.ResultCode == CTRLResult.BrokerMismatch) && (retries == 1))
                     {
@@ -201,9 +200,9 @@ namespace GARLAVEX.StoreConnector
                             String.Format("Unable to register with Central ResultCode={0}", rtnInfo.ResultCode));
                     }
                 }
-            } while ((rtnInfo.ResultCode != CTRLResult.OK) && (retries < 2));
+            } while ((rtnInfo.ResultCode != CTRLResult.Success) && (retries < 2));
 
-            if (rtnInfo.ResultCode != CTRLResult.OK)
+            if (rtnInfo.ResultCode != CTRLResult.Success)
                 throw new VSFException(VSFLayer.Broker,
                       String.Format("Unable to register with Central ResultCode={0}", rtnInfo.ResultCode));
             // Save the registration info
@@ -293,7 +292,7 @@ namespace GARLAVEX.StoreConnector
                 }
                 switch (checkout.ResultCode)
                 {
-                    case CTRLResult.OK:
+                    case CTRLResult.Success:
                         Timeline.ValidateTimeDifference(DateTime.Parse(checkout.CentralTime), checkout.ProcessTime, timeDifference);
                         checkout.CentralTime = Timeline.AdjustForCallDuration(DateTime.Parse(checkout.CentralTime), centerCallDuration).ToString("M/d/yyyy HH:mm:ss");
                         break;

@@ -161,7 +161,9 @@ namespace GARLAVEX.StoreConnector
         {
             NullToken,
             AddRemoteID,
-            ExternalImport
+            ExternalImport,
+            Mask = 4,
+            Manifest = 8
         }
         public static CentralTokens.Operations ConvertToOperationsToken(string opName)
         {

@@ -12,7 +12,9 @@ namespace GARLAVEX.StoreConnector {
 		Export = 2,
 
 		// Delete during export
-		ExportDelete = 3
+		ExportDelete = 3,
+
+		Unknown = -1
 
 	}
 

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using GARLAVEX.StoreConnector.Utility;
-using GARLAVEX.StoreConnector.Extensions;
 using System.Diagnostics;
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.Xml;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Extensions;
-using GARLAVEX.RetailFramework.Utility;
 
 namespace GARLAVEX.StoreConnector
 {

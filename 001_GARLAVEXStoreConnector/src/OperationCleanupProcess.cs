@@ -1,11 +1,7 @@
 using System;
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.BusinessPersistence;
-using GARLAVEX.RetailFramework.BusinessProcesses;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.Configuration;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Security;
 
 namespace GARLAVEX.StoreConnector
 {

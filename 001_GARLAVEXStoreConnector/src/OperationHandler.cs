@@ -1,6 +1,5 @@
 using System;
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.Config;
 
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.Logging;

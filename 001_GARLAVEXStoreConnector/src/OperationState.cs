@@ -27,6 +27,8 @@ namespace GARLAVEX.StoreConnector {
 		/// <summary>
 		/// I don't need to be serviced.
 		/// </summary>
-		Ignore = 6
+		Ignore = 6,
+
+		Unknown = -1
 	}
 }

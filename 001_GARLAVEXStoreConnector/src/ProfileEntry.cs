@@ -1,6 +1,4 @@
-using GARLAVEX.StoreConnector.Extensions;
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.Configuration;
 using GARLAVEX.RetailFramework.Logging;
 
 namespace GARLAVEX.StoreConnector

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.Logging;
-using ST = GARLAVEX.RetailFramework.StoreFacade;
 using GARLAVEX.StoreConnector.Processes;
 
 

@@ -1,6 +1,5 @@
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.CentralWebService;
-using GARLAVEX.RetailFramework.DB.DBHelpers;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.StoreConnector;
 using GARLAVEX.StoreConnector.Processes;

@@ -3,8 +3,6 @@ using System;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Resources;
-using GARLAVEX.RetailFramework.Xml;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.StoreConnector.Processes;

@@ -1,8 +1,6 @@
 using System;
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.Xml;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Resources;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Services.Import;
@@ -38,7 +36,7 @@ namespace GARLAVEX.StoreConnector.Processes
 							dstCat.Name = srcCat.Name;
 							dstCat.GarlavexId = srcEntity.GarlavexId;
 							dstCat.GlobalId = srcEntity.GlobalId;
-							dstCat.EntityMapper.Save(dstCat, true, EntitySaveType.Insert);
+							dstCat.EntityMapper.Save(dstCat, true, EntitySaveType.Full);
 						}
 
 						return dstCat;
@@ -56,7 +54,7 @@ namespace GARLAVEX.StoreConnector.Processes
 							dstCat.Name = srcCat.Name;
 							dstCat.GarlavexId = srcEntity.GarlavexId;
 							dstCat.GlobalId = srcEntity.GlobalId;
-							dstCat.EntityMapper.Save(dstCat, true, EntitySaveType.Insert);
+							dstCat.EntityMapper.Save(dstCat, true, EntitySaveType.Full);
 						}
 						
 						return dstCat;

@@ -23,7 +23,7 @@ namespace GARLAVEX.StoreConnector.Processes
 
                 foreach (ImportFile file in definition.ImportFiles)
                 {
-                    if (file.Target == ImportTargetType.Central
+                    if (file.Target == ImportTargetType.Director
                         && file.FileType == ImportFileType.SingleRecord)
                     {
                         // All single record data in the import definition is sent to Central

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.DB.DBHelpers;
 using GARLAVEX.RetailFramework.Logging;
 
 

@@ -3,7 +3,6 @@ using System.IO;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Xml;
 using System.Collections;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
@@ -25,18 +24,18 @@ namespace GARLAVEX.StoreConnector.Processes
                 clientProfile.SetSyncResult(DataSyncResult.Failure, "Dependent entity not found: Site");
                 return false;
             }
-            site.ComplianceEnabled = ((clientProfile.ProviderTypes & ClientProfile.ProviderType.ID_Compliance) == ClientProfile.ProviderType.ID_Compliance);
-            site.POSLoyaltyEnabled = ((clientProfile.RuleChannels & ClientProfile.RuleChannelType.POSLoyalty) == ClientProfile.RuleChannelType.POSLoyalty);
-            site.EntityMapper.Save(site, true, EntitySaveType.Default);
+            site.ComplianceEnabled = ((clientProfile.ProviderTypes & ClientProfileProviderTypes.ShippingCompliance) == ClientProfileProviderTypes.ShippingCompliance);
+            site.POSLoyaltyEnabled = ((clientProfile.RuleChannels & RuleChannels.POS) == RuleChannels.POS);
+            site.EntityMapper.Save(site, true, EntitySaveType.Full);
 
             // Update all custom code tables
-            UpdateCustomCodes(clientProfile.CustomerCodes, CustomCodeType.CustomerUDF);
+            UpdateCustomCodes(clientProfile.CustomerCodes, CustomCodeType.Customer);
             UpdateCustomCodes(clientProfile.ClubCodes, CustomCodeType.Club);
             UpdateCustomCodes(clientProfile.ClubMembershipCodes, CustomCodeType.ClubMembership);
-            UpdateCustomCodes(clientProfile.ListCustomCodes, CustomCodeType.ListUDF);
-            UpdateCustomCodes(clientProfile.OrderCodes, CustomCodeType.OrderUDF);
-            UpdateCustomCodes(clientProfile.ProductCodes, CustomCodeType.ProductUDF);
-            UpdateCustomCodes(clientProfile.SubscriberCustomCodes, CustomCodeType.SubscriberUDF);
+            UpdateCustomCodes(clientProfile.ListCustomCodes, CustomCodeType.List);
+            UpdateCustomCodes(clientProfile.OrderCodes, CustomCodeType.Order);
+            UpdateCustomCodes(clientProfile.ProductCodes, CustomCodeType.Product);
+            UpdateCustomCodes(clientProfile.SubscriberCustomCodes, CustomCodeType.Subscriber);
 
             // Save the ClientProfile object 
             FileStream fs = null;
@@ -44,7 +43,7 @@ namespace GARLAVEX.StoreConnector.Processes
             {
                 string profXmlFileName = String.Format("{0}\\ClientProfile.xml", MachineConfig.Current.ClientConfigPath);
                 fs = new FileStream(profXmlFileName, FileMode.Create, FileAccess.ReadWrite);
-                ClientProfileDTO clientProfileXmlDto = new ClientProfileDTO(DTOPurpose.Xml);
+                ClientProfileDTO clientProfileXmlDto = new ClientProfileDTO(DTOPurpose.Payload);
                 clientProfileXmlDto.BeginSerialization(fs, TimeSpan.Zero, null);
                 clientProfileXmlDto.SerializeObject(clientProfile);
                 clientProfileXmlDto.EndSerialization();

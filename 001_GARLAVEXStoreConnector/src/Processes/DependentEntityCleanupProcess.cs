@@ -51,7 +51,7 @@ namespace GARLAVEX.StoreConnector.Processes
         {
             try
             {
-                using( DataAccess _data = new DataAccess( DbTransactionScope.CurrentScope ) )
+                using( DataAccess _data = new DataAccess( DbTransactionScope.Ambient ) )
                 {
 					_data.CommandTimeout = 300;
 					_data.Execute( sql );

@@ -1,13 +1,11 @@
 using System;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.DataSync;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.RetailFramework.Services;
 using GARLAVEX.RetailFramework.Synchronization;
-using GARLAVEX.RetailFramework.Tasks;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.IO;
 

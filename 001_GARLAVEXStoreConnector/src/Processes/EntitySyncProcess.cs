@@ -12,14 +12,12 @@ namespace GARLAVEX.StoreConnector.Processes
 
     using GARLAVEX.RetailFramework;
     using GARLAVEX.RetailFramework.Logging;
-    using GARLAVEX.RetailFramework.Configuration;
     using GARLAVEX.RetailFramework.BusinessTypes;
     using GARLAVEX.RetailFramework.Synchronization;
     using GARLAVEX.RetailFramework.Entities;
     using GARLAVEX.RetailFramework.DB;
     using GARLAVEX.RetailFramework.IO;
     using GARLAVEX.RetailFramework.Services;
-    using GARLAVEX.RetailFramework.TransactionTypes;
     using GARLAVEX.RetailFramework.CentralWebService;
 
 	/// <summary>
@@ -119,15 +117,15 @@ namespace GARLAVEX.StoreConnector.Processes
         {
             Logger.LogTrace(LogCategory.Sync, LogTraceLevel.Verbose, "EntitySyncProcess.CheckProfileEvent", "Entity = '{0}', Flags = '{1}'", args.EntityName, args.Flags);
             SyncDir flags = SyncDir.None;
-            if((args.Flags & CentralTokens.CheckProfile.Import) == CentralTokens.CheckProfile.Import)
+            if((args.Flags & SyncDirectionFlags.Import) == SyncDirectionFlags.Import)
             {
                 flags |= SyncDir.Import;
             }
-            if((args.Flags & CentralTokens.CheckProfile.Export) == CentralTokens.CheckProfile.Export)
+            if((args.Flags & SyncDirectionFlags.Export) == SyncDirectionFlags.Export)
             {
                 flags |= SyncDir.Export;
             }
-            if((args.Flags & CentralTokens.CheckProfile.ExportHeaders) == CentralTokens.CheckProfile.ExportHeaders)
+            if((args.Flags & SyncDirectionFlags.ExportHeaders) == SyncDirectionFlags.ExportHeaders)
             {
                 flags |= SyncDir.ExportHeaders;
             }
@@ -570,7 +568,7 @@ namespace GARLAVEX.StoreConnector.Processes
             string[] opComments = this.BuildOperationComments(siteOp);
 
             // This object takes an entity and serializes it with the transaction
-            DTO outputDTO = DTO.Factory(syncConfig.DtoType, DTOPurpose.Upload);
+            DTO outputDTO = DTO.Factory(syncConfig.DtoType, DTOPurpose.Payload);
             if (outputDTO == null)
                 throw new Exception("No DTO has been defined for the entity: " + syncConfig.EntityType.ToString());
 
@@ -749,7 +747,7 @@ namespace GARLAVEX.StoreConnector.Processes
                 entityMapper.SetExportComponent();
             }
 
-            DTO importDto = DTO.Factory(syncConfig.DtoType, DTOPurpose.Download);
+            DTO importDto = DTO.Factory(syncConfig.DtoType, DTOPurpose.Payload);
             if (importDto == null)
                 throw new Exception("No DTO has been defined for the entity: {0}" + syncConfig.EntityType.ToString());
 
@@ -812,7 +810,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         try
                         {
                             numDeserialized++;
-                            bo = importDto.DeserializeNextObject();
+                            bo = (BusinessObject)importDto.DeserializeNextObject();
                             if (bo == null)
                             {
                                 numDeserialized--;
@@ -1025,10 +1023,10 @@ namespace GARLAVEX.StoreConnector.Processes
                 throw new VSFApplicationException(String.Format("Import object {0} failed. GarlavexId is null", syncConfig.EntityType.Name));
             }
             bool importedOk = true;
-            EntitySaveType notOnPremiseSaveMode = EntitySaveType.External;
+            EntitySaveType notOnPremiseSaveMode = EntitySaveType.Full;
             if (syncConfig.Direction == SyncDir.ExportHeaders)
             {
-                notOnPremiseSaveMode = EntitySaveType.VSFOnly;
+                notOnPremiseSaveMode = EntitySaveType.GARLAVEXOnly;
             }
 
             Entity localEntity;
@@ -1042,7 +1040,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     if (this.EntityOwner == SyncOwner.Broker)
                     {
                         localEntity.DataSyncCopyTo(centralEntity);
-                        centralEntity.EntityMapper.Save(centralEntity, true, EntitySaveType.VSFOnly);
+                        centralEntity.EntityMapper.Save(centralEntity, true, EntitySaveType.GARLAVEXOnly);
                         centralEntity.SetSyncResult(DataSyncResult.AlreadyDone, "Locally owned data. Only GARLAVEX data updated.");
                     }
                     else
@@ -1060,7 +1058,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     {
                         localEntity.DataSyncCopyTo(centralEntity);
                     }
-                    else if (notOnPremiseSaveMode == EntitySaveType.VSFOnly)
+                    else if (notOnPremiseSaveMode == EntitySaveType.GARLAVEXOnly)
                     {
                         if (centralEntity.EntityMapper.HasExternalTable)
                         {
@@ -1115,20 +1113,20 @@ namespace GARLAVEX.StoreConnector.Processes
                             if (BusinessType.IsNull(localEntity.GarlavexId))
                             {
                                 // If the object is onpermise and not offpremise, save the Id's "only"
-                                centralEntity.EntityMapper.Save(centralEntity, false, EntitySaveType.VSFOnly);
+                                centralEntity.EntityMapper.Save(centralEntity, false, EntitySaveType.GARLAVEXOnly);
                                 centralEntity.SetSyncResult(DataSyncResult.AlreadyDone, "Older data.  Only GARLAVEX data updated.");
                             }
                             else
                             {
                                 // If the object is both onpremise and offpremise, save the Id's into both
-                                centralEntity.EntityMapper.Save(centralEntity, true, EntitySaveType.VSFOnly);
+                                centralEntity.EntityMapper.Save(centralEntity, true, EntitySaveType.GARLAVEXOnly);
                                 centralEntity.SetSyncResult(DataSyncResult.AlreadyDone, "Older data.  Only GARLAVEX data updated.");
                             }
                         }
                     }
                     else
                     {
-                        centralEntity.EntityMapper.Save(centralEntity, true, EntitySaveType.VSFOnly);
+                        centralEntity.EntityMapper.Save(centralEntity, true, EntitySaveType.GARLAVEXOnly);
                         centralEntity.SetSyncResult(DataSyncResult.AlreadyDone, "Locally owned data. Only GARLAVEX data updated.");
                     }
                 }
@@ -1136,7 +1134,7 @@ namespace GARLAVEX.StoreConnector.Processes
                 {
                     // Special case - found entity had no Garlavex Id, so it must have been a local creation
                     localEntity.DataSyncCopyTo(centralEntity);
-                    centralEntity.EntityMapper.Save(centralEntity, false, EntitySaveType.VSFOnly);
+                    centralEntity.EntityMapper.Save(centralEntity, false, EntitySaveType.GARLAVEXOnly);
                     centralEntity.SetSyncResult(DataSyncResult.AlreadyDone, "Locally owned data. Only GARLAVEX data updated.");
                 }
                 else
@@ -1208,7 +1206,7 @@ namespace GARLAVEX.StoreConnector.Processes
             using(Stream stream = new ProtocolStream(ProtocolStreamDirection.Write, outputPath, false, true))
             {
                 string[] opComments = this.BuildOperationComments(siteOp);
-                DTO deletedSerializer = new DeletedEntityDTO(DTOPurpose.Upload);
+                DTO deletedSerializer = new DeletedEntityDTO(DTOPurpose.Payload);
                 deletedSerializer.BeginSerialization(stream, this.TimeDifference, opComments);
 
                 foreach (DeletedEntity delEnt in deletedEntities)
@@ -1275,7 +1273,7 @@ namespace GARLAVEX.StoreConnector.Processes
         /// <returns></returns>
         public virtual bool ImportDeletedEntities(string inputPath, string resultsPath)
         {
-            DTO importDto = new DeletedEntityDTO(DTOPurpose.Download);
+            DTO importDto = new DeletedEntityDTO(DTOPurpose.Payload);
 
             int totalDeserialized = 0;
             _numProcessed = 0;
@@ -1432,7 +1430,7 @@ namespace GARLAVEX.StoreConnector.Processes
                         try
                         {
                             numDeserialized++;
-                            bo = resultsDto.DeserializeNextResultsObject();
+                            bo = (BusinessObject)resultsDto.DeserializeNextResultsObject();
                             if (bo == null)
                             {
                                 numDeserialized--;
@@ -1453,7 +1451,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                         if (BusinessType.IsNull(externalEntity.GarlavexId))
                                         {
                                             externalEntity.GarlavexId = entity.GarlavexId;
-                                            externalEntity.EntityMapper.Save(externalEntity, true, EntitySaveType.VSFOnly);
+                                            externalEntity.EntityMapper.Save(externalEntity, true, EntitySaveType.GARLAVEXOnly);
                                         }
                                     }
                                     numSuccessful++;
@@ -1466,7 +1464,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                     {
                                         externalId = offPremise.DomainId.ToString();
                                     }
-                                    Broker.RaiseEventNotification(BrokerEventType.Failure, String.Format("Upload {0}. {1}={2} : {3}", bo.SyncResult, bo.GetType().Name, externalId, bo.SyncReason));
+                                    Broker.RaiseEventNotification(BrokerEventType.Error, String.Format("Upload {0}. {1}={2} : {3}", bo.SyncResult, bo.GetType().Name, externalId, bo.SyncReason));
                                     break;
                                 default:
                                     numSuccessful++;

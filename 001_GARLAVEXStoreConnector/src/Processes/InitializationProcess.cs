@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.CentralWebService;
-using GARLAVEX.RetailFramework.Communications;
-using GARLAVEX.RetailFramework.Communications.FileTransfer;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.DB.DBHelpers;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.StoreConnector.Operations;
@@ -91,7 +88,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     CentralTokens.Entities.BrokerProfile,
                     CentralTokens.Formats.BrokerProfile,
                     CentralTokens.Actions.Refresh,
-                    BusinessDateTime.NullDate, 
+                    (DateTime)BusinessDateTime.NullDate, 
                     null
                     );
 
@@ -127,7 +124,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                 config.EntityToken,
                                 config.UpdateFormat,
                                 CentralTokens.Actions.Refresh,
-                                BusinessDateTime.NullDate,
+                                (DateTime)BusinessDateTime.NullDate,
                                 null
                                 );
 

@@ -1,7 +1,5 @@
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.Xml;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Resources;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Services.Import;

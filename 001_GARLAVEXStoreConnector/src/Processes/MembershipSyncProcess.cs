@@ -2,19 +2,16 @@ using System;
 using System.Linq;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.DataSync;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.RetailFramework.Services;
 using GARLAVEX.RetailFramework.Synchronization;
-using GARLAVEX.RetailFramework.Tasks;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.IO;
 using System.IO;
 using System.Data.SqlClient;
 using System.Threading;
-using GARLAVEX.RetailFramework.Utility.Collections;
 
 namespace GARLAVEX.StoreConnector.Processes
 {
@@ -148,7 +145,7 @@ namespace GARLAVEX.StoreConnector.Processes
 
                         try
                         {
-                            entity.EntityMapper.Save(entity, true, EntitySaveType.Normal);
+                            entity.EntityMapper.Save(entity, true, EntitySaveType.Full);
 
                         }
                         catch (SqlException ex)
@@ -182,7 +179,7 @@ namespace GARLAVEX.StoreConnector.Processes
                                     da.Execute(sql);
                                 }
 
-                                entity.EntityMapper.Save(entity, true, EntitySaveType.Normal);
+                                entity.EntityMapper.Save(entity, true, EntitySaveType.Full);
                             }
                             else
                                 throw;
@@ -281,7 +278,7 @@ namespace GARLAVEX.StoreConnector.Processes
             // Setup 
             EntityMapper.SetExportComponent();
 
-            DTO serializer = new RosterDeletesDTO(DTOPurpose.Import);
+            DTO serializer = new RosterDeletesDTO(DTOPurpose.Payload);
             string[] serializationFormat = null;
             Stream resultsStream = null;
             DTO resultSerializer = null;
@@ -290,11 +287,11 @@ namespace GARLAVEX.StoreConnector.Processes
                 // Load DTO Objects
                 if (resultsPath != null)
                 {
-                    resultsStream = new ProtocolStream(ProtocolStreamDirection.Out, resultsPath, false, true);
-                    resultSerializer = new RosterDeletesDTO(DTOPurpose.Export);
+                    resultsStream = new ProtocolStream(ProtocolStreamDirection.Write, resultsPath, false, true);
+                    resultSerializer = new RosterDeletesDTO(DTOPurpose.Results);
                     resultSerializer.BeginSerialization(resultsStream, this.TimeDifference, serializationFormat);
                 }
-                using (Stream stream = new ProtocolStream(ProtocolStreamDirection.In, inputFileName, false, true))
+                using (Stream stream = new ProtocolStream(ProtocolStreamDirection.Read, inputFileName, false, true))
                 {
                     serializer.BeginDeserialization(stream, this.TimeDifference);
 

@@ -4,11 +4,8 @@ using System.Security;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.CentralWebService;
 using GARLAVEX.RetailFramework.DB;
-using GARLAVEX.RetailFramework.DB.AppSpecific.BrokerStore;
-using GARLAVEX.RetailFramework.DB.DBHelpers;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Resources;
 
 namespace GARLAVEX.StoreConnector.Processes
 {

@@ -177,7 +177,7 @@ namespace GARLAVEX.StoreConnector.Processes
 					{
 						transAction.CentralFailed = true;
 					}
-					transAction.EntityMapper.Save( transAction, false, EntitySaveType.SaveAlwaysWithConcurrency );
+					transAction.EntityMapper.Save( transAction, false, EntitySaveType.Full );
 				}
 			}
 		}

@@ -1,7 +1,6 @@
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Entities;
-using GARLAVEX.RetailFramework.Security;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.RetailFramework.Services;
 using System.Data;
@@ -47,7 +46,7 @@ namespace GARLAVEX.StoreConnector.Processes
                 {
                     SalesOrder order = BusinessRegistry.Factory.Load<SalesOrder>(new BusinessId(orderId));
                     Shipment shipment = BusinessRegistry.Factory.LoadByGarlavexId<Shipment>(packageGarlavexId);
-                    if (order != null && shipment != null && order.ShipStatus == ShipStatus.None)
+                    if (order != null && shipment != null && order.ShipStatus == ShipStatus.Open)
                     {
                         try
                         {

@@ -5,6 +5,8 @@ namespace GARLAVEX.RetailFramework.Entities
 		UpdateItemAmount,
 		UpdateItemQuantity,
 		UpdateLoyaltyAmount,
-		UpdateLoyaltyPoints
+		UpdateLoyaltyPoints,
+		Earn,
+		Void
 	}
 }

@@ -46,6 +46,11 @@ namespace GARLAVEX.RetailFramework.Logging
 			Write(LogEventType.Information, category, String.Empty, message);
 		}
 
+		public static void LogNotice(LogCategory category, string format, params object[] args)
+		{
+			Write(LogEventType.Information, category, String.Empty, Format(format, args));
+		}
+
 		public static void LogNotice(LogCategory category, string context, string format, params object[] args)
 		{
 			Write(LogEventType.Information, category, context, Format(format, args));
@@ -74,6 +79,11 @@ namespace GARLAVEX.RetailFramework.Logging
 		public static void LogException(LogCategory category, Exception ex, string context)
 		{
 			Write(LogEventType.Error, category, context, Convert.ToString(ex));
+		}
+
+		public static void LogException(LogCategory category, Exception ex, string format, params object[] args)
+		{
+			Write(LogEventType.Error, category, String.Empty, Format(format, args) + " " + Convert.ToString(ex));
 		}
 
 		public static void LogException(LogCategory category, Exception ex, string context, string format, params object[] args)

@@ -8,6 +8,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
 		None = 0,
 		Payload = 0x0001,
 		Results = 0x0002,
-		Both = Payload | Results
+		Both = Payload | Results,
+		Config = 0x0004
 	}
 }

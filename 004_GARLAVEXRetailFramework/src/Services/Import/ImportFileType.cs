@@ -2,6 +2,7 @@ namespace GARLAVEX.RetailFramework.Services.Import {
 	public enum ImportFileType {
 		Null,
 		Text,
-		Xml
+		Xml,
+		SingleRecord
 	}
 }
