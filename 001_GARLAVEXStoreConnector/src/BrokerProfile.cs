@@ -559,7 +559,7 @@ namespace GARLAVEX.StoreConnector
                             "Failed to load BrokerProfile.  Using default settings.  Load Error={0}", ex.Message);
                         try
                         {
-                            string file = Path.Combine(MachineConfig.Current.MachineConfigFile, BrokerFile);
+                            string file = Path.Combine(MachineConfig.Current.MachineConfigPath, BrokerFile);
                             Logger.LogNotice(LogCategory.System, 
                                 "Attempting to delete corrupted BrokerProfile from {0}", file);
                             if (File.Exists(file))

@@ -34,7 +34,7 @@ namespace GARLAVEX.StoreConnector.Operations
 					break;
 
 				case CentralTokens.FileStore.Custom_Config:
-					filenameList = Directory.GetFiles(MachineConfig.Current.MachineConfigFile, "*.*");
+					filenameList = Directory.GetFiles(MachineConfig.Current.MachineConfigPath, "*.*");
 					break;
 
 				case CentralTokens.FileStore.Custom_Bin:

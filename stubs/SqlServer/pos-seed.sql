@@ -1,0 +1,56 @@
+-- Point-of-sale tables of the store database (the host's own schema, which the connectors only
+-- read and write), for the SQL Server stand-in: each table and column that the SQL of the HQ and
+-- RMS connectors (003, 005) and the broker's clean-up (001) names. Run on a new database by
+-- GARLAVEX.Stubs.SqlServer --seed pos-seed.sql.
+CREATE TABLE [dbo].[Item] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, ItemLookupCode nvarchar(25) NOT NULL DEFAULT(''),
+    Description nvarchar(30) NOT NULL DEFAULT(''), DepartmentID int NOT NULL DEFAULT(0), CategoryID int NOT NULL DEFAULT(0),
+    ItemType int NOT NULL DEFAULT(0), QuantityCommitted float NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[Department] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[Category] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[ItemClass] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, DBTimeStamp timestamp)
+CREATE TABLE [dbo].[ItemClassComponent] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, DBTimeStamp timestamp)
+CREATE TABLE [dbo].[Customer] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, AutoID int NOT NULL DEFAULT(0), HQID int NOT NULL DEFAULT(0),
+    AccountNumber nvarchar(20) NOT NULL DEFAULT(''), City nvarchar(50) NOT NULL DEFAULT(''), State nvarchar(20) NOT NULL DEFAULT(''),
+    Zip nvarchar(15) NOT NULL DEFAULT(''), Country nvarchar(20) NOT NULL DEFAULT(''), LastUpdated datetime NULL)
+CREATE TABLE [dbo].[CustomCaption] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, Style int NOT NULL DEFAULT(0), Caption nvarchar(50) NOT NULL DEFAULT(''))
+CREATE TABLE [dbo].[Configuration] (StoreID int NOT NULL DEFAULT(0), NextAutoAccountNumber int NOT NULL DEFAULT(1),
+    EnableGlobalCustomers bit NOT NULL DEFAULT(0), DefaultGlobalCustomer bit NOT NULL DEFAULT(0), Options int NOT NULL DEFAULT(0),
+    SyncId int NOT NULL DEFAULT(0))
+INSERT INTO [Configuration] (StoreID, NextAutoAccountNumber) VALUES (1, 1)
+CREATE TABLE [dbo].[HQConfiguration] (NextAutoAccountNumber int NOT NULL DEFAULT(1))
+INSERT INTO [HQConfiguration] (NextAutoAccountNumber) VALUES (1)
+CREATE TABLE [dbo].[Store] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[Register] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, CurrentBatchNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[Cashier] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, Number nvarchar(9) NOT NULL DEFAULT(''), Password nvarchar(10) NOT NULL DEFAULT(''))
+CREATE TABLE [dbo].[Tender] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[ReasonCode] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, DBTimeStamp timestamp)
+CREATE TABLE [dbo].[ShippingService] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, DBTimeStamp timestamp)
+CREATE TABLE [dbo].[Transaction] (TransactionNumber int IDENTITY(1,1) NOT NULL PRIMARY KEY, RecallType int NOT NULL DEFAULT(0),
+    RecallID int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[TransactionEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, TransactionNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[TenderEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, TransactionNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[TaxEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, TransactionNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[TaxTotals] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, StoreID int NOT NULL DEFAULT(0), TaxID int NOT NULL DEFAULT(0),
+    BatchNumber int NOT NULL DEFAULT(0), Date datetime NULL)
+CREATE TABLE [dbo].[TenderTotals] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, StoreID int NOT NULL DEFAULT(0), TenderID int NOT NULL DEFAULT(0),
+    BatchNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[DailySales] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, StoreID int NOT NULL DEFAULT(0), Date datetime NULL,
+    Type int NOT NULL DEFAULT(0), TypeID int NOT NULL DEFAULT(0), Total money NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[Journal] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, StoreID int NOT NULL DEFAULT(0), Time datetime NULL,
+    TransactionType int NOT NULL DEFAULT(0), ReferenceID int NOT NULL DEFAULT(0), CashierID int NOT NULL DEFAULT(0),
+    CustomerID int NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[Order] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[OrderEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, OrderID int NOT NULL DEFAULT(0), ItemID int NOT NULL DEFAULT(0),
+    QuantityOnOrder float NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[OrderHistory] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, StoreID int NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0),
+    Date datetime NULL, OrderID int NOT NULL DEFAULT(0), CashierID int NOT NULL DEFAULT(0), TransactionNumber int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[Shipping] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, TransactionNumber int NOT NULL DEFAULT(0),
+    OrderHistoryID int NOT NULL DEFAULT(0), TrackingNumber nvarchar(50) NOT NULL DEFAULT(''))
+CREATE TABLE [dbo].[ShipTo] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[PurchaseOrder] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
+CREATE TABLE [dbo].[PurchaseOrderEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, PurchaseOrderID int NOT NULL DEFAULT(0),
+    ItemID int NOT NULL DEFAULT(0), Price money NOT NULL DEFAULT(0), QuantityReceivedToDate float NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[InventoryTransferLog] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, ItemID int NOT NULL DEFAULT(0), DetailID int NOT NULL DEFAULT(0),
+    Quantity float NOT NULL DEFAULT(0), DateTransferred datetime NULL, StoreID int NOT NULL DEFAULT(0), ReferenceID int NOT NULL DEFAULT(0),
+    ReasonCodeID int NOT NULL DEFAULT(0), CashierID int NOT NULL DEFAULT(0), Type int NOT NULL DEFAULT(0),
+    ReferenceEntryID int NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0))
