@@ -3,6 +3,7 @@
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+export MONO_REGISTRY_PATH=${MONO_REGISTRY_PATH:-$(mktemp -d)}
 dotnet build GARLAVEX.sln -v q -nologo || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Collections.Specialized;
 
 using GARLAVEX.RetailFramework;
+using GARLAVEX.RetailFramework.Admin;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Logging;
 
@@ -69,7 +70,7 @@ namespace GARLAVEX.AppConnectors.HQ
             Logger.LogNotice(LogCategory.Install, "Installing Connector '{0}'", this.ModuleName);
 
             bool backup = true;
-            using (DatabaseUI dbui = new DatabaseUI())
+            using (DatabaseUI dbui = new DatabaseUI(false))
             {
                 if (dbui.ShowDialog() != DialogResult.OK)
                 {
@@ -89,6 +90,9 @@ namespace GARLAVEX.AppConnectors.HQ
             Logger.LogNotice(LogCategory.Install, "Installing Module.");
             base.InstallModule(updateFilemask, this.GetType().Assembly, ModuleLocation.Connector, setupParms);
             Logger.LogNotice(LogCategory.Install, "Module Installed");
+
+            Logger.LogNotice(LogCategory.Install, "Installing connector libraries");
+            HQAppConnector.InstallLibraries();
 
             Logger.LogNotice(LogCategory.Install, "Installing database");
             this.InstallDatabase();
@@ -165,7 +169,7 @@ namespace GARLAVEX.AppConnectors.HQ
             if (proc != null)
             {
                 Logger.LogNotice(LogCategory.Application, "Executing pre-upgrade script ({0})", preUpgradeSP);
-                using (DataAccess data = new DataAccess(DbTransactionScope.Enterprise))
+                using (DataAccess data = new DataAccess(DbTransactionScope.Supress))
                 {
                     data.CommandTimeout = 300;
                     data.Execute( proc.Procedure );
@@ -210,7 +214,7 @@ namespace GARLAVEX.AppConnectors.HQ
             if (proc != null)
             {
                 Logger.LogNotice(LogCategory.Application, "Executing post-upgrade script");
-                using (DataAccess data = new DataAccess(DbTransactionScope.Enterprise))
+                using (DataAccess data = new DataAccess(DbTransactionScope.Supress))
                 {
                     data.CommandTimeout = 300;
                     data.Execute( proc.Procedure );

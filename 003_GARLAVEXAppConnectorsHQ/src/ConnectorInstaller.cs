@@ -26,8 +26,8 @@ namespace GARLAVEX.AppConnectors.HQ
             Logger.LogNotice(LogCategory.Setup, "Installing HQ Connector");
             ConnectorAdmin ca = GetConnectorAdmin();
 
-            // Install host level stuff for the connector:
-            ca.InstallModule("HQAppConnector_update*", Context.Parameters);
+            // Install host level stuff for the connector (Mono's installutil sets no Context):
+            ca.InstallModule("HQAppConnector_update*", Context != null ? Context.Parameters : null);
 
             // Show the config dialog...
             if (ca.ShowConfigUI(null) != DialogResult.OK)

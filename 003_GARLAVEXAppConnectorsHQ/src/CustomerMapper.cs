@@ -66,7 +66,7 @@ namespace GARLAVEX.AppConnectors.HQ
             Logger.LogTrace(LogCategory.EntityMapper, LogTraceLevel.Verbose, "CustomerMapper.Save",
                 "Checking {0}", entity.GlobalId);
 
-            using (DataAccess da = new DataAccess(DbTransactionScope.Anonymous))
+            using (DataAccess da = new DataAccess(DbTransactionScope.Required))
             {
                 if (BusinessString.IsNullOrEmpty(cust.AccountNumber))
                 {
@@ -215,7 +215,7 @@ namespace GARLAVEX.AppConnectors.HQ
             using (DataAccess da = new DataAccess())
             {
                 object val = da.ExecuteScalar(String.Format(
-                    "select c.id from customer c join garlavex_customer ec on c.autoid = ec.rmsid where ec.evtid = '{0}'", 
+                    "select c.id from customer c join garlavex_customer ec on c.id = ec.rmsid where ec.GarlavexId = '{0}'", 
                     garlavexId.ToString()));
                 if (val == null)
                 {
@@ -230,7 +230,7 @@ namespace GARLAVEX.AppConnectors.HQ
             using (DataAccess da = new DataAccess())
             {
                 object val = da.ExecuteScalar(String.Format(
-                    "select ec.garlavexId from customer c join garlavex_customer ec on c.autoid = ec.rmsid where c.id = '{0}'",
+                    "select ec.GarlavexId from customer c join garlavex_customer ec on c.id = ec.rmsid where c.id = '{0}'",
                     linkId.ToString()));
                 if (val == null)
                 {
@@ -301,7 +301,7 @@ namespace GARLAVEX.AppConnectors.HQ
             search.AddSearchCriteria(new DBSearchCriteria(FindPropertyMap("LastName"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
             search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("FirstName"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
             search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("AccountNumber"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
-            search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("PhoneNumber"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
+            search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("Phone"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
             search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("CompanyName"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
             search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("EMail"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));
             search.AddSearchCriteria(new DBSearchCriteria(SearchLogical.Or, FindPropertyMap("LoyaltyCardNumber"), SearchOp.Like, String.Format("%{0}%", searchCriteria)));

@@ -40,10 +40,10 @@ namespace GARLAVEX.AppConnectors.HQ {
                     DTO dto = null;
                     switch (dtoName) {
                         case "NotesHistoryDTO":
-                            dto = new NotesHistoryDTO(DTOPurpose.serverAppClientSave);
+                            dto = new NotesHistoryDTO(DTOPurpose.Payload);
                             break;
                         case "DevicePropertiesDTO":
-                            dto = new DevicePropertiesDTO(DTOPurpose.serverAppClientSave);
+                            dto = new DevicePropertiesDTO(DTOPurpose.Payload);
                             break;
                     }
                     if (dto != null) {
@@ -63,10 +63,10 @@ namespace GARLAVEX.AppConnectors.HQ {
                         DTO notesDTO = null;
                         switch (dtoName) {
                             case "NotesHistoryDTO":
-                                notesDTO = new NotesHistoryDTO(DTOPurpose.serverAppClientSave);
+                                notesDTO = new NotesHistoryDTO(DTOPurpose.Payload);
                                 break;
                             case "DevicePropertiesDTO":
-                                notesDTO = new DevicePropertiesDTO(DTOPurpose.serverAppClientSave);
+                                notesDTO = new DevicePropertiesDTO(DTOPurpose.Payload);
                                 break;
                         }
                         if (notesDTO != null) {
@@ -192,21 +192,21 @@ namespace GARLAVEX.AppConnectors.HQ {
         }
         public void PriceLevelMap(ref PriceLevel levelProp, ref short levelField) {
             if (this.IsLoad) {
-                levelProp = PriceLevel.PriceLevel1;
+                levelProp = PriceLevel.Base;
                 switch (levelField) {
-                    case 0: levelProp = PriceLevel.PriceLevel1; break;
-                    case 1: levelProp = PriceLevel.PriceLevel2; break;
-                    case 2: levelProp = PriceLevel.PriceLevel3; break;
-                    case 3: levelProp = PriceLevel.PriceLevel4; break;
+                    case 0: levelProp = PriceLevel.Base; break;
+                    case 1: levelProp = PriceLevel.Level1; break;
+                    case 2: levelProp = PriceLevel.Level2; break;
+                    case 3: levelProp = PriceLevel.Level3; break;
                 }
             }
             else {
                 levelField = 0;
                 switch (levelProp) {
-                    case PriceLevel.PriceLevel1: levelField = 0; break;
-                    case PriceLevel.PriceLevel2: levelField = 1; break;
-                    case PriceLevel.PriceLevel3: levelField = 2; break;
-                    case PriceLevel.PriceLevel4: levelField = 3; break;
+                    case PriceLevel.Base: levelField = 0; break;
+                    case PriceLevel.Level1: levelField = 1; break;
+                    case PriceLevel.Level2: levelField = 2; break;
+                    case PriceLevel.Level3: levelField = 3; break;
                 }
             }
         }

@@ -94,7 +94,7 @@ namespace GARLAVEX.AppConnectors.HQ
             if (BusinessType.IsNull(prod.Id))
                 throw new System.ArgumentNullException("Product Id");    //this is an invalid object
 
-            if (saveType != EntitySaveType.IsLocal)
+            if (saveType != EntitySaveType.GARLAVEXOnly)
             {
                 //verify that each of the stores have a store_product associated with this object
                 //get all the stores

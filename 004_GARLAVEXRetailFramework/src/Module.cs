@@ -620,7 +620,7 @@ namespace GARLAVEX.RetailFramework
             {
                 return AssemblyUtils.LoadAssembly(module.AdminAssembly);
             }
-            else if (module.AdminLocation == ModuleLocation.ApplicationPath)
+            else if (module.AdminLocation == ModuleLocation.ApplicationPath || module.AdminLocation == ModuleLocation.Connector)
             {
                 return AssemblyUtils.LoadAssemblyFromFile(module.AdminAssemblyPath);
             }

@@ -7,6 +7,9 @@ namespace GARLAVEX.RetailFramework.Entities
 		Canceled	= 3,
 		Closed		= 4,
 		Delivery	= 5,
-		Problem		= 6
+		Problem		= 6,
+		OnOrder		= 7,
+		PaidInFull	= 8,
+		PaidWithDepositRefunded = 9
     }
 }
