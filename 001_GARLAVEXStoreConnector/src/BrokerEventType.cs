@@ -9,6 +9,10 @@ namespace GARLAVEX.StoreConnector
         Information = 1,
         Warning = 2,
         Error = 3,
-        Max = Error+1,
+        Client = 4,
+        Device = 5,
+        Entity = 6,
+        Program = 7,
+        Max = Program+1,
     };
 }

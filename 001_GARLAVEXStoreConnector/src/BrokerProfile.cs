@@ -91,6 +91,10 @@ namespace GARLAVEX.StoreConnector
         /// </summary>
         private bool _logStack;
 
+        private DirectorOrderExportType _orderExportType;
+
+        private bool _encryptFiles;
+
         private ArrayList entities;
         private ArrayList centralProcesses;
         private ArrayList transferProcesses;
@@ -626,6 +630,24 @@ namespace GARLAVEX.StoreConnector
         {
             get { return _logImport; }
             set { _logImport = value; }
+        }
+
+        /// <summary>
+        /// Which orders the broker exports to central, as central's profile says.
+        /// </summary>
+        public DirectorOrderExportType OrderExportType
+        {
+            get { return _orderExportType; }
+            set { _orderExportType = value; }
+        }
+
+        /// <summary>
+        /// Whether central asks for encrypted payload files.
+        /// </summary>
+        public bool EncryptFiles
+        {
+            get { return _encryptFiles; }
+            set { _encryptFiles = value; }
         }
 
         public bool LogStack

@@ -37,6 +37,21 @@ namespace GARLAVEX.StoreConnector {
 		/// <summary>
 		/// Deamon is in normal processing mode.
 		/// </summary>
-		NormalProcessing = 7
+		NormalProcessing = 7,
+
+		/// <summary>
+		/// State not known (the monitor shows it as waiting).
+		/// </summary>
+		Unknown = 8,
+
+		/// <summary>
+		/// Deamon is waiting for access to central to be granted.
+		/// </summary>
+		AccessPending = 9,
+
+		/// <summary>
+		/// Deamon cannot reach central and works offline.
+		/// </summary>
+		OfflineState = 10
 	}
 }

@@ -72,7 +72,9 @@ namespace GARLAVEX.AppConnectors.HQ
         /// </summary>
         public static void InstallLibraries()
         {
-            string source = Path.Combine(Path.GetDirectoryName(typeof(HQAppConnector).Assembly.Location), LibraryFolder);
+            // CodeBase, not Location: a shadow-copied assembly's Location has no Library folder beside it.
+            string assembly = new Uri(typeof(HQAppConnector).Assembly.CodeBase).LocalPath;
+            string source = Path.Combine(Path.GetDirectoryName(assembly), LibraryFolder);
             string target = MachineConfig.Current.ConnectorPath;
             Directory.CreateDirectory(target);
             foreach (string file in new string[] { TableLibraryFile, EntityMapFile, ProcLibraryFile, TriggerLibraryFile, AssemblyLibraryFile })

@@ -91,9 +91,8 @@ namespace GARLAVEX.RetailFramework
 		{
 			get
 			{
-				// The string is built once on the first read and then reused, so changes to
-				// Server, Database or the credentials after that read don't reach the returned
-				// string.
+				// The string is built on the first read and reused until SaveDatabaseKeys stores
+				// new settings (DatabaseUI's OK), which makes the next read build it again.
 				if( this.connectionString == null )
 				{
 					// Username and Password are ignored when IntegratedSecurity is true.
@@ -190,6 +189,7 @@ namespace GARLAVEX.RetailFramework
         public void SaveDatabaseKeys(string RegistryRoot)
         {
             string keyRegistryGARLAVEXDatabasePath = String.Format(regRegistryPathFormat, regNameGARLAVEXServer, regNameGARLAVEXDatabase);
+            this.connectionString = null;
 
             // Null properties are written as empty strings, which matches the empty defaults
             // OpenDatabaseKeys reads with.

@@ -116,14 +116,16 @@ namespace GARLAVEX.RetailFramework
                 lastSetupPath = Path.GetFileName(currSetupFilepath);
             }
 
+            // The record names the derived admin's assembly (a connector's, not this framework's).
             ModuleConfiguration moduleConfig = GlobalRegistry.SolutionManifest.GetModuleConfig(this.ModuleName, this.ModuleLayer);
             if (moduleConfig != null)
             {
-                GlobalRegistry.SolutionManifest.AddModule(this.ModuleName, this.ModuleLayer, moduleConfig.AdminLocation, Assembly.GetExecutingAssembly(), moduleConfig.UpdateFilemask, lastSetupPath);
+                GlobalRegistry.SolutionManifest.AddModule(this.ModuleName, this.ModuleLayer, moduleConfig.AdminLocation, this.GetType().Assembly, moduleConfig.UpdateFilemask, lastSetupPath);
             }
             else
             {
-                GlobalRegistry.SolutionManifest.AddModule(this.ModuleName, this.ModuleLayer, moduleConfig.AdminLocation, Assembly.GetExecutingAssembly(), null, lastSetupPath);
+                // Not recorded yet: record it where the admin assembly lies.
+                GlobalRegistry.SolutionManifest.AddModule(this.ModuleName, this.ModuleLayer, ModuleLocation.ApplicationPath, this.GetType().Assembly, null, lastSetupPath);
             }
         }
 
@@ -198,7 +200,7 @@ namespace GARLAVEX.RetailFramework
                     break;
 
                 case ConfigFileType.Client:
-                    destFilepath = MachineConfig.Current.CommonConfigPath;
+                    destFilepath = MachineConfig.Current.ClientConfigPath;
                     break;
 
                 case ConfigFileType.Machine:

@@ -32,7 +32,7 @@ namespace GARLAVEX.StoreConnector
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			this.ServiceName = "VSFBrokerService";
+			this.ServiceName = "VSFServiceBroker";
 		}
 
 		public BrokerService()
@@ -64,16 +64,18 @@ namespace GARLAVEX.StoreConnector
 		private void InitializeRemoting()
 		{
 			BinaryServerFormatterSinkProvider formatter = new BinaryServerFormatterSinkProvider();
-			formatter.TypeFilterLevel = TypeFilterLevel.Low;
+			// Full: the monitor subscribes to the engine's events, which passes its delegates in.
+			formatter.TypeFilterLevel = TypeFilterLevel.Full;
 
 			IDictionary properties = new Hashtable();
 			properties["port"] = 4000;
+			properties["bindTo"] = "127.0.0.1";
 			properties["rejectRemoteRequests"] = true;
 			tcpChannel = new TcpChannel(properties, null, formatter);
 			ChannelServices.RegisterChannel(tcpChannel, false);
 
-			RemotingConfiguration.RegisterWellKnownServiceType(typeof (BrokerEngine), "ServiceBroker",
-			                                                   WellKnownObjectMode.Singleton);
+			// Publish the one engine the timer runs (a well-known service type registered under
+			// the same URI would take the URI and make an engine of its own).
 			serviceBroker = new BrokerEngine();
 			RemotingServices.Marshal(serviceBroker, "ServiceBroker", typeof (BrokerEngine));
 		}

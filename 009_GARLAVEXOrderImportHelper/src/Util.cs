@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.DataTypes;
-using GARLAVEX.RetailFramework.DataTypes.Collections;
 using GARLAVEX.RetailFramework.DB;
 
 namespace GARLAVEX.OrderImportHelper
@@ -81,10 +79,10 @@ namespace GARLAVEX.OrderImportHelper
         {
             // Get item type
             DataSet DSItem;
-            using (DataAccess da = new DataAccess(DbTransactionScope.None))
+            using (DataAccess da = new DataAccess(DbTransactionScope.Supress))
             {
-                string cmdText = string.Format("SELECT ItemType FROM item where id = {0}", id);
-                DSItem = da.ExecuteDataSet(cmdText);
+                DSItem = da.ExecuteDataSet("SELECT ItemType FROM Item WHERE ID = @id",
+                    DataAccess.CreateParameter("@id", SqlDbType.Int, id.Value));
                 da.Complete();
             }
             if (DSItem == null || DSItem.Tables == null || DSItem.Tables[0].Rows == null || DSItem.Tables[0].Rows.Count == 0)
@@ -110,15 +108,17 @@ namespace GARLAVEX.OrderImportHelper
         {
             int RecId = 0;
             date = date.Date; 
-            using (DataAccess da = new DataAccess(DbTransactionScope.None))
+            using (DataAccess da = new DataAccess(DbTransactionScope.Supress))
             {
-                string cmdText = "SELECT id FROM TaxTotals WHERE StoreId = {0} AND TaxId = {1} AND BatchNumber = {2} AND Date = '{3}'";
-                cmdText = string.Format(cmdText, storeId, taxId, batchId, date);
-                object obj = da.ExecuteScalar(cmdText);
+                object obj = da.ExecuteScalar("SELECT ID FROM TaxTotals WHERE StoreID = @store AND TaxID = @tax AND BatchNumber = @batch AND Date = @date",
+                    DataAccess.CreateParameter("@store", SqlDbType.Int, storeId),
+                    DataAccess.CreateParameter("@tax", SqlDbType.Int, taxId),
+                    DataAccess.CreateParameter("@batch", SqlDbType.Int, batchId),
+                    DataAccess.CreateParameter("@date", SqlDbType.DateTime, date));
                 da.Complete();
                 if (obj != null)
                 {
-                    RecId = (int)obj;
+                    RecId = Convert.ToInt32(obj);
                 }
             }
             return RecId;

@@ -153,6 +153,11 @@ namespace GARLAVEX.Stubs.Central
                         if (File.Exists(file)) { o.Payload = File.ReadAllText(file); o.Status = Passed; }
                         else o.Comment = entity + " " + p.Param("KeyID") + " not found";
                     }
+                    else if (siteOp.Operation == "Export_Entity" && action == "Custom")
+                    {
+                        o.Payload = Query(entity, p.Param("Values"));
+                        o.Status = Passed;
+                    }
                     else o.Comment = "unsupported operation " + siteOp.Operation + " " + siteOp.Params;
                 }
                 catch (Exception ex) { o.Comment = ex.Message; }
@@ -318,6 +323,32 @@ namespace GARLAVEX.Stubs.Central
                     StatusMsg = passed ? "Order " + complianceIn.OrderID + " may be " + (complianceIn.Action == "OrderShipped" ? "shipped" : "captured") : "Order not compliant",
                     Problems = passed ? "" : (known ? "No order id" : "Unknown action " + complianceIn.Action), ShipAlerts = "" };
             }
+        }
+
+        /// <summary>
+        /// "/Values:Query,Name=value,..." on an entity: its stored entities (entities/Entity) whose
+        /// elements match every Name=value, under the DTO's root element. OrderPickups also needs
+        /// a pickup site on the order.
+        /// </summary>
+        static string Query(string entity, string values)
+        {
+            string[] parts = (values ?? "").Split(',');
+            var filters = parts.Skip(1).Select(v => v.Split('=')).Where(kv => kv.Length == 2).ToList();
+            if (parts[0] == "OrderPickups") filters.Add(new[] { "PickupSiteId", null });
+            string dir = Path.Combine(Settings.Data, "entities", entity ?? ""), root = RootElement(entity);
+            var found = new System.Text.StringBuilder();
+            foreach (string file in Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").OrderBy(f => f) : Enumerable.Empty<string>())
+            {
+                var doc = new XmlDocument { XmlResolver = null };
+                doc.Load(file);
+                root = doc.DocumentElement.Name;
+                var e = doc.DocumentElement.FirstChild as XmlElement;
+                Func<string, string> value = name => e.ChildNodes.OfType<XmlElement>().Where(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))
+                    .Select(c => c.InnerText).FirstOrDefault();
+                if (e != null && filters.All(f => value(f[0]) != null && (f[1] == null ? value(f[0]).Trim('0', ' ').Length > 0 : value(f[0]) == f[1])))
+                    found.Append(e.OuterXml);
+            }
+            return "<" + root + ">" + found + "</" + root + ">";
         }
 
         static CTRLResult Check(BrokerRecord b, string brokerKey, string accessKey)

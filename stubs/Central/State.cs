@@ -137,7 +137,7 @@ namespace GARLAVEX.Stubs.Central
         /// <summary>
         /// Central's answer to uploaded entities, in the DTO results form (per entity element: Id,
         /// RemoteId, Status, Reason, with nested entities kept in their containers). Each entity
-        /// gets a central id; the payload's top-level entities are kept under entities/Entity/id.xml.
+        /// gets a central id; the payload's top-level entities are kept under entities/Entity/id.xml, and a delete removes them.
         /// </summary>
         public static XmlDocument Results(State s, XmlDocument payload, string entity, bool delete, out int count)
         {
@@ -145,20 +145,35 @@ namespace GARLAVEX.Stubs.Central
             count = 0;
             XmlElement root = payload.DocumentElement;
             if (root == null) return results;
-            count = Result(s, root, results, delete, ResultElements(entity));
+            count = Result(s, root, results, delete, delete ? null : ResultElements(entity));
             string dir = Path.Combine(Settings.Data, "entities", entity ?? root.Name);
             Directory.CreateDirectory(dir);
             foreach (XmlElement e in root.ChildNodes.OfType<XmlElement>())
-                if (e["Id"] != null)
+                if (e["Id"] != null && delete) File.Delete(Path.Combine(dir, e["Id"].InnerText + ".xml"));
+                else if (e["Id"] != null)
                     File.WriteAllText(Path.Combine(dir, e["Id"].InnerText + ".xml"), "<" + root.Name + ">" + e.OuterXml + "</" + root.Name + ">");
             return results;
+        }
+
+        static DTOAttribute DtoOf(string entity)
+        {
+            return typeof(DTO).Assembly.GetTypes().SelectMany(t => t.GetCustomAttributes(typeof(DTOAttribute), false).Cast<DTOAttribute>())
+                .FirstOrDefault(a => a.EntityName == entity);
+        }
+
+        /// <summary>The top element the entity's DTO writes (e.g. SalesOrders), or the entity name.</summary>
+        public static string RootElement(string entity)
+        {
+            var dto = DtoOf(entity);
+            var top = dto == null ? null : dto.Type.GetCustomAttributes(typeof(DTOXmlElementAttribute), true).Cast<DTOXmlElementAttribute>()
+                .FirstOrDefault(e => e.ParentElement == null && e.ChildType == null);
+            return top == null ? entity : top.ElementName;
         }
 
         /// <summary>The element names the entity's DTO (by its DTOAttribute) writes in results; null when no DTO is known.</summary>
         static HashSet<string> ResultElements(string entity)
         {
-            var dto = typeof(DTO).Assembly.GetTypes().SelectMany(t => t.GetCustomAttributes(typeof(DTOAttribute), false).Cast<DTOAttribute>())
-                .FirstOrDefault(a => a.EntityName == entity);
+            var dto = DtoOf(entity);
             if (dto == null) return null;
             return new HashSet<string>(dto.Type.GetCustomAttributes(typeof(DTOXmlElementAttribute), true).Cast<DTOXmlElementAttribute>()
                 .Where(e => (e.Purpose & DTOPurpose.Results) != 0).Select(e => e.ElementName));

@@ -54,3 +54,22 @@ CREATE TABLE [dbo].[InventoryTransferLog] (ID int IDENTITY(1,1) NOT NULL PRIMARY
     Quantity float NOT NULL DEFAULT(0), DateTransferred datetime NULL, StoreID int NOT NULL DEFAULT(0), ReferenceID int NOT NULL DEFAULT(0),
     ReasonCodeID int NOT NULL DEFAULT(0), CashierID int NOT NULL DEFAULT(0), Type int NOT NULL DEFAULT(0),
     ReferenceEntryID int NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0))
+-- HQ connector (003): the columns its table library (HQTables.xml) verifies and its maps and SQL use.
+ALTER TABLE [Store] ADD Name nvarchar(30) NOT NULL DEFAULT(''), StoreCode nvarchar(10) NOT NULL DEFAULT('')
+ALTER TABLE [Department] ADD Name nvarchar(30) NOT NULL DEFAULT(''), Code nvarchar(17) NOT NULL DEFAULT('')
+ALTER TABLE [Category] ADD DepartmentID int NOT NULL DEFAULT(0), Name nvarchar(30) NOT NULL DEFAULT(''), Code nvarchar(17) NOT NULL DEFAULT('')
+ALTER TABLE [Item] ADD Price money NOT NULL DEFAULT(0), PriceA money NOT NULL DEFAULT(0), PriceB money NOT NULL DEFAULT(0),
+    PriceC money NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0), TaxID int NOT NULL DEFAULT(0), Quantity float NOT NULL DEFAULT(0),
+    Inactive bit NOT NULL DEFAULT(0)
+CREATE TABLE [dbo].[ItemDynamic] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, ItemID int NOT NULL DEFAULT(0), StoreID int NOT NULL DEFAULT(0),
+    TaxID int NOT NULL DEFAULT(0), Quantity float NOT NULL DEFAULT(0), QuantityCommitted float NOT NULL DEFAULT(0),
+    Price money NOT NULL DEFAULT(0), PriceA money NOT NULL DEFAULT(0), PriceB money NOT NULL DEFAULT(0), PriceC money NOT NULL DEFAULT(0))
+ALTER TABLE [Customer] ADD FirstName nvarchar(30) NOT NULL DEFAULT(''), LastName nvarchar(50) NOT NULL DEFAULT(''),
+    Company nvarchar(50) NOT NULL DEFAULT(''), PhoneNumber nvarchar(30) NOT NULL DEFAULT(''), EmailAddress nvarchar(255) NOT NULL DEFAULT(''),
+    GlobalCustomer bit NOT NULL DEFAULT(0), PriceLevel smallint NOT NULL DEFAULT(0)
+ALTER TABLE [Tender] ADD Description nvarchar(25) NOT NULL DEFAULT(''), Code nvarchar(10) NOT NULL DEFAULT(''), DisplayOrder int NOT NULL DEFAULT(0)
+ALTER TABLE [PurchaseOrder] ADD PONumber nvarchar(20) NOT NULL DEFAULT(''), POTitle nvarchar(50) NOT NULL DEFAULT(''),
+    StoreID int NOT NULL DEFAULT(0), SupplierID int NOT NULL DEFAULT(0), Status int NOT NULL DEFAULT(0), DatePlaced datetime NULL
+ALTER TABLE [PurchaseOrderEntry] ADD ItemDescription nvarchar(30) NOT NULL DEFAULT(''), QuantityOrdered float NOT NULL DEFAULT(0)
+INSERT INTO [Store] (Name, StoreCode) VALUES ('Headquarters', 'HQ')
+INSERT INTO [Store] (Name, StoreCode) VALUES ('Main Street', 'S01')

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Specialized;
 using System.Configuration.Install;
 using System.Diagnostics;
 
@@ -24,7 +25,8 @@ namespace GARLAVEX.RetailFramework.Admin
 
             // Do our custom module installation steps
             VSFAdmin moduleAdmin = new VSFAdmin();
-            moduleAdmin.InstallModule("VSFPlatform_update*", Context.Parameters);
+            // An installer tool that calls Install directly (Mono's installutil) sets no Context.
+            moduleAdmin.InstallModule("VSFPlatform_update*", Context != null ? Context.Parameters : new StringDictionary());
         }
 
         public override void Rollback(IDictionary savedState)

@@ -63,7 +63,7 @@ namespace GARLAVEX.RetailFramework.Services
         /// </summary>
         private string GetReceiver(XPathNavigator nav)
         {
-            XPathNodeIterator it = nav.Select("/SalesOrders/SalesOrder/Receivers/Receiver");
+            XPathNodeIterator it = nav.Select("/SalesOrders/SalesOrder/Receiver");
             it.MoveNext();
 
             string xml = it.Current.OuterXml;

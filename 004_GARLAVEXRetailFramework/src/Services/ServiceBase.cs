@@ -179,7 +179,8 @@ namespace GARLAVEX.RetailFramework.Services
 
             // Create a site operation with the "Import_Entity" operation
             GARLAVEX.RetailFramework.CentralWebService.CSiteOpIn _siteOp = CreateSiteOperation("Import_Entity");
-            _siteOp.Payload = SerializeObject(dto, entity);
+            // The DTO writes DeletedEntity objects: any other entity goes as its ids.
+            _siteOp.Payload = SerializeObject(dto, entity as DeletedEntity ?? DeletedEntity.CreateFromEntity(entity));
 
             _siteOp.Params = string.Format("/Entity:{0} /Format:DeletedIds /Action:Delete", entityName);
 

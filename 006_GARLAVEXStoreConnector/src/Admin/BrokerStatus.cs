@@ -71,6 +71,7 @@ namespace GARLAVEX.StoreConnector.Admin
 		private System.Windows.Forms.MenuItem mnuSyncStatus;
 		private System.Windows.Forms.MenuItem menuCategoriesInitialize;
 
+		const string BrokerUrl = "tcp://127.0.0.1:4000/ServiceBroker";
 		ServiceControllerStatus serviceStatus = ServiceControllerStatus.Stopped;
 		bool forceRefresh = true;
 		TcpChannel listenChannel;
@@ -596,7 +597,7 @@ namespace GARLAVEX.StoreConnector.Admin
 
 			ChannelServices.RegisterChannel(listenChannel, false);
 			WellKnownClientTypeEntry wellKnownEntry = 
-				new WellKnownClientTypeEntry(typeof(GARLAVEX.StoreConnector.Admin.IServiceBroker),
+				new WellKnownClientTypeEntry(typeof(GARLAVEX.StoreConnector.IServiceBroker),
 				"ServiceBroker");
 
 			if (RemotingConfiguration.IsWellKnownClientType(typeof(IServiceBroker)) == null)
@@ -646,7 +647,9 @@ namespace GARLAVEX.StoreConnector.Admin
 					mnuSleepMode.Enabled = true;
 					mnuBrokerStatus.Enabled = true;
 
-					if (MachineConfig.Current.SleepMode)
+					// The service saves the sleep flag in MachineConfig.xml: read the file, not this
+					// process's cached copy.
+					if (MachineConfig.CreateSettings().SleepMode)
 					{
 						mnuEnterSleepMode.Enabled = false;
 						mnuExitSleepMode.Enabled = true;
@@ -659,7 +662,8 @@ namespace GARLAVEX.StoreConnector.Admin
                     BrokerState brokerState = broker.BrokerState;
 					mnuBrokerConnectNow.Enabled = (brokerState == BrokerState.AccessPending ||
 						brokerState == BrokerState.OfflineState ||
-						brokerState == BrokerState.WaitingForNext);
+						brokerState == BrokerState.NormalIdle ||
+						brokerState == BrokerState.ActiveIdle);
 					tbBrokerState.Text = brokerState.ToString();
 					switch (brokerState)
 					{
@@ -668,16 +672,17 @@ namespace GARLAVEX.StoreConnector.Admin
 							tbBrokerState.ForeColor = Color.Black;
 							tbBrokerState.BackColor = Color.LightGreen;
 							break;
-						case BrokerState.Storing:
-						case BrokerState.Sending:
+						case BrokerState.Processing:
+						case BrokerState.NormalProcessing:
 							tbBrokerState.BackColor = Color.DarkGreen;
 							tbBrokerState.ForeColor = Color.White;
 							break;
-						case BrokerState.InitializingState:
+						case BrokerState.Initializing:
 							tbBrokerState.ForeColor = Color.Black;
 							tbBrokerState.BackColor = Color.Yellow;
 							break;
-						case BrokerState.WaitingForNext:
+						case BrokerState.NormalIdle:
+						case BrokerState.ActiveIdle:
 						case BrokerState.Unknown:
 							tbBrokerState.ForeColor = Color.Black;
 							tbBrokerState.BackColor = Color.LightBlue;
@@ -745,15 +750,14 @@ namespace GARLAVEX.StoreConnector.Admin
 
 		private IServiceBroker GetServiceBroker()
 		{
-			serviceController.Refresh();
-			if (serviceController.Status == ServiceControllerStatus.Running)
+			if (QueryServiceStatus() == ServiceControllerStatus.Running)
 			{
 				if (serviceBroker == null)
 				{
 					try
 					{
 						serviceBroker = (IServiceBroker) Activator.GetObject(
-							typeof(IServiceBroker), "tcp://localhost:4000/ServiceBroker");
+							typeof(IServiceBroker), BrokerUrl);
 						BrokerMontor monitor = new BrokerMontor();
 						monitor.BrokerStateChange += new EventHandler(broker_BrokerChange);
 						monitor.EventNotification += new BrokerEventHandler(monitor_EventNotification);
@@ -782,28 +786,80 @@ namespace GARLAVEX.StoreConnector.Admin
 		{
 			MessageBox.Show("The Broker Service is stopping. Please wait 30-60 seconds for operation to complete",
 				this.Name, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-			serviceController.Refresh();
-			serviceController.Stop();
-			serviceController.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
+			try
+			{
+				serviceController.Refresh();
+				serviceController.Stop();
+				serviceController.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
+			}
+			catch (Exception x)
+			{
+				MessageBox.Show(this, String.Format("Unable to stop the service." + Environment.NewLine + "Reason: {0}", x.Message), "BeldaVex Broker Service", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			}
 			RefreshStatus();
 		}
 
 		private void StartService()
 		{
 			tbStartService.Enabled = false;
-			serviceController.Refresh();
-			serviceController.Start();
-			serviceController.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 30));
+			try
+			{
+				serviceController.Refresh();
+				serviceController.Start();
+				serviceController.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 30));
+			}
+			catch (Exception x)
+			{
+				tbStartService.Enabled = true;
+				MessageBox.Show(this, String.Format("Unable to start the service." + Environment.NewLine + "Reason: {0}", x.Message), "BeldaVex Broker Service", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			}
+		}
+
+		/// <summary>
+		/// The service's status from the service control manager. Where there is none (Mono's
+		/// ServiceController does not implement it), the service is running when the broker
+		/// answers at its remoting address.
+		/// </summary>
+		private ServiceControllerStatus QueryServiceStatus()
+		{
+			try
+			{
+				serviceController.Refresh();
+				return serviceController.Status;
+			}
+			catch (NotImplementedException)
+			{
+				try
+				{
+					IServiceBroker probe = (IServiceBroker)Activator.GetObject(typeof(IServiceBroker), BrokerUrl);
+					return probe.BrokerId == int.MinValue ? ServiceControllerStatus.Stopped : ServiceControllerStatus.Running;
+				}
+				catch (Exception)
+				{
+					return ServiceControllerStatus.Stopped;
+				}
+			}
 		}
 		#region Event Handlers
 
+		// The broker calls these on a remoting thread: the form's controls are used on its own.
 		public void broker_BrokerChange(object sender, System.EventArgs e)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new EventHandler(broker_BrokerChange), sender, e);
+				return;
+			}
 			RefreshStatus();
 		}
 
 		public void monitor_EventNotification(object sender, BrokerEventArgs e)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new BrokerEventHandler(monitor_EventNotification), sender, e);
+				return;
+			}
 			if (!BrokerOptions.Check(e.EventType)) return;
 			if (notificationList.Items.Count == 200)
 			{
@@ -868,10 +924,10 @@ namespace GARLAVEX.StoreConnector.Admin
 
 		private void timer1_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			serviceController.Refresh();
-			if (serviceController.Status != serviceStatus || forceRefresh)
+			ServiceControllerStatus status = QueryServiceStatus();
+			if (status != serviceStatus || forceRefresh)
 			{
-				serviceStatus = serviceController.Status;
+				serviceStatus = status;
 				forceRefresh = false;
 				RefreshStatus();
 			}

@@ -14,7 +14,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using GARLAVEX.RetailFramework.Entities;
-using GARLAVEX.CommonControls;
 using GARLAVEX.RetailFramework;
 
 namespace GARLAVEX.StoreConnector.Admin

@@ -42,7 +42,7 @@ namespace GARLAVEX.RetailFramework.Services.Export
 
 			exportDef._fileName = filename;
             
-			if(exportDef.ExportMaps == null && exportDef.ExportMaps.Length == 0)
+			if(exportDef.ExportMaps == null || exportDef.ExportMaps.Length == 0)
 			{
 				string message = string.Format("Export definition file {0} does not contain any export maps.", filename);
 				throw new VSFApplicationException(message);

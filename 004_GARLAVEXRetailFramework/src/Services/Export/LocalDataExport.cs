@@ -35,7 +35,7 @@ namespace GARLAVEX.RetailFramework.Services.Export
 			string dataFile = null;
 			try
 			{
-				dataFile = MachineConfig.Current.ExportDataFile;
+				dataFile = Path.Combine(MachineConfig.Current.MachineConfigPath, MachineConfig.Current.ExportDataFile);
 				
 				//read the definition file
 				ExportDefinition exportDef = ExportDefinition.ReadExportDefinition(dataFile);

@@ -77,7 +77,8 @@ namespace GARLAVEX.RetailFramework.Services.Import
 
                 foreach (ImportColumn map in _maps)
                 {
-                    val = rgFields[map.Position]; // Raw column value
+                    // Raw column value; a column the file does not have reads as null
+                    val = (map.Position >= 0 && map.Position < rgFields.Count) ? rgFields[map.Position] : null;
 
                     // Process RegEx replace instructions
                     if (map.ImportReplaceList != null)

@@ -438,6 +438,11 @@ namespace GARLAVEX.RetailFramework.Services.Import
                                 foreach (ImportColumn importColumn in _importDef.ImportColumns)
                                 {
                                     Logger.LogTrace(LogCategory.Import, "ImportText", "Updating column property {0} from header row.", importColumn.Name);
+                                    if (importColumn.Header != null)
+                                    {
+                                        // a column this file's header lacks has no value in this file
+                                        importColumn.Position = -1;
+                                    }
                                     for (int x = 0; x < rgFields.Count; x++)
                                     {
                                         if (importColumn.Header == (string)rgFields[x])
