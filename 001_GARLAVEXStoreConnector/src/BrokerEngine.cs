@@ -628,8 +628,8 @@ namespace GARLAVEX.StoreConnector
 				return;
 			}
 
-			//--- If we are in Active Mode - go into sync mode ---//
-			if (BrokerProfile.Current.SyncMode == SyncMode.AllHours)
+			//--- If we are in Active Mode and central has not put us to sleep - go into sync mode ---//
+			if (BrokerProfile.Current.SyncMode == SyncMode.AllHours && !MachineConfig.Current.SleepMode)
 			{
 				if (BrokerState == BrokerState.OffHours)
 				{

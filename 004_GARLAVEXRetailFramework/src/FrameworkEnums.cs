@@ -15,7 +15,6 @@ namespace GARLAVEX.RetailFramework
 		Application,
 		BusinessApplication,
 		Broker,
-		Desktop,
 		DataAccess,
 		ObjectAndDataAccess,
 		_3ServiceLayer

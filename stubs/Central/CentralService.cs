@@ -192,6 +192,14 @@ namespace GARLAVEX.Stubs.Central
                 else
                 {
                     o.ResultCode = CTRLResult.Success;
+                    string stored = Path.Combine(Settings.Data, "entities", "SalesOrder", orderIn.OrderID + ".xml");
+                    if (orderIn.Action == "OrderPickup" && File.Exists(stored))
+                    {
+                        var doc = new XmlDocument { XmlResolver = null };
+                        doc.Load(stored);
+                        var ship = doc.SelectSingleNode("/*/SalesOrder/ShipStatus");
+                        if (ship != null) { ship.InnerText = "PickedUp"; doc.Save(stored); }
+                    }
                     o.TransInfo = string.Format("{0} order {1}", orderIn.Action, orderIn.OrderID)
                         + (orderIn.Total != 0 ? string.Format(" total {0:0.00}", orderIn.Total) : "")
                         + (string.IsNullOrEmpty(orderIn.TrackingNum) ? "" : " tracking " + orderIn.TrackingNum);
@@ -328,13 +336,13 @@ namespace GARLAVEX.Stubs.Central
         /// <summary>
         /// "/Values:Query,Name=value,..." on an entity: its stored entities (entities/Entity) whose
         /// elements match every Name=value, under the DTO's root element. OrderPickups also needs
-        /// a pickup site on the order.
+        /// a pickup site on the order, not yet picked up (ProcessOrder OrderPickup).
         /// </summary>
         static string Query(string entity, string values)
         {
             string[] parts = (values ?? "").Split(',');
             var filters = parts.Skip(1).Select(v => v.Split('=')).Where(kv => kv.Length == 2).ToList();
-            if (parts[0] == "OrderPickups") filters.Add(new[] { "PickupSiteId", null });
+            if (parts[0] == "OrderPickups") { filters.Add(new[] { "PickupSiteId", null }); filters.Add(new[] { "ShipStatus", "Open" }); }
             string dir = Path.Combine(Settings.Data, "entities", entity ?? ""), root = RootElement(entity);
             var found = new System.Text.StringBuilder();
             foreach (string file in Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").OrderBy(f => f) : Enumerable.Empty<string>())

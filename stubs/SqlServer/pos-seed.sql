@@ -73,3 +73,6 @@ ALTER TABLE [PurchaseOrder] ADD PONumber nvarchar(20) NOT NULL DEFAULT(''), POTi
 ALTER TABLE [PurchaseOrderEntry] ADD ItemDescription nvarchar(30) NOT NULL DEFAULT(''), QuantityOrdered float NOT NULL DEFAULT(0)
 INSERT INTO [Store] (Name, StoreCode) VALUES ('Headquarters', 'HQ')
 INSERT INTO [Store] (Name, StoreCode) VALUES ('Main Street', 'S01')
+-- RMS connector (005): the columns its table library (RMSTables.xml) verifies and its maps use.
+ALTER TABLE [ReasonCode] ADD Code nvarchar(17) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT(''), Type int NOT NULL DEFAULT(0)
+ALTER TABLE [ShippingService] ADD Code nvarchar(17) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT('')

@@ -21,7 +21,7 @@ namespace GARLAVEX.StoreConnector.Admin
         {
             get
             {
-                return VSFLayer.Desktop;
+                return VSFLayer.Services;
             }
         }
 

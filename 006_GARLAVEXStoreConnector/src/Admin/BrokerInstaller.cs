@@ -31,7 +31,8 @@ namespace GARLAVEX.StoreConnector.Admin
 		{
 			base.Install(stateSaver);
 
-			StringDictionary dict = this.Context.Parameters;
+			// Mono's installutil runs the installer without an InstallContext: install with no parameters.
+			StringDictionary dict = (this.Context != null) ? this.Context.Parameters : new StringDictionary();
 
 			try
 			{

@@ -539,7 +539,9 @@ namespace GARLAVEX.StoreConnector.Admin
 			// 
 			// serviceController
 			// 
-			this.serviceController.ServiceName = "VSFServiceBroker";
+			// Mono's ServiceController has no service control manager behind it and throws
+			// NotImplementedException; QueryServiceStatus then asks the broker itself.
+			try { this.serviceController.ServiceName = "VSFServiceBroker"; } catch (NotImplementedException) { }
 			// 
 			// timer1
 			// 
@@ -792,6 +794,10 @@ namespace GARLAVEX.StoreConnector.Admin
 				serviceController.Stop();
 				serviceController.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
 			}
+			catch (NotImplementedException)
+			{
+				MessageBox.Show(this, "There is no service control manager here: stop the service with kill `cat <its mono-service lock file>`.", "BeldaVex Broker Service", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			}
 			catch (Exception x)
 			{
 				MessageBox.Show(this, String.Format("Unable to stop the service." + Environment.NewLine + "Reason: {0}", x.Message), "BeldaVex Broker Service", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -807,6 +813,11 @@ namespace GARLAVEX.StoreConnector.Admin
 				serviceController.Refresh();
 				serviceController.Start();
 				serviceController.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 30));
+			}
+			catch (NotImplementedException)
+			{
+				tbStartService.Enabled = true;
+				MessageBox.Show(this, "There is no service control manager here: start the service with mono-service.", "BeldaVex Broker Service", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 			catch (Exception x)
 			{

@@ -80,7 +80,7 @@ namespace GARLAVEX.StoreConnector.Admin
 		{
 			Label label = new Label();
 			label.Location = new System.Drawing.Point(x, y);
-			label.Size = new System.Drawing.Size(190, 16);
+			label.Size = new System.Drawing.Size(200, 16);
 			label.Text = text;
 			return label;
 		}
@@ -90,13 +90,13 @@ namespace GARLAVEX.StoreConnector.Admin
 			this.backupGroup = new System.Windows.Forms.GroupBox();
 			this.brokerGroup = new System.Windows.Forms.GroupBox();
 			this.backupHourLabel = NewLabel("Backup at hour (0-23):", 10, 24);
-			this.backupHourUpDown = NewUpDown(210, 22, 0, 23, 0);
+			this.backupHourUpDown = NewUpDown(216, 22, 0, 23, 0);
 			this.backupCountLabel = NewLabel("Backups to keep:", 10, 52);
-			this.backupCountUpDown = NewUpDown(210, 50, 1, 99, 1);
+			this.backupCountUpDown = NewUpDown(216, 50, 1, 99, 1);
 			this.checkinsLabel = NewLabel("Active check-ins after Connect Now:", 10, 24);
-			this.checkinsUpDown = NewUpDown(210, 22, 1, 999, 2);
+			this.checkinsUpDown = NewUpDown(216, 22, 1, 999, 2);
 			this.logDaysLabel = NewLabel("Days of logs to keep:", 10, 52);
-			this.logDaysUpDown = NewUpDown(210, 50, 1, 365, 3);
+			this.logDaysUpDown = NewUpDown(216, 50, 1, 365, 3);
 			this.folderLabel = new System.Windows.Forms.Label();
 			this.okButton = new System.Windows.Forms.Button();
 			this.cancelButton = new System.Windows.Forms.Button();

@@ -220,7 +220,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
                 Directory.CreateDirectory(_directory);
             }
 
-            if (_moveFailure != null)
+            if (_moveFailure != null && _moveFailure != "Delete" && _moveFailure != ".")
             {
                 if (!Path.IsPathRooted(_moveFailure))
                 {
@@ -232,7 +232,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
                 }
             }
 
-            if (_moveSuccess != null)
+            if (_moveSuccess != null && _moveSuccess != "Delete" && _moveSuccess != ".")
             {
                 if (!Path.IsPathRooted(_moveSuccess))
                 {

@@ -81,7 +81,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
                     val = (map.Position >= 0 && map.Position < rgFields.Count) ? rgFields[map.Position] : null;
 
                     // Process RegEx replace instructions
-                    if (map.ImportReplaceList != null)
+                    if (map.ImportReplaceList != null && val != null)
                     {
                         foreach (ImportRegExReplace replace in map.ImportReplaceList)
                         {

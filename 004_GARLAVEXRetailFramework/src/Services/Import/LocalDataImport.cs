@@ -19,7 +19,7 @@ namespace GARLAVEX.RetailFramework.Services.Import
         private ImportDefinition _importDef;
         private List<LoadedEntity> _loadedEntities;
         private ImportPropertyList _propList;
-        private PaymentStatus _savedOrderStatus;
+        private PaymentStatus? _savedOrderStatus; // status held back from the last completed order saved
 
         public LocalDataImport()
         {
@@ -686,9 +686,10 @@ namespace GARLAVEX.RetailFramework.Services.Import
                     if (entity.GetType() == typeof(SalesOrder))
                     {
                         SalesOrder so = entity as SalesOrder;
-                        if (_savedOrderStatus != so.PaymentStatus)
+                        if (_savedOrderStatus.HasValue && _savedOrderStatus.Value != so.PaymentStatus)
                         {
-                            so.PaymentStatus = _savedOrderStatus;
+                            so.PaymentStatus = _savedOrderStatus.Value;
+                            _savedOrderStatus = null;
                             so.LoadAssociations();
                             so.EntityMapper.Save(so);
                         }
