@@ -5,7 +5,6 @@ using System.Data.Common;
 
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.Components;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
 

@@ -5,12 +5,11 @@ using System.Windows.Forms;
 using System.Collections.Specialized;
 using System.Diagnostics;
 
-using ADODB;
 
 using GARLAVEX.RetailFramework;
 
+using GARLAVEX.RetailFramework.Admin;
 using GARLAVEX.RetailFramework.BusinessTypes;
-using GARLAVEX.RetailFramework.Components;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
@@ -51,7 +50,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
         public override VSFLayer ModuleLayer
         {
-            get { return VSFLayer.Application; }
+            get { return VSFLayer.Connector; }
         }
 
         #endregion
@@ -80,7 +79,7 @@ namespace GARLAVEX.AppConnectors.RMS
 			bool backupDatabase = true;
 			if (!MachineConfig.Current.DatabaseConfig.UseRmsSecured)
 			{
-				using (DatabaseUI dbUI = new DatabaseUI())
+				using (DatabaseUI dbUI = new DatabaseUI(false))
 				{
 					if (dbUI.ShowDialog() != DialogResult.OK)
 						throw new Exception("Unable to complete setup.  Database configuration not completed.  Please try again later");
@@ -95,8 +94,11 @@ namespace GARLAVEX.AppConnectors.RMS
 				DBHelper.BackupDatabase(bakFilename);
 			}
 			Logger.LogNotice(LogCategory.Install, "Installing Module.");
-			base.InstallModule(updateFilemask, this.GetType().Assembly, ModuleLocation.Client, setupParms);
+			base.InstallModule(updateFilemask, this.GetType().Assembly, ModuleLocation.Connector, setupParms);
             Logger.LogNotice(LogCategory.Install, "Module Installed");
+
+            Logger.LogNotice(LogCategory.Install, "Installing connector libraries");
+            RMSAppConnector.InstallLibraries();
 
             Logger.LogNotice(LogCategory.Install, "Installing database");
             InstallDatabase();
@@ -180,7 +182,7 @@ namespace GARLAVEX.AppConnectors.RMS
 				if(spName != null)
 				{
 					Logger.LogNotice(LogCategory.DB, "Executing pre-upgrade script");
-					using(DataAccess da = new DataAccess(DbTransactionScope.Connection))
+					using(DataAccess da = new DataAccess(DbTransactionScope.Supress))
 					{
 						da.CommandTimeout = 300; // 5 minutes
 						da.Execute(spName.Procedure);
@@ -237,7 +239,7 @@ namespace GARLAVEX.AppConnectors.RMS
 				if(spName != null)
 				{
 					Logger.LogNotice(LogCategory.DB, "Executing post-upgrade script");
-					using(DataAccess da = new DataAccess(DbTransactionScope.Connection))
+					using(DataAccess da = new DataAccess(DbTransactionScope.Supress))
 					{
 						da.CommandTimeout = 300; // 5 minutes
 						da.Execute(spName.Procedure);

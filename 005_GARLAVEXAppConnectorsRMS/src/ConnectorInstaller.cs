@@ -39,7 +39,8 @@ namespace GARLAVEX.AppConnectors.RMS
             Logger.LogNotice(LogCategory.Install, "Installing RMS Connector");
 
             ConnectorAdmin ca = GetConnectorAdmin();
-            ca.InstallModule("RMSAppConnector_update*", Context.Parameters);
+            // Mono's installutil calls Install without setting a Context.
+            ca.InstallModule("RMSAppConnector_update*", Context != null ? Context.Parameters : null);
 
             if (ca.ShowConfigUI(null) != System.Windows.Forms.DialogResult.OK)
             {

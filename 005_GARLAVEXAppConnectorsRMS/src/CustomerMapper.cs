@@ -116,7 +116,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 throw new VSFApplicationException(String.Format("Cannot import customer entity (GarlavexId={0}).  Entity has not been synchronized by HQ yet ", (int)entity.GarlavexId));
             }
             // Acquire a transaction scope
-            using (DataAccess da = new DataAccess(DbTransactionScope.ParticipatingTransaction))
+            using (DataAccess da = new DataAccess(DbTransactionScope.Required))
             {
                 // Set the customer number if necessary
                 if (BusinessString.IsNullOrEmpty(customer.AccountNumber))
@@ -159,7 +159,7 @@ namespace GARLAVEX.AppConnectors.RMS
         /// <returns>True if a member, false otherwise.</returns>
         public bool IsCustomerClubMember(int customerId)
         {
-            string sqlStatement = String.Format("select count(*) from garlavex_ClubMembership where PartyId = {0} and Status = '{1}'", customerId, (int)ClubMembership.ClubMembershipStatus.Active);
+            string sqlStatement = String.Format("select count(*) from garlavex_ClubMembership where PartyId = {0} and Status = '{1}'", customerId, (int)ClubMembershipStatus.Active);
             DataSet ds = base.PerformQuery(sqlStatement);
             return( (0 < (int)ds.Tables[0].Rows[0][0]));
         }
@@ -171,7 +171,7 @@ namespace GARLAVEX.AppConnectors.RMS
         /// <returns>An array of club names.</returns>
         public string[] QueryActiveClubs(int customerId)
         {
-            string sqlStatement = String.Format("select distinct c.name from garlavex_ClubMembership cm join garlavex_Club c on c.Id = cm.ClubId where cm.PartyId = {0} and cm.Status = '{1}'", customerId, (int)ClubMembership.ClubMembershipStatus.Active);
+            string sqlStatement = String.Format("select distinct c.name from garlavex_ClubMembership cm join garlavex_Club c on c.Id = cm.ClubId where cm.PartyId = {0} and cm.Status = '{1}'", customerId, (int)ClubMembershipStatus.Active);
             DataSet ds = base.PerformQuery(sqlStatement);
             string[] result = new String[ds.Tables[0].Rows.Count];
 
@@ -189,7 +189,7 @@ namespace GARLAVEX.AppConnectors.RMS
         /// <returns>An array of the names of loyalty programs the customer belongs to.</returns>
         public string[] QueryActiveLoyaltyMemberships(int customerId)
         {
-            string sqlStatement = String.Format("select distinct lp.name from garlavex_LoyaltyMembership lm join garlavex_LoyaltyProgram lp on lp.Id = lm.ProgramId where lm.PartyId = {0} and lp.Status = '{1}'", customerId, (int)LoyaltyProgram.LoyaltyProgramStatus.Active);
+            string sqlStatement = String.Format("select distinct lp.name from garlavex_LoyaltyMembership lm join garlavex_LoyaltyProgram lp on lp.Id = lm.ProgramId where lm.PartyId = {0} and lp.Status = '{1}'", customerId, (int)DiscountStatus.Active);
             DataSet ds = base.PerformQuery(sqlStatement);
             string[] result = new String[ds.Tables[0].Rows.Count];
 
@@ -414,7 +414,7 @@ namespace GARLAVEX.AppConnectors.RMS
             // Find out if we have a row in garlavex_customer for this customer.
             using (DataAccess dataAccess = new DataAccess())
             {
-                object scalarResult = dataAccess.ExecuteScalar(String.Format("select rmsid from garlavex_customer where evtid = '{0}'", garlavexId.ToString()));
+                object scalarResult = dataAccess.ExecuteScalar(String.Format("select rmsid from garlavex_customer where GarlavexId = '{0}'", garlavexId.ToString()));
                 if (scalarResult == null)
                 {
                     return null;

@@ -6,7 +6,6 @@ using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
-using GARLAVEX.RetailFramework.Message;
 using System.Collections.Generic;
 
 namespace GARLAVEX.AppConnectors.RMS

@@ -7,11 +7,8 @@ using System.Collections.Generic;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Logging;
-using GARLAVEX.RetailFramework.Authorization;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.Synchronization;
-using GARLAVEX.RetailFramework.Translation;
-using GARLAVEX.RetailFramework.Context;
 using GARLAVEX.RetailFramework.DB;
 using EntityRegister = GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.Data;
@@ -43,11 +40,11 @@ namespace GARLAVEX.AppConnectors.RMS
                     switch (dtoName)
                     {
                         case "NotesHistoryDTO":
-                            dto = new NotesHistoryDTO(DTOPurpose.Request);
+                            dto = new NotesHistoryDTO(DTOPurpose.Payload);
                             break;
 
                         case "DevicePropertiesDTO":
-                            dto = new DevicePropertiesDTO(DTOPurpose.Request);
+                            dto = new DevicePropertiesDTO(DTOPurpose.Payload);
                             break;
                     }
 
@@ -77,11 +74,11 @@ namespace GARLAVEX.AppConnectors.RMS
                     switch (dtoName)
                     {
                         case "NotesHistoryDTO":
-                            dto = new NotesHistoryDTO(DTOPurpose.Request);
+                            dto = new NotesHistoryDTO(DTOPurpose.Payload);
                             break;
 
                         case "DevicePropertiesDTO":
-                            dto = new DevicePropertiesDTO(DTOPurpose.Request);
+                            dto = new DevicePropertiesDTO(DTOPurpose.Payload);
                             break;
                     }
 
@@ -241,20 +238,20 @@ namespace GARLAVEX.AppConnectors.RMS
         {
             if (IsLoad)
             {
-                levelProp = PriceLevel.Regular;
+                levelProp = PriceLevel.Base;
                 switch (levelField)
                 {
                     case 0:
-                        levelProp = PriceLevel.Regular;
+                        levelProp = PriceLevel.Base;
                         break;
                     case 1:
-                        levelProp = PriceLevel.Preferred;
+                        levelProp = PriceLevel.Level1;
                         break;
                     case 2:
-                        levelProp = PriceLevel.Normal;
+                        levelProp = PriceLevel.Level2;
                         break;
                     case 3:
-                        levelProp = PriceLevel.Regional;
+                        levelProp = PriceLevel.Level3;
                         break;
                     default:
                         break;
@@ -265,16 +262,16 @@ namespace GARLAVEX.AppConnectors.RMS
                 levelField = 0;
                 switch (levelProp)
                 {
-                    case PriceLevel.Regular:
+                    case PriceLevel.Base:
                         levelField = 0;
                         break;
-                    case PriceLevel.Preferred:
+                    case PriceLevel.Level1:
                         levelField = 1;
                         break;
-                    case PriceLevel.Normal:
+                    case PriceLevel.Level2:
                         levelField = 2;
                         break;
-                    case PriceLevel.Regional:
+                    case PriceLevel.Level3:
                         levelField = 3;
                         break;
                     default:

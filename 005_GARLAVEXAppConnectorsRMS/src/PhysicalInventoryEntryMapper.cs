@@ -4,7 +4,6 @@ using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
-using GARLAVEX.RetailFramework.Message;
 
 namespace GARLAVEX.AppConnectors.RMS
 {

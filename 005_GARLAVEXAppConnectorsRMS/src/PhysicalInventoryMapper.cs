@@ -46,7 +46,7 @@ namespace GARLAVEX.AppConnectors.RMS
         {
             DBEntityMapCriteria criteria = new DBEntityMapCriteria(this,
                                                 "InventoryStatus",                // Property named in entity
-                                                (int)PhysicalInventoryStatus.Open,// Value to search for
+                                                (int)PhysicalInventory.Status.Open,// Value to search for
                                                 "InventoryStatus");               // Property named in db
 
             string cmdText = criteria.BuildSelectStatement(properties);

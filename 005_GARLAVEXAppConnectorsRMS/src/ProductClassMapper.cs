@@ -31,7 +31,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
         public override void Save(Entity entity, bool isEntitySync, EntitySaveType saveType)
         {
-            using (RetailFramework.DB.DataAccess da = new RetailFramework.DB.DataAccess(RetailFramework.DB.DbTransactionScope.Supported))
+            using (RetailFramework.DB.DataAccess da = new RetailFramework.DB.DataAccess(RetailFramework.DB.DbTransactionScope.Ambient))
             {
                 base.Save(entity, isEntitySync, saveType);
                 if (isEntitySync)

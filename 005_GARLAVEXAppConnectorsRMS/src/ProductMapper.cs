@@ -1,14 +1,12 @@
 using System.Collections;
 
 using GARLAVEX.RetailFramework;
-using GARLAVEX.RetailFramework.Context;
 using GARLAVEX.RetailFramework.Data;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Logging;
 using GARLAVEX.RetailFramework.Entities;
 using EntityRegister = GARLAVEX.RetailFramework.Entities;
 
-using GARLAVEX.RetailFramework.Browsing;
 
 namespace GARLAVEX.AppConnectors.RMS
 {

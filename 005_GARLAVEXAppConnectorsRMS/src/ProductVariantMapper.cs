@@ -4,7 +4,6 @@ using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
-using GARLAVEX.RetailFramework.Message;
 
 namespace GARLAVEX.AppConnectors.RMS
 {
@@ -16,7 +15,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
 		public override void Save(GARLAVEX.RetailFramework.Entity entity, bool isEntitySync, GARLAVEX.RetailFramework.DB.EntitySaveType saveType)
 		{
-			using (DataAccess da = new DataAccess(DbTransactionScope.Existing))
+			using (DataAccess da = new DataAccess(DbTransactionScope.Ambient))
 			{
                 base.Save(entity, isEntitySync, saveType);
 

@@ -2,7 +2,6 @@ using System;
 using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.AppConnectors.RMS.RMSWrapper;
-using GARLAVEX.RetailFramework.Server.Settings;
 
 namespace GARLAVEX.AppConnectors.RMS
 {

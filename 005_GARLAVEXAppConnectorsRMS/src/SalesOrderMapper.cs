@@ -11,7 +11,6 @@ using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Logging;
 
-using ADODB;
 
 namespace GARLAVEX.AppConnectors.RMS
 {
@@ -49,7 +48,7 @@ namespace GARLAVEX.AppConnectors.RMS
             {
                 switch (order.PaymentStatus)
                 {
-                    case PaymentStatus.Cancelled:
+                    case PaymentStatus.Canceled:
                         if (order.MarkedPaid == false)
                         {
                             this.CancelOrder(order);
@@ -97,7 +96,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 SalesOrder orderToDelete = BusinessRegistry.Factory.LoadByGarlavexId<SalesOrder>(order.GarlavexId);
                 if (orderToDelete != null)
                 {
-                    using (DataAccess dataAccess = new DataAccess(DbTransactionScope.Enlist))
+                    using (DataAccess dataAccess = new DataAccess(DbTransactionScope.Required))
                     {
                         if (_depleteInventory)
                         {
@@ -250,7 +249,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
                 if (BusinessType.IsNull(order.OrderDate))
                 {
-                    order.OrderDate = DateTime.Now;
+                    order.OrderDate = (BusinessDateTime)DateTime.Now;
                 }
 
                 // Save the order
@@ -431,7 +430,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 {
                     if (entry.Captured && !entry.Credited)
                     {
-                        if ((entry.Tender != null && entry.Tender.Type == TenderType.StoreAccount))
+                        if ((entry.Tender != null && entry.Tender.Type == TenderType.Account))
                         {
                             customer.AccountBalance += entry.Amount;
 
@@ -477,7 +476,7 @@ namespace GARLAVEX.AppConnectors.RMS
             }
         }
 
-        private void SaveTaxTotals(BusinessDateTime orderDate, BusinessMoney totalTax, Dictionary<int, decimal> taxTotalList)
+        private void SaveTaxTotals(BusinessDateTime orderDate, decimal totalTax, Dictionary<int, decimal> taxTotalList)
         {
             decimal totalTaxAllocated = 0;
             foreach (int taxId in taxTotalList.Keys)
@@ -569,7 +568,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
                 if (packageOverride == true)
                 {
-                    orderlineShipping.PriceSource = PriceSource.Manual;
+                    orderlineShipping.PriceSource = PriceSource.Override;
                 }
                 else
                 {
@@ -595,7 +594,7 @@ namespace GARLAVEX.AppConnectors.RMS
             SalesTransactionLine transactionLine = CreateTransactionLine(transaction, line, product.Cost);
 
             //add to batch cost of goods sold
-            _batch.CostOfGoodsSold += product.Cost * (decimal)transactionLine.Quantity;
+            _batch.CostOfGoodsSold = (BusinessMoney)(_batch.CostOfGoodsSold + product.Cost * (decimal)transactionLine.Quantity);
 
             //// update the taxentry table
             //// update the taxtotals table
@@ -652,7 +651,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
             //// update OrderEntry table
             line.QuantityReceived += line.QuantityOrdered;
-            line.QuantityOrdered = 0.0f;
+            line.QuantityOrdered = (BusinessQuantity)0.0f;
             line.Cost = product.Cost;
             line.EntityMapper.Save(line);
         }
@@ -683,7 +682,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
                         single.EntityMapper.Save(single);
 
-                        using (DataAccess accessor = new DataAccess(DbTransactionScope.Enlist))
+                        using (DataAccess accessor = new DataAccess(DbTransactionScope.Required))
                         {
                             StringBuilder builder = new StringBuilder();
 
@@ -731,13 +730,13 @@ namespace GARLAVEX.AppConnectors.RMS
             transaction.CustomerId = order.CustomerId;
             transaction.CashierId = _cashierId;
             transaction.Reference = order.ReferenceNumber;
-            transaction.SalesTotal = order.Subtotal + order.Tax + order.ShippingCharge - order.OrderDiscount;
+            transaction.SalesTotal = (BusinessMoney)(order.Subtotal + order.Tax + order.ShippingCharge - order.OrderDiscount);
             transaction.SalesTax = order.Tax;
             transaction.RecallId = order.Id;
             transaction.ShipToId = order.ShipToId;
             transaction.Time = transactionDate;
             transaction.Comment = order.Comment;
-            transaction.RecallType = (int)RecallBehavior.Sales;
+            transaction.RecallType = (int)RecallType.Order;
             transaction.GarlavexOrderId = order.GarlavexId;
             transaction.ProductTaxGroupCode = order.TaxCode;
             transaction.ShippingTaxGroupCode = this.GetShippingTaxCode(order);
@@ -824,14 +823,14 @@ namespace GARLAVEX.AppConnectors.RMS
             trxTenderTotal.EntityMapper.Save(trxTenderTotal);
         }
 
-        private static void UpdateCustomer(Customer customer, BusinessDateTime visitDate, BusinessMoney sales, BusinessMoney discounts)
+        private static void UpdateCustomer(Customer customer, BusinessDateTime visitDate, decimal sales, decimal discounts)
         {
             if (customer != null)
             {
                 // Update the Total Sales column by adding the amount of this order
-                customer.TotalSales += sales;
+                customer.TotalSales = (BusinessMoney)(customer.TotalSales + sales);
 
-                customer.TotalDiscounts += discounts;
+                customer.TotalDiscounts = (BusinessMoney)(customer.TotalDiscounts + discounts);
 
                 // Update the Total Visits column by 1
                 customer.TotalVisits += 1;
@@ -928,7 +927,7 @@ namespace GARLAVEX.AppConnectors.RMS
                         taxLine.StoreId = storeId;
                         taxLine.TaxableAmount = taxableAmount;
 
-                        if (transactionLine.IsTaxable && taxGroup.RateRollup != 0)
+                        if (transactionLine.IsTaxable && (decimal)taxGroup.RateRollup != 0)
                         {
                             taxLine.Tax = new BusinessMoney((decimal)transactionLine.SalesTax *
                                           ((decimal) tax.TaxRate/(decimal) taxGroup.RateRollup));
@@ -1065,7 +1064,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
             foreach (SalesTransaction transaction in list)
             {
-                if (transaction.RecallType == (int)RecallBehavior.Void)
+                if (transaction.RecallType == (int)RecallType.Void)
                 {
                     return true;
                 }
@@ -1108,12 +1107,12 @@ namespace GARLAVEX.AppConnectors.RMS
                 transaction.CashierId = _cashierId;
                 transaction.Reference = orderReturn.ReferenceNumber;
                 transaction.Time = orderReturn.ReturnDate;
-                transaction.SalesTotal = -orderReturn.RefundTotal;
-                transaction.SalesTax = -orderReturn.RefundTax;
+                transaction.SalesTotal = (BusinessMoney)(-orderReturn.RefundTotal);
+                transaction.SalesTax = (BusinessMoney)(-orderReturn.RefundTax);
                 if (!BusinessType.IsNull(returnTrx))
                 {
                     transaction.RecallId = returnTrx;
-                    transaction.RecallType = (int)RecallBehavior.Return;
+                    transaction.RecallType = (int)RecallType.Return;
                 }
                 transaction.EntityMapper.Save(transaction);
 
@@ -1242,7 +1241,7 @@ namespace GARLAVEX.AppConnectors.RMS
                         if (tender != null)
                         {
                             refund.Description = tender.Name;
-                            if (tender.Type == TenderType.StoreAccount)
+                            if (tender.Type == TenderType.Account)
                             {
                                 customer.AccountBalance += refund.Amount;
                                 customer.EntityMapper.Save(customer);
@@ -1286,7 +1285,7 @@ namespace GARLAVEX.AppConnectors.RMS
             transactionLine.TransactionId = transactionId;
             transactionLine.StoreId = _storeId;
             transactionLine.Quantity = -(double)quantity;
-            transactionLine.SalesTax = -tax;
+            transactionLine.SalesTax = (BusinessMoney)(-tax);
             transactionLine.ProductId = product.Id;
             transactionLine.IsTaxable = tax > 0 ? true : false;
             transactionLine.FullPrice = fullPrice;
@@ -1301,7 +1300,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 if (!BusinessType.IsNull(reasonCodeId))
                 {
                     reasonCode = BusinessRegistry.Factory.Load<ReasonCode>(reasonCodeId);
-                    if (reasonCode.ReasonType != ReasonCodeType.ReturnType)
+                    if (reasonCode.ReasonType != ReasonCodeType.ReturnToMainInventory)
                     {
                         reasonCode = null;
                     }
@@ -1324,7 +1323,7 @@ namespace GARLAVEX.AppConnectors.RMS
             }
 
             //add to batch cost of goods sold
-            _batch.CostOfGoodsSold -= product.Cost * (decimal)(int)quantity;
+            _batch.CostOfGoodsSold = (BusinessMoney)(_batch.CostOfGoodsSold - product.Cost * (decimal)(int)quantity);
 
             // Create the taxes for the transaction line
             CreateTaxRecordsForTransactionLine(returnDate, taxGroupId, transactionLine, taxTotalList);
@@ -1334,7 +1333,7 @@ namespace GARLAVEX.AppConnectors.RMS
 
             if ((double) quantity >= 0)
             {
-                associatedSale = -associatedSale;
+                associatedSale = (BusinessMoney)(-associatedSale);
             }
 
             UpdateDailySalesLog(returnBasedTransactionDate, DailySalesType.Supplier, product.SupplierId, associatedSale);
@@ -1426,7 +1425,7 @@ namespace GARLAVEX.AppConnectors.RMS
             return (BusinessId)Convert.ToInt32(value);
         }
 
-        private void UpdateDailySalesLog(BusinessDateTime time, DailySalesType type, BusinessId referenceId, BusinessMoney amount)
+        private void UpdateDailySalesLog(BusinessDateTime time, DailySalesType type, BusinessId referenceId, decimal amount)
         {
             using (DataAccess dataAccess = new DataAccess())
             {
@@ -1551,7 +1550,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 object transactionNumber = dataAccess.ExecuteScalar(
                     string.Format(
                         "select TransactionNumber from [transaction] where RecallType = {0} and RecallID = {1}",
-                        (int) RecallBehavior.Sales, (int) order.Id));
+                        (int) RecallType.Order, (int) order.Id));
 
                 // Transaction exist and needs work for shipping updates.
                 if (transactionNumber != null)
@@ -1601,7 +1600,7 @@ namespace GARLAVEX.AppConnectors.RMS
             {
                 object trxNumber = accessor.ExecuteScalar(
                     string.Format("SELECT transactionnumber FROM [transaction] WHERE recalltype = {0} AND recallid = {1}",
-                    (int)RecallBehavior.Sales, (int)order.Id));
+                    (int)RecallType.Order, (int)order.Id));
 
                 if (trxNumber != null)
                 {
@@ -1658,7 +1657,7 @@ namespace GARLAVEX.AppConnectors.RMS
             using (DataAccess dataAccess = new DataAccess())
             {
                 DataSet ds = dataAccess.ExecuteDataSet(string.Format("SELECT transactionnumber FROM [transaction] WHERE recalltype = {0} AND recallid = {1}",
-                    (int)RecallBehavior.Return, (int)trx.Id));
+                    (int)RecallType.Return, (int)trx.Id));
 
                 if ( ds != null && ds.Tables != null && ds.Tables.Count > 0 )
                 {

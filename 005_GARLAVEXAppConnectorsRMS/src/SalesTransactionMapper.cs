@@ -26,7 +26,7 @@ namespace GARLAVEX.AppConnectors.RMS
         /// <returns>The transaction that contains the sales order if found, null otherwise.</returns>
         public SalesTransaction GetSalesOrderTransactionFromOrderId(BusinessId orderId)
         {
-            using (DataAccess da = new DataAccess(DbTransactionScope.OwnTransaction))
+            using (DataAccess da = new DataAccess(DbTransactionScope.RequiresNew))
             {
                 DataSet ds = da.ExecuteDataSet(
                     string.Format("SELECT TransactionNumber FROM [TRANSACTION] WHERE RecallType = 4 AND RecallId = {0}",

@@ -1,0 +1,261 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GARLAVEX.AppConnectors.RMS;
+using GARLAVEX.RetailFramework;
+using GARLAVEX.RetailFramework.BusinessTypes;
+using GARLAVEX.RetailFramework.DB;
+using GARLAVEX.RetailFramework.Entities;
+using Xunit;
+
+namespace GARLAVEX.Tests
+{
+	/// <summary>
+	/// The RMS connector against the SQL Server stand-in (bash stubs/start.sh). The framework keeps
+	/// the connector, its libraries and its mappers in statics, so the RMS scenarios run in an
+	/// application domain of their own, with ConnectorName RMS, a folder of their own and a fresh
+	/// store database that the connector's install path sets up once.
+	/// </summary>
+	public class RmsConnectorTests
+	{
+		private static RmsDomain domain;
+
+		private static void Run(string scenario)
+		{
+			if (domain == null)
+			{
+				AppDomain d = AppDomain.CreateDomain("rms", null, AppDomain.CurrentDomain.SetupInformation);
+				domain = (RmsDomain)d.CreateInstanceAndUnwrap(typeof(RmsDomain).Assembly.FullName, typeof(RmsDomain).FullName);
+			}
+			string error = domain.Run(scenario);
+			Assert.True(error == null, error);
+		}
+
+		[Fact] public void InstallsLibrariesTablesProceduresAndStatesAndLoadsTheRmsConnector() { Run("Install"); }
+		[Fact] public void CustomerSavesLoadsAndIsFoundThroughItsQueries() { Run("Customers"); }
+		[Fact] public void CustomerSyncProceduresListChangedCustomers() { Run("CustomerSync"); }
+		[Fact] public void ProductSavesLoadsAndIsSearchedByLookupCode() { Run("Products"); }
+		[Fact] public void ReasonCodeAndShippingServiceTakeTheRowTimestampOnSync() { Run("RowTimestamps"); }
+		[Fact] public void CustomerRuleAssocUpdatesTheExistingPairAndListsBalances() { Run("RuleAssoc"); }
+		[Fact] public void EntitySyncQueueReturnsOnlyDueOperations() { Run("SyncQueue"); }
+	}
+
+	/// <summary>The RMS scenarios, run inside the "rms" domain; Run returns the failure text or null.</summary>
+	public class RmsDomain : MarshalByRefObject
+	{
+		public RmsDomain()
+		{
+			string root = TestStore.Root;
+			string folder = Path.Combine(Path.GetTempPath(), "garlavex-rms-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			Directory.CreateDirectory(Path.Combine(Path.Combine(folder, "Machine"), "Config"));
+			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(root + "\\Settings");
+			string oldFolder = RetailFramework.Registry.GetStringKey(root, "Settings", "Folder", "");
+			string oldConnector = RetailFramework.Registry.GetStringKey(root, "Settings", "ConnectorName", "");
+			RetailFramework.Registry.SetStringKey(root, "Settings", "Folder", folder);
+			RetailFramework.Registry.SetStringKey(root, "Settings", "ConnectorName", "RMS");
+			try
+			{
+				// MachineConfig keeps both settings once read; the rest of the suite gets its own back.
+				Assert.Equal(Path.Combine(Path.Combine(folder, "Connectors"), "RMS"), MachineConfig.Current.ConnectorPath);
+			}
+			finally
+			{
+				RetailFramework.Registry.SetStringKey(root, "Settings", "Folder", oldFolder);
+				RetailFramework.Registry.SetStringKey(root, "Settings", "ConnectorName", oldConnector);
+			}
+			DatabaseConfig db = MachineConfig.Current.DatabaseConfig;
+			db.Server = "127.0.0.1,14330";
+			db.Database = "GarlavexRMS" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			db.Username = "sa";
+			db.Password = "Garlavex1!";
+			db.IntegratedSecurity = false;
+
+			// ConnectorAdmin.InstallModule without its DatabaseUI: register, copy the libraries, install.
+			GlobalRegistry.SolutionManifest.AddModule("RMS_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(RMSAppConnector).Assembly, null, null);
+			RMSAppConnector.InstallLibraries();
+			new ConnectorAdmin().InstallDatabase();
+		}
+
+		public string Run(string scenario)
+		{
+			try
+			{
+				GetType().GetMethod(scenario).Invoke(this, null);
+				return null;
+			}
+			catch (TargetInvocationException e)
+			{
+				return e.InnerException.ToString();
+			}
+		}
+
+		private static object Scalar(string sql, params object[] values)
+		{
+			using (DataAccess da = new DataAccess())
+			{
+				System.Data.Common.DbParameter[] parms = new System.Data.Common.DbParameter[values.Length];
+				for (int i = 0; i < values.Length; i++)
+					parms[i] = DataAccess.CreateParameter("@p" + i, values[i] is string ? SqlDbType.NVarChar : (values[i] is DateTime ? SqlDbType.DateTime : SqlDbType.Int), values[i]);
+				object value = da.ExecuteScalar(sql, parms);
+				da.Complete();
+				return value;
+			}
+		}
+
+		private static T Save<T>(T entity) where T : Entity
+		{
+			entity.EntityMapper.Save(entity);
+			return entity;
+		}
+
+		private static Customer NewCustomer(string first, string last)
+		{
+			Customer c = BusinessRegistry.Factory.CreateEntity<Customer>();
+			c.FirstName = new BusinessString(first);
+			c.LastName = new BusinessString(last);
+			c.Phone = new Phone("555-0100");
+			return Save(c);
+		}
+
+		private static Product NewProduct(string code, decimal price)
+		{
+			Product p = BusinessRegistry.Factory.CreateEntity<Product>();
+			p.LookupCode = new BusinessString(code);
+			p.Description = new BusinessString("Mug " + code);
+			p.Price = new Price();
+			p.Price.Base = new BusinessMoney(price);
+			return Save(p);
+		}
+
+		public void Install()
+		{
+			Assert.IsType<RMSAppConnector>(GlobalRegistry.AppConnector);
+			Assert.IsType<CustomerMapper>(DBEntityMapper.GetMapper<Customer>());
+			Assert.IsType<ProductMapper>(DBEntityMapper.GetMapper<Product>());
+			Assert.True(GlobalRegistry.AppConnector.IsOptionSupported(AppConnectorGuids.OrderImportOptionGuid));
+			Assert.False(GlobalRegistry.AppConnector.IsOptionSupported(Guid.NewGuid()));
+			Assert.True(File.Exists(Path.Combine(MachineConfig.Current.ConnectorPath, "RMSEntityMaps.xml")));
+			Assert.Equal("1.0", VSFStatus.GetCurrent().CommonDBVersion);
+			Assert.Equal(50, Convert.ToInt32(Scalar("select count(*) from garlavex_StateInfo")));
+			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from sysobjects where xtype = 'P' and name = @p0", "garlavex_UpdateDataSyncTime")));
+			// The admin the admin host loads is the RMS one; a second install only updates the tables.
+			ModuleConfiguration module = GlobalRegistry.SolutionManifest.GetModuleConfig("RMS_Connector", VSFLayer.Connector);
+			Assert.IsType<ConnectorAdmin>(SolutionManifest.GetModuleAdminFromAssembly(module));
+			new ConnectorAdmin().InstallDatabase();
+			Assert.Equal(50, Convert.ToInt32(Scalar("select count(*) from garlavex_StateInfo")));
+		}
+
+		public void Customers()
+		{
+			Customer c = NewCustomer("Ada", "Lovelace");
+			Assert.False(BusinessId.IsNull(c.Id));
+			Assert.Matches("^00001[0-9]{7}$", c.AccountNumber.Value);   // store 1, then the next number
+			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from garlavex_Customer where RMSId = @p0", (int)c.Id)));
+
+			Customer loaded = BusinessRegistry.Factory.Load<Customer>(c.Id);
+			Assert.Equal("Lovelace", loaded.LastName.Value);
+			Assert.Equal(c.AccountNumber.Value, loaded.AccountNumber.Value);
+			loaded.FirstName = new BusinessString("Augusta");
+			Save(loaded);
+			Assert.Equal("Augusta", BusinessRegistry.Factory.Load<Customer>(c.Id).FirstName.Value);
+
+			CustomerMapper mapper = (CustomerMapper)c.EntityMapper;
+			DataSet found = mapper.Find("Augusta Lovelace", new string[] { "Id", "LastName" });
+			Assert.Contains(found.Tables[0].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["Id"]) == (int)c.Id);
+			Assert.Equal("TX", mapper.QueryStateInfoAbbreviationFromName("Texas"));
+			Assert.Null(mapper.QueryStateInfoNameFromAbbreviation("ZZ"));
+
+			Scalar("update garlavex_Customer set GarlavexId = 900 where RMSId = @p0", (int)c.Id);
+			Assert.Equal((int)c.Id, (int)mapper.CustomerLinkIdForGarlavexId(new BusinessId(900)));
+			Assert.Equal(900, (int)mapper.CustomerGarlavexIdForLinkId(c.Id));
+			Assert.Null(mapper.CustomerLinkIdForGarlavexId(new BusinessId(901)));
+
+			Assert.False(mapper.IsCustomerClubMember(c.Id));
+			Scalar("insert into garlavex_Club (Name) values ('Wine Club')");
+			Scalar("insert into garlavex_ClubMembership (ClubId, PartyId, Status) select Id, @p0, 0 from garlavex_Club", (int)c.Id);
+			Assert.True(mapper.IsCustomerClubMember(c.Id));
+			Assert.Equal(new string[] { "Wine Club" }, mapper.QueryActiveClubs(c.Id));
+		}
+
+		public void CustomerSync()
+		{
+			Customer c = NewCustomer("Grace", "Hopper");
+			DBEntityMapper mapper = c.EntityMapper;
+			DateTime central;
+			Assert.True(mapper.IsDataSyncNeeded(out central) > 0);
+			Assert.True(mapper.BeginDataSync(DataSyncType.Full, DateTime.Now) > 0);
+			Assert.NotNull(mapper.GetNextDataSyncEntity());
+			mapper.EndDataSync("Customer", new DateTime(2026, 1, 2));
+			Assert.Equal(0, mapper.IsDataSyncNeeded(out central));
+			Assert.Equal(new DateTime(2026, 1, 2), central);
+		}
+
+		public void Products()
+		{
+			Product p = NewProduct("RMS-100", 9.5m);
+			Product loaded = BusinessRegistry.Factory.Load<Product>(p.Id);
+			Assert.Equal("RMS-100", loaded.LookupCode.Value);
+			Assert.Equal(9.5m, (decimal)loaded.Price.Base);
+			Assert.Equal((int)p.Id, (int)((Product)p.EntityMapper.Search("LookupCode", "RMS-100")[0]).Id);
+			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from garlavex_Product where RMSId = @p0", (int)p.Id)));
+		}
+
+		public void RowTimestamps()
+		{
+			ReasonCode rc = BusinessRegistry.Factory.CreateEntity<ReasonCode>();
+			rc.Code = new BusinessString("RET");
+			rc.Description = new BusinessString("Returned");
+			rc.EntityMapper.Save(rc, true, EntitySaveType.Full);
+			long rowVersion = 0;   // a timestamp column reads as 8 bytes, most significant first
+			foreach (byte b in (byte[])Scalar("select DBTimeStamp from ReasonCode where ID = @p0", (int)rc.Id))
+				rowVersion = (rowVersion << 8) | b;
+			Assert.Equal(rowVersion, Convert.ToInt64(Scalar("select RowTimestamp from garlavex_ReasonCode where RMSId = @p0", (int)rc.Id)));
+
+			ShippingService ss = BusinessRegistry.Factory.CreateEntity<ShippingService>();
+			ss.Code = new BusinessString("UPS");
+			ss.Name = new BusinessString("Ground");
+			Save(ss);   // not a sync: the timestamp stays unset
+			Assert.Equal(DBNull.Value, Scalar("select RowTimestamp from garlavex_ShippingService where RMSId = @p0", (int)ss.Id));
+			Assert.Equal("Ground", BusinessRegistry.Factory.Load<ShippingService>(ss.Id).Name.Value);
+		}
+
+		public void RuleAssoc()
+		{
+			Customer c = NewCustomer("Alan", "Turing");
+			Product p = NewProduct("RMS-200", 3m);
+			CustomerRuleAssoc a = BusinessRegistry.Factory.CreateEntity<CustomerRuleAssoc>();
+			a.CustomerId = c.Id;
+			a.ProductId = p.Id;
+			a.QtyBalance = new BusinessQuantity(2);
+			Save(a);
+			CustomerRuleAssoc again = BusinessRegistry.Factory.CreateEntity<CustomerRuleAssoc>();
+			again.CustomerId = c.Id;
+			again.ProductId = p.Id;
+			again.QtyBalance = new BusinessQuantity(5);
+			Save(again);
+			Assert.Equal((int)a.Id, (int)again.Id);
+			DataSet balances = ((CustomerRuleAssocMapper)a.EntityMapper).GetActiveBalances(c.Id);
+			Assert.Equal(1, balances.Tables[0].Rows.Count);
+			Assert.Equal("RMS-200", balances.Tables[0].Rows[0]["LookupCode"]);
+			Assert.Equal(5.0, Convert.ToDouble(balances.Tables[0].Rows[0]["QtyBalance"]));
+			Assert.Throws<ArgumentException>(() => Save(BusinessRegistry.Factory.CreateEntity<CustomerRuleAssoc>()));
+		}
+
+		public void SyncQueue()
+		{
+			EntitySyncQueue due = BusinessRegistry.Factory.CreateEntity<EntitySyncQueue>();
+			due.Name = new BusinessString("Customer");
+			due.NextAttempt = new BusinessDateTime(DateTime.Now.AddMinutes(-5));
+			Save(due);
+			EntitySyncQueue later = BusinessRegistry.Factory.CreateEntity<EntitySyncQueue>();
+			later.Name = new BusinessString("Customer");
+			later.NextAttempt = new BusinessDateTime(DateTime.Now.AddHours(1));
+			Save(later);
+			var ready = due.Query.GetReadyOps();
+			Assert.Contains(ready, q => (int)q.Id == (int)due.Id);
+			Assert.DoesNotContain(ready, q => (int)q.Id == (int)later.Id);
+		}
+	}
+}
