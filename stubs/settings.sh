@@ -21,4 +21,6 @@ config.CentralProtocol = GARLAVEX.RetailFramework.CentralProtocol.http;
 config.ProxyType = GARLAVEX.RetailFramework.ProxyType.None;
 config.SaveSettings();
 "
+# The broker's profile as central would hand it out, unless one is there already.
+[ -f "$folder/Machine/Config/BrokerProfile.xml" ] || cp "$here/../001_GARLAVEXStoreConnector/Config/BrokerProfile.xml" "$folder/Machine/Config/"
 echo "Folder=$folder ConnectorName=$connector"

@@ -26,7 +26,9 @@ namespace GARLAVEX.AppConnectors.RMS
         /// <returns>The transaction that contains the sales order if found, null otherwise.</returns>
         public SalesTransaction GetSalesOrderTransactionFromOrderId(BusinessId orderId)
         {
-            using (DataAccess da = new DataAccess(DbTransactionScope.RequiresNew))
+            // Ambient: SalesOrderMapper posts the transaction and looks it up again inside its own
+            // database transaction, which a new connection would not see.
+            using (DataAccess da = new DataAccess(DbTransactionScope.Ambient))
             {
                 DataSet ds = da.ExecuteDataSet(
                     string.Format("SELECT TransactionNumber FROM [TRANSACTION] WHERE RecallType = 4 AND RecallId = {0}",

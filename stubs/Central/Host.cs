@@ -27,11 +27,22 @@ namespace GARLAVEX.Stubs.Central
                 return 2;
             }
             string root = Path.GetDirectoryName(Path.GetDirectoryName(typeof(Host).Assembly.Location));
-            var host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), AppPath, root);
             var list = new List<string>();
             foreach (var kv in o) { list.Add(kv.Key); list.Add(kv.Value); }
-            host.Run(list.ToArray());
-            return 0;
+            while (true)
+            {
+                // ASP.NET unloads the application when a file in bin/ changes (a rebuild); start it again.
+                try
+                {
+                    var host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), AppPath, root);
+                    host.Run(list.ToArray());
+                    return 0;
+                }
+                catch (AppDomainUnloadedException)
+                {
+                    Console.WriteLine("application unloaded; starting it again");
+                }
+            }
         }
 
         public void Run(string[] options)

@@ -76,3 +76,43 @@ INSERT INTO [Store] (Name, StoreCode) VALUES ('Main Street', 'S01')
 -- RMS connector (005): the columns its table library (RMSTables.xml) verifies and its maps use.
 ALTER TABLE [ReasonCode] ADD Code nvarchar(17) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT(''), Type int NOT NULL DEFAULT(0)
 ALTER TABLE [ShippingService] ADD Code nvarchar(17) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT('')
+-- RMS connector (005), its posting of sales orders and its other maps (RMSEntityMaps.xml).
+ALTER TABLE [Customer] ADD TotalSales money NOT NULL DEFAULT(0), TotalSavings money NOT NULL DEFAULT(0), TotalVisits int NOT NULL DEFAULT(0),
+    LastVisit datetime NULL, AccountBalance money NOT NULL DEFAULT(0), SalesRepID int NOT NULL DEFAULT(0)
+ALTER TABLE [Item] ADD LastSold datetime NULL, SupplierID int NOT NULL DEFAULT(0)
+ALTER TABLE [ItemClass] ADD ItemLookupCode nvarchar(25) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT(''),
+    Dimensions int NOT NULL DEFAULT(0)
+ALTER TABLE [ItemClassComponent] ADD ItemClassID int NOT NULL DEFAULT(0), ItemID int NOT NULL DEFAULT(0)
+ALTER TABLE [Order] ADD StoreID int NOT NULL DEFAULT(0), Time datetime NULL, Comment nvarchar(255) NOT NULL DEFAULT(''),
+    CustomerID int NOT NULL DEFAULT(0), ShipToID int NOT NULL DEFAULT(0), Deposit money NOT NULL DEFAULT(0), Tax money NOT NULL DEFAULT(0),
+    Total money NOT NULL DEFAULT(0), Taxable bit NOT NULL DEFAULT(0), ReferenceNumber nvarchar(50) NOT NULL DEFAULT(''),
+    ShippingChargeOnOrder money NOT NULL DEFAULT(0), ShippingServiceID int NOT NULL DEFAULT(0), Closed bit NOT NULL DEFAULT(0)
+ALTER TABLE [OrderEntry] ADD Cost money NOT NULL DEFAULT(0), FullPrice money NOT NULL DEFAULT(0), PriceSource int NOT NULL DEFAULT(0),
+    Price money NOT NULL DEFAULT(0), QuantityRTD float NOT NULL DEFAULT(0), Taxable bit NOT NULL DEFAULT(0),
+    Description nvarchar(30) NOT NULL DEFAULT(''), Comment nvarchar(255) NOT NULL DEFAULT('')
+ALTER TABLE [Transaction] ADD StoreID int NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0), Time datetime NULL,
+    CustomerID int NOT NULL DEFAULT(0), CashierID int NOT NULL DEFAULT(0), ShipToID int NOT NULL DEFAULT(0), Total money NOT NULL DEFAULT(0),
+    SalesTax money NOT NULL DEFAULT(0), Comment nvarchar(255) NOT NULL DEFAULT(''), ReferenceNumber nvarchar(50) NOT NULL DEFAULT(''),
+    Status int NOT NULL DEFAULT(0)
+ALTER TABLE [TransactionEntry] ADD StoreID int NOT NULL DEFAULT(0), ItemID int NOT NULL DEFAULT(0), Price money NOT NULL DEFAULT(0),
+    FullPrice money NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0), Quantity float NOT NULL DEFAULT(0), SalesTax money NOT NULL DEFAULT(0),
+    Taxable bit NOT NULL DEFAULT(0), PriceSource int NOT NULL DEFAULT(0), Comment nvarchar(255) NOT NULL DEFAULT(''),
+    DiscountReasonCodeID int NOT NULL DEFAULT(0)
+ALTER TABLE [TenderEntry] ADD StoreID int NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0), OrderHistoryID int NOT NULL DEFAULT(0),
+    TenderID int NOT NULL DEFAULT(0), Description nvarchar(25) NOT NULL DEFAULT(''), Amount money NOT NULL DEFAULT(0),
+    AmountForeign money NOT NULL DEFAULT(0)
+ALTER TABLE [TaxEntry] ADD StoreID int NOT NULL DEFAULT(0), TaxID int NOT NULL DEFAULT(0), TransactionEntryID int NOT NULL DEFAULT(0),
+    Tax money NOT NULL DEFAULT(0), TaxableAmount money NOT NULL DEFAULT(0)
+ALTER TABLE [TaxTotals] ADD Tax money NOT NULL DEFAULT(0)
+ALTER TABLE [TenderTotals] ADD Count int NOT NULL DEFAULT(0), Shift money NOT NULL DEFAULT(0), ShiftForeign money NOT NULL DEFAULT(0)
+CREATE TABLE [dbo].[Batch] (BatchNumber int IDENTITY(1,1) NOT NULL PRIMARY KEY, StoreID int NOT NULL DEFAULT(0), RegisterID int NOT NULL DEFAULT(0),
+    Status int NOT NULL DEFAULT(0), OpeningTime datetime NULL, Sales money NOT NULL DEFAULT(0), Returns money NOT NULL DEFAULT(0),
+    Tax money NOT NULL DEFAULT(0), SalesPlusTax money NOT NULL DEFAULT(0), Discounts money NOT NULL DEFAULT(0),
+    CostOfGoods money NOT NULL DEFAULT(0), TotalTendered money NOT NULL DEFAULT(0), CustomerCount int NOT NULL DEFAULT(0))
+ALTER TABLE [Shipping] ADD ShippingServiceID int NOT NULL DEFAULT(0), Name nvarchar(50) NOT NULL DEFAULT(''), Company nvarchar(50) NOT NULL DEFAULT(''),
+    Carrier nvarchar(50) NOT NULL DEFAULT(''), Service nvarchar(50) NOT NULL DEFAULT(''), Charge money NOT NULL DEFAULT(0), DateShipped datetime NULL
+CREATE TABLE [dbo].[PhysicalInventory] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, Code nvarchar(17) NOT NULL DEFAULT(''),
+    Description nvarchar(30) NOT NULL DEFAULT(''), OpenTime datetime NULL, CloseTime datetime NULL, Status int NOT NULL DEFAULT(0))
+CREATE TABLE [dbo].[PhysicalInventoryEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, PhysicalInventoryID int NOT NULL DEFAULT(0),
+    ItemID int NOT NULL DEFAULT(0), QuantityCounted float NOT NULL DEFAULT(0), Price money NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0),
+    BinLocation nvarchar(20) NOT NULL DEFAULT(''), LastUpdated datetime NULL)

@@ -40,6 +40,12 @@ namespace GARLAVEX.Tests
 		[Fact] public void ReasonCodeAndShippingServiceTakeTheRowTimestampOnSync() { Run("RowTimestamps"); }
 		[Fact] public void CustomerRuleAssocUpdatesTheExistingPairAndListsBalances() { Run("RuleAssoc"); }
 		[Fact] public void EntitySyncQueueReturnsOnlyDueOperations() { Run("SyncQueue"); }
+		[Fact] public void PurchaseOrderAndLinesAreFoundByStatusItemAndLookupCode() { Run("PurchaseOrders"); }
+		[Fact] public void PhysicalInventoryAndEntriesAreFoundOpenAndByProduct() { Run("PhysicalInventories"); }
+		[Fact] public void DiscountRulesListPosRulesAndTheirProducts() { Run("Discounts"); }
+		[Fact] public void ProductClassVariantsGoWithTheClassOrTheProduct() { Run("Variants"); }
+		[Fact] public void MembershipDeletionRecordsTheMember() { Run("Memberships"); }
+		[Fact] public void PaidSalesOrderIsPostedAtTheChannelsRegister() { Run("SalesOrderPosting"); }
 	}
 
 	/// <summary>The RMS scenarios, run inside the "rms" domain; Run returns the failure text or null.</summary>
@@ -256,6 +262,158 @@ namespace GARLAVEX.Tests
 			var ready = due.Query.GetReadyOps();
 			Assert.Contains(ready, q => (int)q.Id == (int)due.Id);
 			Assert.DoesNotContain(ready, q => (int)q.Id == (int)later.Id);
+		}
+
+		public void PurchaseOrders()
+		{
+			Product p = NewProduct("RMS-300", 4m);
+			PurchaseOrder po = BusinessRegistry.Factory.CreateEntity<PurchaseOrder>();
+			po.PONumber = new BusinessString("PO-1");
+			po.POStatus = PurchaseOrder.Status.Partial;
+			Save(po);
+			PurchaseOrderLine line = BusinessRegistry.Factory.CreateEntity<PurchaseOrderLine>();
+			line.PurchaseOrderId = po.Id;
+			line.ItemId = p.Id;
+			line.Price = new BusinessMoney(4m);
+			line.Ordered = 5;
+			line.ReceivedToDate = 3;
+			Save(line);
+			PurchaseOrderMapper mapper = (PurchaseOrderMapper)po.EntityMapper;
+			Assert.Contains(mapper.QueryOpenPurchaseOrders(new[] { "Id" }).Tables[0].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["Id"]) == (int)po.Id);
+			Assert.Empty(mapper.QueryClosedPurchaseOrders(new[] { "Id" }, "Id").Tables[0].Rows);
+			Assert.Equal(12m, Convert.ToDecimal(mapper.QueryPurchaseOrderData(new[] { "Price" }, po.Id, 0).Tables[0].Rows[0]["Price"]));
+			PurchaseOrderLineMapper lines = (PurchaseOrderLineMapper)line.EntityMapper;
+			Assert.Single(lines.QueryLinesForPurchaseOrderId(po.Id));
+			Assert.Equal((int)line.Id, (int)lines.QueryPurchaseOrderLineFromLookupCode(po.Id, new BusinessString("RMS-300")).Id);
+			Assert.Null(lines.QueryPurchaseOrderLineFromItemId(po.Id, new BusinessId(99999)));
+		}
+
+		public void PhysicalInventories()
+		{
+			Product p = NewProduct("RMS-400", 2m);
+			PhysicalInventory open = BusinessRegistry.Factory.CreateEntity<PhysicalInventory>();
+			open.Reference = new BusinessString("PI-OPEN");
+			open.InventoryStatus = PhysicalInventory.Status.Open;
+			Save(open);
+			PhysicalInventory closed = BusinessRegistry.Factory.CreateEntity<PhysicalInventory>();
+			closed.Reference = new BusinessString("PI-DONE");
+			closed.InventoryStatus = PhysicalInventory.Status.Closed;
+			Save(closed);
+			PhysicalInventoryEntry entry = BusinessRegistry.Factory.CreateEntity<PhysicalInventoryEntry>();
+			entry.PhysicalInventoryId = open.Id;
+			entry.ProductId = p.Id;
+			entry.QuantityCounted = 7;
+			Save(entry);
+			DataSet opened = ((PhysicalInventoryMapper)open.EntityMapper).QueryOpenPhysicalInventories(new[] { "Id" }, 0, 0);
+			Assert.Contains(opened.Tables[0].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["Id"]) == (int)open.Id);
+			Assert.DoesNotContain(opened.Tables[0].Rows.Cast<DataRow>(), r => Convert.ToInt32(r["Id"]) == (int)closed.Id);
+			PhysicalInventoryEntryMapper entries = (PhysicalInventoryEntryMapper)entry.EntityMapper;
+			Assert.Equal(1, entries.QueryEntryCountForPhysicalInventoryId(open.Id));
+			Assert.Equal(7, ((PhysicalInventoryEntry)entries.QueryEntriesForPhysicalInventoryId(open.Id)[0]).QuantityCounted);
+			Assert.Equal((int)entry.Id, (int)entries.QueryPhysicalInventoryEntryFromLookupCode(open.Id, new BusinessString("RMS-400")).Id);
+			Assert.Null(entries.QueryPhysicalInventoryEntryFromLookupCode(closed.Id, new BusinessString("RMS-400")));
+		}
+
+		public void Discounts()
+		{
+			Customer c = NewCustomer("Ida", "Rhodes");
+			Product p = NewProduct("RMS-500", 8m);
+			DiscountRule rule = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
+			rule.Name = new BusinessString("Ten off");
+			rule.ChannelFilter = ChannelType.POS;
+			rule.Products.Add(new ProductDiscountAssoc(null, p.Id));
+			Save(rule);
+			DiscountRule web = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
+			web.ChannelFilter = ChannelType.WebStore;
+			Save(web);
+			DiscountRuleMapper mapper = (DiscountRuleMapper)rule.EntityMapper;
+			Assert.Equal(new[] { (int)rule.Id }, mapper.GetDiscounts(true).Cast<DiscountRule>().Select(r => (int)r.Id).ToArray());
+			Assert.Equal(new[] { (int)rule.Id }, mapper.GetDiscounts(c.Id, true).Cast<DiscountRule>().Select(r => (int)r.Id).ToArray());
+			Assert.Equal("Ten off", BusinessRegistry.Factory.Load<DiscountRule>(rule.Id).Name.Value);
+			DataRow product = mapper.GetDiscountRuleProducts(rule.Id, new[] { "Id", "LookupCode", "Name" }, "LookupCode").Tables[0].Rows[0];
+			Assert.Equal("RMS-500", product["LookupCode"]);
+		}
+
+		public void Variants()
+		{
+			ProductClass pc = BusinessRegistry.Factory.CreateEntity<ProductClass>();
+			pc.LookupCode = new BusinessString("SHIRT");
+			pc.EntityMapper.Save(pc, true, EntitySaveType.Full);
+			Assert.NotEqual(DBNull.Value, Scalar("select RowTimeStamp from garlavex_ProductClass where RMSId = @p0", (int)pc.Id));
+			Product small = NewProduct("SHIRT-S", 10m), large = NewProduct("SHIRT-L", 10m);
+			foreach (Product p in new[] { small, large })
+			{
+				ProductVariant v = BusinessRegistry.Factory.CreateEntity<ProductVariant>();
+				v.ProductClassRemoteId = (int)pc.Id;
+				v.ProductRemoteId = (int)p.Id;
+				v.EntityMapper.Save(v, true, EntitySaveType.Full);
+			}
+			Assert.Equal(2, Convert.ToInt32(Scalar("select count(*) from garlavex_ProductVariant where RowTimeStamp is not null")));
+			small.EntityMapper.DeleteEntity(small, false);   // a product goes with its variant
+			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from ItemClassComponent where ItemClassID = @p0", (int)pc.Id)));
+			Assert.Null(BusinessRegistry.Factory.Load<Product>(small.Id));
+			pc.EntityMapper.DeleteEntity(pc, false);   // a class goes with all its variants
+			Assert.Equal(0, Convert.ToInt32(Scalar("select count(*) from ItemClassComponent where ItemClassID = @p0", (int)pc.Id)));
+			Assert.NotNull(BusinessRegistry.Factory.Load<Product>(large.Id));
+		}
+
+		public void Memberships()
+		{
+			Customer c = NewCustomer("Hedy", "Lamarr");
+			ClubMembership m = BusinessRegistry.Factory.CreateEntity<ClubMembership>();
+			m.PartyId = c.Id;
+			m.ClubId = new BusinessId(7);
+			Save(m);
+			Assert.Equal(7, (int)((ClubMembership)m.EntityMapper.Search("PartyId", (int)c.Id)[0]).ClubId);
+			m.EntityMapper.DeleteEntity(m, true);
+			Assert.Null(BusinessRegistry.Factory.Load<ClubMembership>(m.Id));
+			Assert.Equal(c.GlobalId.Value, Scalar("select MemberGlobalId from garlavex_DeletedEntity where GroupId = 7"));
+		}
+
+		public void SalesOrderPosting()
+		{
+			int register = Convert.ToInt32(Scalar("insert into Register (CurrentBatchNumber) values (0); select @@IDENTITY"));
+			int cashier = Convert.ToInt32(Scalar("insert into Cashier (Number) values ('9'); select @@IDENTITY"));
+			int tender = Convert.ToInt32(Scalar("insert into Tender (Description, Code) values ('Visa', 'VI'); select @@IDENTITY"));
+			MachineConfig.Current.RegisterId[(int)SalesChannel.WebStore] = register;
+			MachineConfig.Current.CashierId[(int)SalesChannel.WebStore] = cashier;
+			MachineConfig.Current.DepleteInventory[(int)SalesChannel.WebStore] = true;
+			Customer c = NewCustomer("Mary", "Somerville");
+			Product p = NewProduct("RMS-600", 5m);
+			Scalar("update Item set Quantity = 10 where ID = @p0", (int)p.Id);
+
+			SalesOrder order = BusinessRegistry.Factory.CreateEntity<SalesOrder>();
+			order.SalesChannel = SalesChannel.WebStore;
+			order.PaymentStatus = PaymentStatus.PaidInFull;
+			order.CustomerId = c.Id;
+			order.Subtotal = new BusinessMoney(10m);
+			order.Tax = new BusinessMoney(0m);
+			OrderLine line = BusinessRegistry.Factory.CreateEntity<OrderLine>();
+			line.ProductId = p.Id;
+			line.QuantityOrdered = new BusinessQuantity(2);
+			line.Price = line.FullPrice = new BusinessMoney(5m);
+			order.OrderLines.Add(line);
+			TenderEntry payment = BusinessRegistry.Factory.CreateEntity<TenderEntry>();
+			payment.TenderId = new BusinessId(tender);
+			payment.AmountIn = new BusinessMoney(10m);
+			payment.Captured = true;
+			order.TenderEntries.Add(payment);
+			Save(order);
+
+			SalesTransaction trx = BusinessRegistry.Factory.CreateEntity<SalesTransaction>().Query.GetSalesOrderTransactionFromOrderId(order.Id);
+			Assert.Equal(cashier, (int)trx.CashierId);
+			Assert.Equal((int)c.Id, (int)trx.CustomerId);
+			Assert.Equal(10m, (decimal)trx.SalesTotal);
+			Assert.Equal(Convert.ToInt32(Scalar("select CurrentBatchNumber from Register where ID = @p0", register)), (int)trx.BatchId);
+			Assert.Equal(register, Convert.ToInt32(Scalar("select RegisterID from Batch where BatchNumber = @p0", (int)trx.BatchId)));
+			Assert.Equal(2.0, Convert.ToDouble(Scalar("select Quantity from TransactionEntry where TransactionNumber = @p0 and ItemID = @p1", (int)trx.Id, (int)p.Id)));
+			Assert.Equal(10m, Convert.ToDecimal(Scalar("select Amount from TenderEntry where TransactionNumber = @p0 and TenderID = @p1", (int)trx.Id, tender)));
+			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from Journal where ReferenceID = @p0 and CashierID = @p1", (int)trx.Id, cashier)));
+			Assert.Equal(8.0, BusinessRegistry.Factory.Load<Product>(p.Id).Quantity);   // inventory depleted
+			Assert.Equal(1, BusinessRegistry.Factory.Load<Customer>(c.Id).TotalVisits);
+			SalesOrder loaded = BusinessRegistry.Factory.Load<SalesOrder>(order.Id);
+			Assert.True(loaded.Closed);
+			Assert.Equal(2.0, (double)((OrderLine)Assert.Single(loaded.OrderLines)).QuantityReceived);
 		}
 	}
 }

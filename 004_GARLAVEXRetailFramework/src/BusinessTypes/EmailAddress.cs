@@ -13,7 +13,7 @@ namespace GARLAVEX.RetailFramework.BusinessTypes
 		}
 
 		[System.Diagnostics.DebuggerStepThrough]
-		public EmailAddress(EmailAddress address):base( address.Value)
+		public EmailAddress(EmailAddress address):base( address == null ? null : address.Value)
 		{
 		}
 	}
