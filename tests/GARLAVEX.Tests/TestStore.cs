@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using GARLAVEX.AppConnectors.RMS;
 using GARLAVEX.RetailFramework;
 
 namespace GARLAVEX.Tests
@@ -14,8 +15,29 @@ namespace GARLAVEX.Tests
 	{
 		public const string Root = "SOFTWARE\\BeldaVex";
 		public const string Database = "GarlavexTest";
+		public static readonly string Stubs = Environment.GetEnvironmentVariable("GARLAVEX_STUBS") ?? "/tmp/garlavex-stubs";
+		public static readonly string CentralData = Path.Combine(Stubs, "central");
 		private static readonly object sync = new object();
 		private static string folder;
+		private static bool installed;
+
+		/// <summary>
+		/// The store database with the RMS connector's libraries and tables, installed once per
+		/// run through the connector's own install path (without its DatabaseUI).
+		/// </summary>
+		public static void InstallRms()
+		{
+			lock (sync)
+			{
+				if (Folder != null && !installed && GlobalRegistry.SolutionManifest.ConnectorModules.Count == 0)
+				{
+					RMSAppConnector.InstallLibraries();
+					GlobalRegistry.SolutionManifest.AddModule("RMS_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(RMSAppConnector).Assembly, null, null);
+					new ConnectorAdmin().InstallDatabase();
+				}
+				installed = true;
+			}
+		}
 
 		public static string Folder
 		{

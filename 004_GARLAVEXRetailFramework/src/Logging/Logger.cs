@@ -33,7 +33,7 @@ namespace GARLAVEX.RetailFramework.Logging
 			{
 				return;
 			}
-			Write(LogEventType.Trace, category, context, Format(format, args));
+			Write(LogEventType.Trace, category, ref context, ref format, ref args);
 		}
 
 		public static void LogTrace(LogCategory category, string context, string format, params object[] args)
@@ -53,7 +53,7 @@ namespace GARLAVEX.RetailFramework.Logging
 
 		public static void LogNotice(LogCategory category, string context, string format, params object[] args)
 		{
-			Write(LogEventType.Information, category, context, Format(format, args));
+			Write(LogEventType.Information, category, ref context, ref format, ref args);
 		}
 
 		public static void LogWarning(LogCategory category, string message)
@@ -63,7 +63,7 @@ namespace GARLAVEX.RetailFramework.Logging
 
 		public static void LogWarning(LogCategory category, string context, string format, params object[] args)
 		{
-			Write(LogEventType.Warning, category, context, Format(format, args));
+			Write(LogEventType.Warning, category, ref context, ref format, ref args);
 		}
 
 		public static void LogError(LogCategory category, string message)
@@ -73,7 +73,7 @@ namespace GARLAVEX.RetailFramework.Logging
 
 		public static void LogError(LogCategory category, string context, string format, params object[] args)
 		{
-			Write(LogEventType.Error, category, context, Format(format, args));
+			Write(LogEventType.Error, category, ref context, ref format, ref args);
 		}
 
 		public static void LogException(LogCategory category, Exception ex, string context)
@@ -94,6 +94,27 @@ namespace GARLAVEX.RetailFramework.Logging
 		public static void LogEvent(LogEventType eventType, string context, Exception ex)
 		{
 			Write(eventType, LogCategory.Logging, context, Convert.ToString(ex));
+		}
+
+		/// <summary>
+		/// Some callers pass a format and its values without a context: a "context" holding {0}
+		/// is taken as the format, and what follows it as the values.
+		/// </summary>
+		private static void Write(LogEventType eventType, LogCategory category, ref string context, ref string format, ref object[] args)
+		{
+			if (context != null && context.Contains("{0}"))
+			{
+				object[] values = new object[(args == null ? 0 : args.Length) + 1];
+				values[0] = format;
+				if (args != null)
+				{
+					args.CopyTo(values, 1);
+				}
+				args = values;
+				format = context;
+				context = String.Empty;
+			}
+			Write(eventType, category, context, Format(format, args));
 		}
 
 		private static string Format(string format, object[] args)

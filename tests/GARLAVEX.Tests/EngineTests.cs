@@ -1,0 +1,140 @@
+using System;
+using System.Data;
+using System.IO;
+using GARLAVEX.RetailFramework;
+using GARLAVEX.RetailFramework.BusinessTypes;
+using GARLAVEX.RetailFramework.DB;
+using GARLAVEX.RetailFramework.Entities;
+using GARLAVEX.RetailFramework.Synchronization;
+using GARLAVEX.StoreConnector;
+using Xunit;
+
+namespace GARLAVEX.Tests
+{
+	/// <summary>
+	/// The broker engine's passes against the stand-ins (bash stubs/start.sh): the store database
+	/// with the RMS connector installed, the central stand-in and the FTP server.
+	/// </summary>
+	public class EngineTests
+	{
+		private static BrokerEngine engine;
+
+		private static BrokerEngine Engine
+		{
+			get
+			{
+				if (engine == null)
+				{
+					TestStore.InstallRms();
+					string profile = Path.Combine(MachineConfig.Current.MachineConfigPath, BrokerProfile.BrokerFile);
+					if (!File.Exists(profile))
+					{
+						File.Copy(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), BrokerProfile.BrokerFile), profile);
+					}
+					engine = new BrokerEngine();
+				}
+				return engine;
+			}
+		}
+
+		/// <summary>Runs forced passes until the condition holds, at most 12.</summary>
+		private static bool RunUntil(Func<bool> done)
+		{
+			for (int i = 0; i < 12; i++)
+			{
+				Engine.WakeOnNextExecute = true;
+				Engine.Execute();
+				if (done())
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static object Scalar(string sql, string value)
+		{
+			using (DataAccess da = new DataAccess())
+			{
+				object result = da.ExecuteScalar(sql, DataAccess.CreateParameter("@p", SqlDbType.NVarChar, value));
+				da.Complete();
+				return result;
+			}
+		}
+
+		private static void Request(string name)
+		{
+			string folder = Path.Combine(TestStore.CentralData, "requests");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, VSFStatus.GetCurrent().BrokerId.ToString()), name);
+		}
+
+		[Fact]
+		public void OnePassRegistersWithCentralAndStoresTheBrokerId()
+		{
+			Engine.WakeOnNextExecute = true;
+			Engine.Execute();
+			VSFStatus status = VSFStatus.GetCurrent();
+			Assert.True(status.BrokerId > 0);
+			Assert.Equal(status.BrokerId, Engine.BrokerId);
+			Assert.False(String.IsNullOrEmpty(status.BrokerKey));
+		}
+
+		[Fact]
+		public void CustomerFileAtCentralEndsInThePointOfSaleCustomerTable()
+		{
+			string last = "Lovelace" + DateTime.Now.Ticks.ToString().Substring(10);
+			Customer customer = BusinessRegistry.Factory.CreateEntity<Customer>();
+			customer.FirstName = new BusinessString("Ada");
+			customer.LastName = new BusinessString(last);
+			customer.GarlavexId = new BusinessId(70000 + DateTime.Now.Millisecond);
+			customer.GlobalId = new BusinessString("C." + last);
+			string outbox = Path.Combine(TestStore.CentralData, "outbox");
+			Directory.CreateDirectory(outbox);
+			string file = Path.Combine(outbox, "Customer.xml");
+			using (StreamWriter writer = new StreamWriter(file + ".tmp"))
+			{
+				CustomerDTO dto = new CustomerDTO(DTOPurpose.Payload);
+				dto.BeginSerialization(writer, TimeSpan.Zero, null);
+				dto.SerializeObject(customer);
+				dto.EndSerialization();
+			}
+			File.Move(file + ".tmp", file);
+
+			Assert.True(RunUntil(() => Convert.ToInt32(Scalar("select count(*) from Customer where LastName = @p", last)) == 1));
+			Assert.Equal(customer.GarlavexId.Value, Convert.ToInt32(Scalar(
+				"select g.GarlavexId from garlavex_Customer g join Customer c on c.ID = g.RMSId where c.LastName = @p", last)));
+		}
+
+		[Fact]
+		public void ProductSavedInTheStoreIsUploadedAndGetsItsCentralId()
+		{
+			Assert.NotNull(Engine);
+			Product product = BusinessRegistry.Factory.CreateEntity<Product>();
+			product.LookupCode = new BusinessString("ENG-" + DateTime.Now.Ticks.ToString().Substring(10));
+			product.Description = new BusinessString("Teapot");
+			product.Price = new Price();
+			product.Price.Base = new BusinessMoney(12m);
+			product.EntityMapper.Save(product);
+
+			Assert.True(RunUntil(() => !BusinessId.NullId(BusinessRegistry.Factory.Load<Product>(product.Id).GarlavexId)));
+			int centralId = BusinessRegistry.Factory.Load<Product>(product.Id).GarlavexId.Value;
+			Assert.True(File.Exists(Path.Combine(Path.Combine(Path.Combine(TestStore.CentralData, "entities"), "ProductItem"), centralId + ".xml")));
+		}
+
+		[Fact]
+		public void QueuedControlRequestsAreObeyed()
+		{
+			Assert.True(RunUntil(() => Engine.BrokerId > 0));
+			Request("SleepMode");
+			Assert.True(RunUntil(() => MachineConfig.Current.SleepMode));
+			Request("WakeMode");
+			Assert.True(RunUntil(() => !MachineConfig.Current.SleepMode));
+
+			// ImportDB: the store database is backed up and the backup uploaded to central's FTP.
+			Request("ImportDB");
+			string backup = string.Format("DbBackup_{0}.bck", GlobalRegistry.SiteId);
+			Assert.True(RunUntil(() => Directory.GetFiles(Path.Combine(TestStore.Stubs, "ftp"), backup, SearchOption.AllDirectories).Length > 0));
+		}
+	}
+}
