@@ -18,25 +18,11 @@ namespace GARLAVEX.Tests
 	/// </summary>
 	public class ServicesTests
 	{
-		static readonly string CentralData = Path.Combine(Environment.GetEnvironmentVariable("GARLAVEX_STUBS") ?? "/tmp/garlavex-stubs", "central");
+		static readonly string CentralData = TestStore.CentralData;
 
-		private static bool installed;
-
-		/// <summary>The suite's store: the RMS connector's libraries and tables, installed once per run.</summary>
 		public ServicesTests()
 		{
-			Assert.NotNull(TestStore.Folder);
-			lock (typeof(ServicesTests))
-			{
-				if (installed) return;
-				if (GlobalRegistry.SolutionManifest.ConnectorModules.Count == 0)
-				{
-					RMSAppConnector.InstallLibraries();
-					GlobalRegistry.SolutionManifest.AddModule("RMS_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(RMSAppConnector).Assembly, null, null);
-					new ConnectorAdmin().InstallDatabase();
-				}
-				installed = true;
-			}
+			TestStore.InstallRms();
 		}
 
 		static string Unique() { return DateTime.Now.Ticks.ToString().Substring(6); }
@@ -350,10 +336,20 @@ namespace GARLAVEX.Tests
 		[Fact]
 		public void WebStoreOrderIsCapturedAtCentral()
 		{
+			// Order Import Settings: the store's register and cashier (seeded) take each channel's orders;
+			// these orders' lines name no stocked item, so no inventory is committed.
+			MachineConfig config = MachineConfig.Current;
+			config.WebStoreRegisterId = config.PosRegisterId = 1;
+			config.WebStoreCashierId = config.PosCashierId = 1;
+			config.WebStoreDepleteInventory = config.PosDepleteInventory = false;
+			config.SaveSettings();
 			SalesOrder order = NewOrder("Mug");
+			order.SalesChannel = SalesChannel.WebStore;
+			order.PaymentStatus = PaymentStatus.OnOrder;
 			order.GarlavexId = new BusinessId(4242);
 			order.EntityMapper.Save(order);
 			SalesOrder local = NewOrder("Cup");
+			local.PaymentStatus = PaymentStatus.OnOrder;
 			local.EntityMapper.Save(local);
 			EventContext context = new EventContext();
 			context.Dictionary["OrderId"] = (int)order.Id;
