@@ -24,13 +24,7 @@ namespace GARLAVEX.Tests
 
 		private static void Run(string scenario)
 		{
-			if (domain == null)
-			{
-				AppDomain d = AppDomain.CreateDomain("hq", null, AppDomain.CurrentDomain.SetupInformation);
-				domain = (HqDomain)d.CreateInstanceAndUnwrap(typeof(HqDomain).Assembly.FullName, typeof(HqDomain).FullName);
-			}
-			string error = domain.Run(scenario);
-			Assert.True(error == null, error);
+			ConnectorDomain.Run(ref domain, scenario);
 		}
 
 		[Fact] public void InstallsTheDatabaseAndTheFrameworkLoadsTheHqConnector() { Run("Install"); }
@@ -45,80 +39,14 @@ namespace GARLAVEX.Tests
 		[Fact] public void OrderStatusMapReadsRecalledTransactions() { Run("OrderStatus"); }
 	}
 
-	/// <summary>The HQ scenarios, run inside the "hq" domain; Run returns the failure text or null.</summary>
-	public class HqDomain : MarshalByRefObject
+	/// <summary>The HQ scenarios, run inside a domain of their own.</summary>
+	public class HqDomain : ConnectorDomain
 	{
-		public HqDomain()
+		public HqDomain() : base("HQ")
 		{
-			string root = TestStore.Root;
-			string folder = Path.Combine(Path.GetTempPath(), "garlavex-hq-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			Directory.CreateDirectory(Path.Combine(Path.Combine(folder, "Machine"), "Config"));
-			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(root + "\\Settings");
-			string oldFolder = RetailFramework.Registry.GetStringKey(root, "Settings", "Folder", "");
-			string oldConnector = RetailFramework.Registry.GetStringKey(root, "Settings", "ConnectorName", "");
-			RetailFramework.Registry.SetStringKey(root, "Settings", "Folder", folder);
-			RetailFramework.Registry.SetStringKey(root, "Settings", "ConnectorName", "HQ");
-			try
-			{
-				// MachineConfig keeps both settings once read; the rest of the suite gets its own back.
-				Assert.Equal(Path.Combine(Path.Combine(folder, "Connectors"), "HQ"), MachineConfig.Current.ConnectorPath);
-			}
-			finally
-			{
-				RetailFramework.Registry.SetStringKey(root, "Settings", "Folder", oldFolder);
-				RetailFramework.Registry.SetStringKey(root, "Settings", "ConnectorName", oldConnector);
-			}
-			DatabaseConfig db = MachineConfig.Current.DatabaseConfig;
-			db.Server = "127.0.0.1,14330";
-			db.Database = "GarlavexHQ" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			db.Username = "sa";
-			db.Password = "Garlavex1!";
-			db.IntegratedSecurity = false;
-
 			HQAppConnector.InstallLibraries();
 			GlobalRegistry.SolutionManifest.AddModule("HQ_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(HQAppConnector).Assembly, null, null);
 			new ConnectorAdmin().InstallDatabase();
-		}
-
-		public string Run(string scenario)
-		{
-			try
-			{
-				GetType().GetMethod(scenario).Invoke(this, null);
-				return null;
-			}
-			catch (TargetInvocationException e)
-			{
-				return e.InnerException.ToString();
-			}
-		}
-
-		private static object Scalar(string sql, params object[] values)
-		{
-			using (DataAccess da = new DataAccess())
-			{
-				System.Data.Common.DbParameter[] parms = new System.Data.Common.DbParameter[values.Length];
-				for (int i = 0; i < values.Length; i++)
-					parms[i] = DataAccess.CreateParameter("@p" + i, values[i] is string ? SqlDbType.NVarChar : (values[i] is DateTime ? SqlDbType.DateTime : SqlDbType.Int), values[i]);
-				object value = da.ExecuteScalar(sql, parms);
-				da.Complete();
-				return value;
-			}
-		}
-
-		private static T Save<T>(T entity) where T : Entity
-		{
-			entity.EntityMapper.Save(entity);
-			return entity;
-		}
-
-		private static Customer NewCustomer(string first, string last)
-		{
-			Customer c = BusinessRegistry.Factory.CreateEntity<Customer>();
-			c.FirstName = new BusinessString(first);
-			c.LastName = new BusinessString(last);
-			c.Phone = new Phone("555-0100");
-			return Save(c);
 		}
 
 		public void Install()
