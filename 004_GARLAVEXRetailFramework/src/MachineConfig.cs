@@ -415,6 +415,7 @@ namespace GARLAVEX.RetailFramework
         public bool ImportData
         {
             get { return Convert.ToBoolean(GetSetting(SettingsNames.ImportData, false)); }
+            set { SaveSetting(SettingsNames.ImportData, value); }
         }
 
         [XmlIgnore()]
@@ -427,6 +428,7 @@ namespace GARLAVEX.RetailFramework
         public bool ExportData
         {
             get { return Convert.ToBoolean(GetSetting(SettingsNames.ExportData, false)); }
+            set { SaveSetting(SettingsNames.ExportData, value); }
         }
 
         [XmlIgnore()]

@@ -302,6 +302,13 @@ namespace GARLAVEX.AppConnectors.RMS
                 if (recordsLoaded)
                 {
                     SalesOrder order = (SalesOrder)entity;
+
+                    // An RMS order still open is on order: give it the status its Save takes.
+                    if (!order.Closed)
+                    {
+                        order.PaymentStatus = PaymentStatus.OnOrder;
+                    }
+
                     OrderLine entry = BusinessRegistry.Factory.CreateEntity<OrderLine>();
                     
                     ArrayList orderLines = entry.EntityMapper.Search("OrderId", order.Id);

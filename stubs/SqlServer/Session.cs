@@ -36,6 +36,16 @@ namespace GARLAVEX.Stubs.SqlServer
         public string Database, loginDb;
         SqliteConnection cn;
         int tranCount, procDepth;
+        // SQL Server locks rows, SQLite the whole database file: a transaction that starts writing while
+        // another session's transaction holds the write lock (in practice the same client's outer
+        // transaction, waiting on this one: DataAccess RequiresNew) would fail once busy_timeout runs
+        // out. After a short wait it runs inside that transaction as a savepoint instead, and so is
+        // undone with it if that one rolls back.
+        static readonly Dictionary<string, Session> writers = new Dictionary<string, Session>(StringComparer.OrdinalIgnoreCase);
+        Session host;
+        string hostPoint;
+        bool writing;
+        SqliteConnection Conn { get { return host != null ? host.cn : cn; } }
         bool inRpc;
         long txnDesc;
         static long nextDesc;
@@ -78,14 +88,14 @@ namespace GARLAVEX.Stubs.SqlServer
 
         public void Reset()
         {
-            if (tranCount > 0) { try { Run("ROLLBACK"); } catch { } }
+            if (tranCount > 0) { try { EndTran(false); } catch { } }
             tranCount = 0; savepoints.Clear(); nocount = fmtOnly = browse = false;
             if (!string.Equals(Database, loginDb, StringComparison.OrdinalIgnoreCase)) { var o = Out; Out = null; Use(loginDb, false); Out = o; }
         }
 
         public void Close()
         {
-            try { if (tranCount > 0) Run("ROLLBACK"); } catch { }
+            try { if (tranCount > 0) EndTran(false); } catch { }
             if (cn != null) cn.Dispose();
         }
 
@@ -104,7 +114,9 @@ namespace GARLAVEX.Stubs.SqlServer
 
         SqliteCommand Cmd(string sql, List<KeyValuePair<string, object>> ps)
         {
-            var c = cn.CreateCommand();
+            if (tranCount > 0 && !writing && host == null && !Regex.IsMatch(sql, @"^\s*(SELECT|PRAGMA|BEGIN|COMMIT|ROLLBACK|SAVEPOINT|RELEASE)\b", RegexOptions.IgnoreCase))
+                ClaimWrite();
+            var c = Conn.CreateCommand();
             c.CommandText = sql;
             c.CommandTimeout = 10;
             if (ps != null) foreach (var p in ps) c.Parameters.Add(new SqliteParameter(p.Key, ToDb(p.Value)));
@@ -214,6 +226,41 @@ namespace GARLAVEX.Stubs.SqlServer
         }
 
         // ---------------------------------------------------------------- transactions
+        void ClaimWrite()
+        {
+            Session w = null;
+            for (int i = 0; i < 40; i++)
+            {
+                lock (writers)
+                {
+                    if (!writers.TryGetValue(Database, out w) || w.tranCount == 0) { writers[Database] = this; writing = true; return; }
+                }
+                System.Threading.Thread.Sleep(50);
+            }
+            Run("ROLLBACK");    // this transaction has only read so far
+            hostPoint = "__joined" + txnDesc;
+            host = w;
+            Run("SAVEPOINT " + Q(hostPoint));
+        }
+
+        void EndTran(bool commit)
+        {
+            try
+            {
+                if (host == null) Run(commit ? "COMMIT" : "ROLLBACK");
+                else
+                {
+                    if (!commit) Run("ROLLBACK TO " + Q(hostPoint));
+                    Run("RELEASE " + Q(hostPoint));
+                }
+            }
+            finally
+            {
+                lock (writers) { Session w; if (writers.TryGetValue(Database, out w) && w == this) writers.Remove(Database); }
+                host = null; writing = false;
+            }
+        }
+
         public void BeginTran(string name)
         {
             if (tranCount == 0)
@@ -229,7 +276,7 @@ namespace GARLAVEX.Stubs.SqlServer
         {
             if (tranCount == 0) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
             if (--tranCount > 0) return;
-            Run("COMMIT");
+            EndTran(true);
             savepoints.Clear();
             Out.EnvChangeBytes(9, new byte[0], BitConverter.GetBytes(txnDesc));
         }
@@ -242,7 +289,7 @@ namespace GARLAVEX.Stubs.SqlServer
                 Run("ROLLBACK TO " + Q(name));
                 return;
             }
-            Run("ROLLBACK");
+            EndTran(false);
             tranCount = 0; savepoints.Clear();
             Out.EnvChangeBytes(10, new byte[0], BitConverter.GetBytes(txnDesc));
         }

@@ -116,8 +116,11 @@ CREATE TABLE [dbo].[PhysicalInventory] (ID int IDENTITY(1,1) NOT NULL PRIMARY KE
 CREATE TABLE [dbo].[PhysicalInventoryEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, PhysicalInventoryID int NOT NULL DEFAULT(0),
     ItemID int NOT NULL DEFAULT(0), QuantityCounted float NOT NULL DEFAULT(0), Price money NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0),
     BinLocation nvarchar(20) NOT NULL DEFAULT(''), LastUpdated datetime NULL)
--- RMS connector (005): the register map's columns, and the store's first register and cashier (the ones
--- a user names in the broker's Order Import Settings).
+-- RMS connector (005): the register map's columns, and the store's first register (its current batch
+-- open, as at a store whose register has been opened) and cashier (the ones a user names in the
+-- broker's Order Import Settings).
 ALTER TABLE [Register] ADD Number int NOT NULL DEFAULT(0), Description nvarchar(30) NOT NULL DEFAULT('')
 INSERT INTO [Register] (Number, Description) VALUES (1, 'Register 1')
+INSERT INTO [Batch] (RegisterID, OpeningTime) VALUES (1, GETDATE())
+UPDATE [Register] SET CurrentBatchNumber = 1 WHERE ID = 1
 INSERT INTO [Cashier] (Number, Password) VALUES ('1', '')

@@ -9,6 +9,7 @@ using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.CentralWebService;
+using GARLAVEX.RetailFramework.Entities;
 using GARLAVEX.StoreConnector;
 using Xunit;
 
@@ -110,6 +111,26 @@ namespace GARLAVEX.Tests
 				Broker.BrokerStateChange -= new EventHandler(monitor.ProcessStateChangeEvent);
 				Broker.EventNotification -= new BrokerEventHandler(monitor.ProcessNotificationEvent);
 			}
+		}
+
+		[Fact]
+		public void OrderImportSettingsOfferThePointOfSaleRegistersAndCashiers()
+		{
+			// ConfigUI fills its lists with these two mapper calls and saves a channel's choice
+			// as the sales order mapper reads it (the form itself needs a display).
+			TestStore.InstallRms();
+			VSFFactory factory = (VSFFactory)BusinessRegistry.Factory;
+			Register register = null;
+			Cashier cashier = null;
+			foreach (Register r in factory.CreateEntity<Register>().EntityMapper.GetAll("Number")) if ((int)r.Id == 1) register = r;
+			foreach (Cashier c in factory.CreateEntity<Cashier>().EntityMapper.GetAll()) if ((int)c.Id == 1) cashier = c;
+			Assert.Equal("1", cashier.ToString());
+			MachineConfig.Current.PhoneRegisterId = (int)register.Id;
+			MachineConfig.Current.PhoneCashierId = (int)cashier.Id;
+			MachineConfig.Current.SaveSettings();
+			MachineConfig saved = MachineConfig.CreateSettings();
+			Assert.Equal(1, saved.RegisterId[(int)SalesChannel.Phone]);
+			Assert.Equal(1, saved.CashierId[(int)SalesChannel.Phone]);
 		}
 
 		[Fact]

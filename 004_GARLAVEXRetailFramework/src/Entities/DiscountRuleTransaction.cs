@@ -190,7 +190,7 @@ namespace GARLAVEX.RetailFramework.Entities
                     left join garlavex_product c
                     on c.rmsid = a.itemid
                     where a.customerid = {0} 
-                    and  ((a.ItemId = 0)
+                    and  ((a.ItemId = 0 or a.ItemId is null)
 	                    or (a.ItemId > 0 and c.GarlavexId > 0))", (int)customerId);
             DataSet idDataSet = EntityMapper.PerformQuery(qry, aliases);
             return idDataSet;
