@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
+using System.Xml.Serialization;
+using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.DB;
 using Xunit;
 
@@ -64,11 +67,15 @@ namespace GARLAVEX.Tests
 			definition.Statement = "insert into " + log + " (Note) select Note from inserted";
 			TriggerConfiguration config = new TriggerConfiguration();
 			config.Triggers = new TriggerDefinition[] { definition };
-			List<DBTrigger> triggers = null;
-			DBTrigger.BuildTriggers(ref triggers, config);
+			Directory.CreateDirectory(MachineConfig.Current.ConnectorPath);
+			using (StreamWriter writer = new StreamWriter(Path.Combine(MachineConfig.Current.ConnectorPath, "TestTriggers.xml")))
+			{
+				new XmlSerializer(typeof(TriggerConfiguration)).Serialize(writer, config);
+			}
 
-			triggers[0].CreateTrigger();
-			triggers[0].CreateTrigger();   // an existing trigger is dropped and made again
+			// What a connector's install runs for its trigger library; an existing trigger is made again.
+			Assert.True(new TriggerLibrary("TestTriggers.xml").CreateTriggers());
+			Assert.True(new TriggerLibrary("TestTriggers.xml").CreateTriggers());
 			using (DataAccess da = new DataAccess())
 			{
 				Insert(da, table, "first order");
