@@ -22,34 +22,12 @@ namespace GARLAVEX.Tests
 
 		private static BrokerEngine Engine
 		{
-			get
-			{
-				if (engine == null)
-				{
-					TestStore.InstallRms();
-					string profile = Path.Combine(MachineConfig.Current.MachineConfigPath, BrokerProfile.BrokerFile);
-					if (!File.Exists(profile))
-					{
-						File.Copy(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), BrokerProfile.BrokerFile), profile);
-					}
-					engine = new BrokerEngine();
-				}
-				return engine;
-			}
+			get { return engine ?? (engine = EngineTests.NewEngine()); }
 		}
 
 		private static bool RunUntil(Func<bool> done)
 		{
-			for (int i = 0; i < 12; i++)
-			{
-				Engine.WakeOnNextExecute = true;
-				Engine.Execute();
-				if (done())
-				{
-					return true;
-				}
-			}
-			return false;
+			return EngineTests.RunUntil(Engine, done);
 		}
 
 		private static object Scalar(string sql, params object[] values)

@@ -21,35 +21,39 @@ namespace GARLAVEX.Tests
 
 		private static BrokerEngine Engine
 		{
-			get
-			{
-				if (engine == null)
-				{
-					TestStore.InstallRms();
-					string profile = Path.Combine(MachineConfig.Current.MachineConfigPath, BrokerProfile.BrokerFile);
-					if (!File.Exists(profile))
-					{
-						File.Copy(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), BrokerProfile.BrokerFile), profile);
-					}
-					engine = new BrokerEngine();
-				}
-				return engine;
-			}
+			get { return engine ?? (engine = NewEngine()); }
 		}
 
-		/// <summary>Runs forced passes until the condition holds, at most 12.</summary>
-		private static bool RunUntil(Func<bool> done)
+		/// <summary>An engine over the suite's store, with the shipped BrokerProfile.xml.</summary>
+		internal static BrokerEngine NewEngine()
 		{
-			for (int i = 0; i < 12; i++)
+			TestStore.InstallRms();
+			string profile = Path.Combine(MachineConfig.Current.MachineConfigPath, BrokerProfile.BrokerFile);
+			if (!File.Exists(profile))
 			{
-				Engine.WakeOnNextExecute = true;
-				Engine.Execute();
+				File.Copy(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), BrokerProfile.BrokerFile), profile);
+			}
+			return new BrokerEngine();
+		}
+
+		/// <summary>Runs forced passes until the condition holds, at most the given number.</summary>
+		internal static bool RunUntil(BrokerEngine engine, Func<bool> done, int passes = 12)
+		{
+			for (int i = 0; i < passes; i++)
+			{
+				engine.WakeOnNextExecute = true;
+				engine.Execute();
 				if (done())
 				{
 					return true;
 				}
 			}
 			return false;
+		}
+
+		private static bool RunUntil(Func<bool> done)
+		{
+			return RunUntil(Engine, done);
 		}
 
 		private static object Scalar(string sql, string value)

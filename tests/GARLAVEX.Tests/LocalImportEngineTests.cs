@@ -30,10 +30,10 @@ namespace GARLAVEX.Tests
 		[Fact]
 		public void EnginePassImportsDroppedCustomerAndOrderFilesAndWritesTheExportFile()
 		{
-			TestStore.InstallRms();
+			BrokerEngine engine = EngineTests.NewEngine();
 			MachineConfig config = MachineConfig.Current;
 			string dir = config.MachineConfigPath, shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
-			foreach (string f in new[] { BrokerProfile.BrokerFile, "ImportData.xml", "ExportData.xml" })
+			foreach (string f in new[] { "ImportData.xml", "ExportData.xml" })
 				if (!File.Exists(Path.Combine(dir, f)))
 					File.Copy(Path.Combine(shipped, f), Path.Combine(dir, f));
 			// Order Import Settings: the seeded register and cashier take the orders
@@ -42,12 +42,7 @@ namespace GARLAVEX.Tests
 			config.PosDepleteInventory = config.WebStoreDepleteInventory = false;
 			config.SaveSettings();
 			// a running engine: registered with central, which 002 exports each entity to
-			BrokerEngine engine = new BrokerEngine();
-			for (int i = 0; i < 6 && engine.BrokerId <= 0; i++)
-			{
-				engine.WakeOnNextExecute = true;
-				engine.Execute();
-			}
+			EngineTests.RunUntil(engine, () => engine.BrokerId > 0, 6);
 			MachineConfig.Current.ImportData = MachineConfig.Current.ExportData = true;
 			string account = "IMP" + DateTime.Now.Ticks.ToString().Substring(9), number = int.Parse(account.Substring(3)).ToString();
 			File.WriteAllText(Path.Combine(dir, "customers-" + account + ".csv"),
@@ -58,12 +53,7 @@ namespace GARLAVEX.Tests
 			DataRow order = null;
 			try
 			{
-				for (int i = 0; i < 6 && order == null; i++)
-				{
-					engine.WakeOnNextExecute = true;
-					engine.Execute();
-					order = Row("select o.Total, o.Tax, o.Comment, o.Time from [Order] o join Customer c on c.ID = o.CustomerID where c.AccountNumber = @p", account);
-				}
+				EngineTests.RunUntil(engine, () => (order = Row("select o.Total, o.Tax, o.Comment, o.Time from [Order] o join Customer c on c.ID = o.CustomerID where c.AccountNumber = @p", account)) != null, 6);
 			}
 			finally
 			{
