@@ -92,7 +92,7 @@ namespace GARLAVEX.AppConnectors.HQ
             Logger.LogNotice(LogCategory.Install, "Module Installed");
 
             Logger.LogNotice(LogCategory.Install, "Installing connector libraries");
-            HQAppConnector.InstallLibraries();
+            new HQAppConnector().InstallLibraries();
 
             Logger.LogNotice(LogCategory.Install, "Installing database");
             this.InstallDatabase();

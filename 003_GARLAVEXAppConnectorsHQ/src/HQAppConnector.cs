@@ -17,7 +17,6 @@ namespace GARLAVEX.AppConnectors.HQ
     /// </summary>
     public class HQAppConnector : ApplicationConnector
     {
-        public const string LibraryFolder = "Library";
         private const string TableLibraryFile = "HQTables.xml";
         private const string EntityMapFile = "HQEntityMaps.xml";
         private const string ProcLibraryFile = "HQStoredProcs.xml";
@@ -63,24 +62,6 @@ namespace GARLAVEX.AppConnectors.HQ
             using (ReplicationStoreForm form = new ReplicationStoreForm())
             {
                 return form.ShowDialog();
-            }
-        }
-
-        /// <summary>
-        /// Copies the shipped libraries (Library folder beside this assembly) into the connector
-        /// folder, where the framework's library classes read them.
-        /// </summary>
-        public static void InstallLibraries()
-        {
-            // CodeBase, not Location: a shadow-copied assembly's Location has no Library folder beside it.
-            string assembly = new Uri(typeof(HQAppConnector).Assembly.CodeBase).LocalPath;
-            string source = Path.Combine(Path.GetDirectoryName(assembly), LibraryFolder);
-            string target = MachineConfig.Current.ConnectorPath;
-            Directory.CreateDirectory(target);
-            foreach (string file in new string[] { TableLibraryFile, EntityMapFile, ProcLibraryFile, TriggerLibraryFile, AssemblyLibraryFile })
-            {
-                Logger.LogNotice(LogCategory.Install, "Installing {0} to {1}", file, target);
-                File.Copy(Path.Combine(source, file), Path.Combine(target, file), true);
             }
         }
     }

@@ -1,5 +1,7 @@
 using GARLAVEX.RetailFramework.DB;
+using GARLAVEX.RetailFramework.Logging;
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 namespace GARLAVEX.RetailFramework
@@ -45,6 +47,24 @@ namespace GARLAVEX.RetailFramework
 		public abstract string GetAssemblyLibraryFilename();
 
 		public abstract DialogResult ShowConfigUI();
+
+		/// <summary>
+		/// Copies the connector's five libraries from the Library folder beside its assembly into
+		/// MachineConfig.ConnectorPath, where the library classes read them.
+		/// </summary>
+		public void InstallLibraries()
+		{
+			// CodeBase, not Location: a shadow-copied assembly's Location has no Library folder beside it.
+			string assembly = new Uri(GetType().Assembly.CodeBase).LocalPath;
+			string source = Path.Combine(Path.GetDirectoryName(assembly), "Library");
+			string target = MachineConfig.Current.ConnectorPath;
+			Directory.CreateDirectory(target);
+			foreach (string file in new string[] { GetTableLibaryFilename(), GetEntityMapFilename(), GetProcLibraryFilename(), GetTriggerLibraryFilename(), GetAssemblyLibraryFilename() })
+			{
+				Logger.LogNotice(LogCategory.Install, "Installing {0} to {1}", file, target);
+				File.Copy(Path.Combine(source, file), Path.Combine(target, file), true);
+			}
+		}
         
 		public TableLibrary TableLibrary
 		{

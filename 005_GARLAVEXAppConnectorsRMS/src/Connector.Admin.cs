@@ -98,7 +98,7 @@ namespace GARLAVEX.AppConnectors.RMS
             Logger.LogNotice(LogCategory.Install, "Module Installed");
 
             Logger.LogNotice(LogCategory.Install, "Installing connector libraries");
-            RMSAppConnector.InstallLibraries();
+            new RMSAppConnector().InstallLibraries();
 
             Logger.LogNotice(LogCategory.Install, "Installing database");
             InstallDatabase();

@@ -18,7 +18,6 @@ namespace GARLAVEX.AppConnectors.RMS
     /// </summary>
     public class RMSAppConnector : ApplicationConnector
     {
-        public const string LibraryFolder = "Library";
         private const string TableLibraryFile = "RMSTables.xml";
         private const string EntityMapFile = "RMSEntityMaps.xml";
         private const string ProcLibraryFile = "RMSStoredProcs.xml";
@@ -75,24 +74,6 @@ namespace GARLAVEX.AppConnectors.RMS
         public override bool IsOptionSupported(Guid optionGuid)
         {
             return optionGuid == AppConnectorGuids.OrderImportOptionGuid;
-        }
-
-        /// <summary>
-        /// Copies the shipped libraries (Library folder beside this assembly) into the connector
-        /// folder, where the framework's library classes read them.
-        /// </summary>
-        public static void InstallLibraries()
-        {
-            // CodeBase, not Location: a shadow-copied assembly's Location has no Library folder beside it.
-            string assembly = new Uri(typeof(RMSAppConnector).Assembly.CodeBase).LocalPath;
-            string source = Path.Combine(Path.GetDirectoryName(assembly), LibraryFolder);
-            string target = MachineConfig.Current.ConnectorPath;
-            Directory.CreateDirectory(target);
-            foreach (string file in new string[] { TableLibraryFile, EntityMapFile, ProcLibraryFile, TriggerLibraryFile, AssemblyLibraryFile })
-            {
-                Logger.LogNotice(LogCategory.Install, "Installing {0} to {1}", file, target);
-                File.Copy(Path.Combine(source, file), Path.Combine(target, file), true);
-            }
         }
     }
 }

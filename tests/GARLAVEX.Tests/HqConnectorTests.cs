@@ -44,7 +44,7 @@ namespace GARLAVEX.Tests
 	{
 		public HqDomain() : base("HQ")
 		{
-			HQAppConnector.InstallLibraries();
+			new HQAppConnector().InstallLibraries();
 			GlobalRegistry.SolutionManifest.AddModule("HQ_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(HQAppConnector).Assembly, null, null);
 			new ConnectorAdmin().InstallDatabase();
 		}

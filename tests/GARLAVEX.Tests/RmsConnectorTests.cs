@@ -49,7 +49,7 @@ namespace GARLAVEX.Tests
 		{
 			// ConnectorAdmin.InstallModule without its DatabaseUI: register, copy the libraries, install.
 			GlobalRegistry.SolutionManifest.AddModule("RMS_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(RMSAppConnector).Assembly, null, null);
-			RMSAppConnector.InstallLibraries();
+			new RMSAppConnector().InstallLibraries();
 			new ConnectorAdmin().InstallDatabase();
 		}
 

@@ -37,7 +37,7 @@ namespace GARLAVEX.Tests
 			{
 				if (Folder != null && !installed && GlobalRegistry.SolutionManifest.ConnectorModules.Count == 0)
 				{
-					RMSAppConnector.InstallLibraries();
+					new RMSAppConnector().InstallLibraries();
 					GlobalRegistry.SolutionManifest.AddModule("RMS_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(RMSAppConnector).Assembly, null, null);
 					new ConnectorAdmin().InstallDatabase();
 				}
