@@ -10,7 +10,8 @@ CREATE TABLE [dbo].[Category] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY)
 CREATE TABLE [dbo].[ItemClass] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, DBTimeStamp timestamp)
 CREATE TABLE [dbo].[ItemClassComponent] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, DBTimeStamp timestamp)
 CREATE TABLE [dbo].[Customer] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, AutoID int NOT NULL DEFAULT(0), HQID int NOT NULL DEFAULT(0),
-    AccountNumber nvarchar(20) NOT NULL DEFAULT(''), City nvarchar(50) NOT NULL DEFAULT(''), State nvarchar(20) NOT NULL DEFAULT(''),
+    AccountNumber nvarchar(20) NOT NULL DEFAULT(''), Address nvarchar(50) NOT NULL DEFAULT(''),
+    Address2 nvarchar(50) NOT NULL DEFAULT(''), City nvarchar(50) NOT NULL DEFAULT(''), State nvarchar(20) NOT NULL DEFAULT(''),
     Zip nvarchar(15) NOT NULL DEFAULT(''), Country nvarchar(20) NOT NULL DEFAULT(''), LastUpdated datetime NULL)
 CREATE TABLE [dbo].[CustomCaption] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, Style int NOT NULL DEFAULT(0), Caption nvarchar(50) NOT NULL DEFAULT(''))
 CREATE TABLE [dbo].[Configuration] (StoreID int NOT NULL DEFAULT(0), NextAutoAccountNumber int NOT NULL DEFAULT(1),

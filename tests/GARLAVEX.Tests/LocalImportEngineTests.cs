@@ -46,7 +46,7 @@ namespace GARLAVEX.Tests
 			MachineConfig.Current.ImportData = MachineConfig.Current.ExportData = true;
 			string account = "IMP" + DateTime.Now.Ticks.ToString().Substring(9), number = int.Parse(account.Substring(3)).ToString();
 			File.WriteAllText(Path.Combine(dir, "customers-" + account + ".csv"),
-				"Account,FirstName,LastName,Address1,Address2,City,State,Zip,Country\n" + account + ",Ann,\"O'Neil, Jr.\",,Suite 5,Ogden,UT,84401,US\n");
+				"Account,FirstName,LastName,Address1,Address2,City,State,Zip,Country\n" + account + ",Ann,\"O'Neil, Jr.\",12 St James Sq,Flat 2,Ogden,UT,84401,US\n");
 			File.WriteAllText(Path.Combine(dir, "orders-" + account + ".csv"),
 				"Account,OrderNumber,OrderDate,Price,FullPrice,Quantity,Tax\n" + account + "," + number + ",2024-03-05 14:30:00,8,10,3,1.2\n");
 
@@ -60,8 +60,8 @@ namespace GARLAVEX.Tests
 				MachineConfig.Current.ImportData = MachineConfig.Current.ExportData = false;
 			}
 
-			DataRow customer = Row("select FirstName, LastName, City, State, Zip, Country from Customer where AccountNumber = @p", account);
-			Assert.Equal(new object[] { "Ann", "O'Neil, Jr.", "Ogden", "UT", "84401", "US" }, customer.ItemArray);
+			DataRow customer = Row("select FirstName, LastName, Address, Address2, City, State, Zip, Country from Customer where AccountNumber = @p", account);
+			Assert.Equal(new object[] { "Ann", "O'Neil, Jr.", "12 St James Sq", "Flat 2", "Ogden", "UT", "84401", "US" }, customer.ItemArray);
 			Assert.NotNull(order);
 			Assert.Equal(25.2m, Convert.ToDecimal(order["Total"]));                 // 009: 8 * 3 + 1.2
 			Assert.Equal("Import Reference " + number, order["Comment"]);           // 009

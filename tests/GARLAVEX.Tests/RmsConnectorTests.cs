@@ -8,6 +8,7 @@ using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
+using GARLAVEX.RetailFramework.Synchronization;
 using Xunit;
 
 namespace GARLAVEX.Tests
@@ -310,20 +311,16 @@ namespace GARLAVEX.Tests
 			Product p = NewProduct("RMS-600", 5m);
 			Scalar("update Item set Quantity = 10 where ID = @p0", (int)p.Id);
 
-			SalesOrder order = BusinessRegistry.Factory.CreateEntity<SalesOrder>();
-			order.SalesChannel = SalesChannel.WebStore;
-			order.PaymentStatus = PaymentStatus.PaidInFull;
+			// The order as central hands it out: its line, at Price 5 less a Discount of 1, sells at 4.
+			SalesOrderDTO dto = new SalesOrderDTO(DTOPurpose.Payload);
+			dto.BeginDeserialization(new StringReader("<SalesOrders><SalesOrder><Channel>WebStore</Channel><PaymentStatus>PaidInFull</PaymentStatus>"
+				+ "<Price>8</Price><Tax>0</Tax><Total>8</Total><Items><Item><LookupCodeVal>RMS-600</LookupCodeVal><Quantity>2</Quantity>"
+				+ "<Price>5</Price><Discount>1</Discount></Item></Items></SalesOrder></SalesOrders>"), TimeSpan.Zero);
+			SalesOrder order = (SalesOrder)dto.DeserializeNextObject();
 			order.CustomerId = c.Id;
-			order.Subtotal = new BusinessMoney(10m);
-			order.Tax = new BusinessMoney(0m);
-			OrderLine line = BusinessRegistry.Factory.CreateEntity<OrderLine>();
-			line.ProductId = p.Id;
-			line.QuantityOrdered = new BusinessQuantity(2);
-			line.Price = line.FullPrice = new BusinessMoney(5m);
-			order.OrderLines.Add(line);
 			TenderEntry payment = BusinessRegistry.Factory.CreateEntity<TenderEntry>();
 			payment.TenderId = new BusinessId(tender);
-			payment.AmountIn = new BusinessMoney(10m);
+			payment.AmountIn = new BusinessMoney(8m);
 			payment.Captured = true;
 			order.TenderEntries.Add(payment);
 			Save(order);
@@ -331,11 +328,13 @@ namespace GARLAVEX.Tests
 			SalesTransaction trx = BusinessRegistry.Factory.CreateEntity<SalesTransaction>().Query.GetSalesOrderTransactionFromOrderId(order.Id);
 			Assert.Equal(cashier, (int)trx.CashierId);
 			Assert.Equal((int)c.Id, (int)trx.CustomerId);
-			Assert.Equal(10m, (decimal)trx.SalesTotal);
+			Assert.Equal(8m, (decimal)trx.SalesTotal);
 			Assert.Equal(Convert.ToInt32(Scalar("select CurrentBatchNumber from Register where ID = @p0", register)), (int)trx.BatchId);
 			Assert.Equal(register, Convert.ToInt32(Scalar("select RegisterID from Batch where BatchNumber = @p0", (int)trx.BatchId)));
 			Assert.Equal(2.0, Convert.ToDouble(Scalar("select Quantity from TransactionEntry where TransactionNumber = @p0 and ItemID = @p1", (int)trx.Id, (int)p.Id)));
-			Assert.Equal(10m, Convert.ToDecimal(Scalar("select Amount from TenderEntry where TransactionNumber = @p0 and TenderID = @p1", (int)trx.Id, tender)));
+			Assert.Equal(4m, Convert.ToDecimal(Scalar("select Price from TransactionEntry where TransactionNumber = @p0", (int)trx.Id)));
+			Assert.Equal(4m, Convert.ToDecimal(Scalar("select Price from OrderEntry where OrderID = @p0", (int)order.Id)));
+			Assert.Equal(8m, Convert.ToDecimal(Scalar("select Amount from TenderEntry where TransactionNumber = @p0 and TenderID = @p1", (int)trx.Id, tender)));
 			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from Journal where ReferenceID = @p0 and CashierID = @p1", (int)trx.Id, cashier)));
 			Assert.Equal(8.0, BusinessRegistry.Factory.Load<Product>(p.Id).Quantity);   // inventory depleted
 			Assert.Equal(1, BusinessRegistry.Factory.Load<Customer>(c.Id).TotalVisits);

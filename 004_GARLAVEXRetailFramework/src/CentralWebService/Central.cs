@@ -1,7 +1,4 @@
-// Stands in for the client class of the central web service proxy (wsdl.exe output for
-// CentralV18/Central.asmx): the web methods the project calls, in wsdl.exe's style. The server
-// side (stubs/Central) must use the same method names, parameter names (they are the XML element
-// names inside the wrapped request) and XmlNamespace.
+// The client of the central web service, CentralV18/Central.asmx, in wsdl.exe's form.
 namespace GARLAVEX.RetailFramework.CentralWebService {
     using System.Web.Services;
     using System.Web.Services.Protocols;

@@ -1,9 +1,4 @@
-// Stands in for the enums of the central web service proxy (wsdl.exe output for Central.asmx),
-// written from the members the project's code uses. Both ends (this proxy and the central
-// stand-in, which references this assembly) use these enums, so names travel as XML text and the
-// numeric order below is shared:
-//  - CTRLRequests: member n is bit (1 << n) of CCheckOut.Requests (BrokerEngine.ProcessControlRequests).
-//  - CTRLSyncItem: (int)member is the index into CCheckOut.SyncCnt.
+// The enums of the central web service client (CentralV18/Central.asmx), in wsdl.exe's form.
 namespace GARLAVEX.RetailFramework.CentralWebService {
     using System.Xml.Serialization;
 

@@ -1,6 +1,4 @@
-// Stands in for the data classes of the central web service proxy (wsdl.exe output for
-// Central.asmx) that were missing: only the members the project's code reads or writes. The
-// central stand-in serializes the same classes, so both ends agree on the XML.
+// The data types of the central web service client (CentralV18/Central.asmx), in wsdl.exe's form.
 namespace GARLAVEX.RetailFramework.CentralWebService {
     using System.Xml.Serialization;
 

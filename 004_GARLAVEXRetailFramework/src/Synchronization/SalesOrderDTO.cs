@@ -131,5 +131,14 @@ namespace GARLAVEX.RetailFramework.Synchronization
 				((SalesOrder)obj).CustomerId = customer.Id;
 			}
 		}
+
+		/// <summary>Each line sells at its price less its discount, as <see cref="OrderLineDTO"/> gives it.</summary>
+		protected override void OnAfterDeserializeObject(object obj)
+		{
+			foreach (OrderLine line in ((SalesOrder)obj).OrderLines)
+			{
+				line.Price = line.FullPrice - line.DiscountAmount;
+			}
+		}
 	}
 }

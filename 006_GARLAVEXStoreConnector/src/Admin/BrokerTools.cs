@@ -57,11 +57,11 @@ namespace GARLAVEX.StoreConnector.Admin
 				config.LoggerDaysToKeep = (int)logDaysUpDown.Value;
 				config.SaveSettings();
 				MessageBox.Show(this, "The settings are saved. Restart the Service Broker for it to use them.", "Store Connector", MessageBoxButtons.OK, MessageBoxIcon.Information);
+				this.DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(this, string.Format("Unable to save the settings: {0}", ex.Message), "Store Connector", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				this.DialogResult = DialogResult.None;
 			}
 		}
 
@@ -125,7 +125,6 @@ namespace GARLAVEX.StoreConnector.Admin
 			// 
 			// okButton
 			// 
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Location = new System.Drawing.Point(140, 220);
 			this.okButton.Size = new System.Drawing.Size(75, 23);
 			this.okButton.TabIndex = 4;

@@ -57,7 +57,6 @@ namespace GARLAVEX.StoreConnector.Admin
 			if (siteKey.Length == 0)
 			{
 				MessageBox.Show(this, "Please enter the site key Director gave for this site.", "Store Connector", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-				this.DialogResult = DialogResult.None;
 				return;
 			}
 			try
@@ -69,13 +68,13 @@ namespace GARLAVEX.StoreConnector.Admin
 			catch (Exception ex)
 			{
 				MessageBox.Show(this, string.Format("Unable to save the site key: {0}", ex.Message), "Store Connector", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				this.DialogResult = DialogResult.None;
 				return;
 			}
 			if (!installRunning)
 			{
 				MessageBox.Show(this, "The site key is saved. Restart the Service Broker for it to register with the new key.", "Store Connector", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
+			this.DialogResult = DialogResult.OK;
 		}
 
 		private void InitializeComponent()
@@ -132,7 +131,6 @@ namespace GARLAVEX.StoreConnector.Admin
 			// 
 			// okButton
 			// 
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Location = new System.Drawing.Point(152, 116);
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new System.Drawing.Size(75, 23);
