@@ -8,6 +8,7 @@ using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
 using GARLAVEX.RetailFramework.Entities;
+using GARLAVEX.StoreConnector;
 using Xunit;
 
 namespace GARLAVEX.Tests
@@ -37,6 +38,7 @@ namespace GARLAVEX.Tests
 		[Fact] public void CustomerRuleAssocUpdatesTheExistingPairAndListsBalances() { Run("RuleAssoc"); }
 		[Fact] public void EntitySyncQueueReturnsOnlyDueOperations() { Run("SyncQueue"); }
 		[Fact] public void OrderStatusMapReadsRecalledTransactions() { Run("OrderStatus"); }
+		[Fact] public void EnginePassesFindTheConnectorTablesTheyQuery() { Run("EnginePasses"); }
 	}
 
 	/// <summary>The HQ scenarios, run inside a domain of their own.</summary>
@@ -47,6 +49,25 @@ namespace GARLAVEX.Tests
 			new HQAppConnector().InstallLibraries();
 			GlobalRegistry.SolutionManifest.AddModule("HQ_Connector", VSFLayer.Connector, ModuleLocation.Connector, typeof(HQAppConnector).Assembly, null, null);
 			new ConnectorAdmin().InstallDatabase();
+		}
+
+		/// <summary>The engine on an HQ store: initialized, its passes throw nothing and log no missing table.</summary>
+		public void EnginePasses()
+		{
+			MachineConfig config = MachineConfig.Current;
+			config.CentralServer = "127.0.0.1:8080";
+			config.CentralProtocol = RetailFramework.CentralProtocol.http;
+			config.ProxyType = ProxyType.None;
+			File.Copy(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), BrokerProfile.BrokerFile),
+				Path.Combine(config.MachineConfigPath, BrokerProfile.BrokerFile));
+			BrokerEngine engine = new BrokerEngine();
+			engine.Initialize();
+			EngineTests.RunUntil(engine, () => false, 10);
+			Assert.True(engine.BrokerId > 0);
+			foreach (string log in Directory.GetFiles(config.LogPath))
+			{
+				Assert.DoesNotContain("Invalid object name", File.ReadAllText(log));
+			}
 		}
 
 		public void Install()
