@@ -28,6 +28,12 @@ namespace GARLAVEX.Tests
 		internal static BrokerEngine NewEngine()
 		{
 			TestStore.InstallRms();
+			return EngineWithShippedProfile();
+		}
+
+		/// <summary>An engine over the current store, with the shipped BrokerProfile.xml in its config folder.</summary>
+		internal static BrokerEngine EngineWithShippedProfile()
+		{
 			string profile = Path.Combine(MachineConfig.Current.MachineConfigPath, BrokerProfile.BrokerFile);
 			if (!File.Exists(profile))
 			{

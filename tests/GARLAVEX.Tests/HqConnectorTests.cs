@@ -54,17 +54,12 @@ namespace GARLAVEX.Tests
 		/// <summary>The engine on an HQ store: initialized, its passes throw nothing and log no missing table.</summary>
 		public void EnginePasses()
 		{
-			MachineConfig config = MachineConfig.Current;
-			config.CentralServer = "127.0.0.1:8080";
-			config.CentralProtocol = RetailFramework.CentralProtocol.http;
-			config.ProxyType = ProxyType.None;
-			File.Copy(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), BrokerProfile.BrokerFile),
-				Path.Combine(config.MachineConfigPath, BrokerProfile.BrokerFile));
-			BrokerEngine engine = new BrokerEngine();
+			TestStore.PointAtCentralStandIn(MachineConfig.Current);
+			BrokerEngine engine = EngineTests.EngineWithShippedProfile();
 			engine.Initialize();
 			EngineTests.RunUntil(engine, () => false, 10);
 			Assert.True(engine.BrokerId > 0);
-			foreach (string log in Directory.GetFiles(config.LogPath))
+			foreach (string log in Directory.GetFiles(MachineConfig.Current.LogPath))
 			{
 				Assert.DoesNotContain("Invalid object name", File.ReadAllText(log));
 			}

@@ -45,6 +45,14 @@ namespace GARLAVEX.Tests
 			}
 		}
 
+		/// <summary>Central is the stand-in on this machine, reached without a proxy.</summary>
+		public static void PointAtCentralStandIn(MachineConfig config)
+		{
+			config.CentralServer = "127.0.0.1:8080";
+			config.CentralProtocol = CentralProtocol.http;
+			config.ProxyType = ProxyType.None;
+		}
+
 		public static string Folder
 		{
 			get
@@ -64,11 +72,8 @@ namespace GARLAVEX.Tests
 						db.Username = "sa";
 						db.Password = "Garlavex1!";
 						db.SaveDatabaseKeys(Root);
-						MachineConfig config = MachineConfig.Current;
-						config.CentralServer = "127.0.0.1:8080";
-						config.CentralProtocol = CentralProtocol.http;
-						config.ProxyType = ProxyType.None;
-						config.SaveSettings();
+						PointAtCentralStandIn(MachineConfig.Current);
+						MachineConfig.Current.SaveSettings();
 					}
 					return folder;
 				}
