@@ -995,6 +995,7 @@ namespace GARLAVEX.Stubs.SqlServer
                 string sql = "INSERT INTO " + Q(table) + " " + Tr(after, e, sc, ps);
                 bool trig = HasTriggers(table);
                 rowcount = Run(sql, ps);
+                identity = 0; // an insert that makes no identity value leaves @@IDENTITY NULL
                 if (rowcount > 0 && (trig || IdentityColumn(table) != null))
                 {
                     long last = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));

@@ -39,6 +39,7 @@ namespace GARLAVEX.Tests
 		[Fact] public void EntitySyncQueueReturnsOnlyDueOperations() { Run("SyncQueue"); }
 		[Fact] public void OrderStatusMapReadsRecalledTransactions() { Run("OrderStatus"); }
 		[Fact] public void EnginePassesFindTheConnectorTablesTheyQuery() { Run("EnginePasses"); }
+		[Fact] public void EngineUploadsAnHqItemAtThePriceStoresPrice() { Run("ItemUpload"); }
 	}
 
 	/// <summary>The HQ scenarios, run inside a domain of their own.</summary>
@@ -51,18 +52,47 @@ namespace GARLAVEX.Tests
 			new ConnectorAdmin().InstallDatabase();
 		}
 
-		/// <summary>The engine on an HQ store: initialized, its passes throw nothing and log no missing table.</summary>
+		private BrokerEngine engine;
+
+		/// <summary>The engine on this HQ store, initialized.</summary>
+		private BrokerEngine Engine
+		{
+			get
+			{
+				if (engine == null)
+				{
+					TestStore.PointAtCentralStandIn(MachineConfig.Current);
+					engine = EngineTests.EngineWithShippedProfile();
+					engine.Initialize();
+				}
+				return engine;
+			}
+		}
+
+		/// <summary>The engine on an HQ store: its passes throw nothing and log no missing table.</summary>
 		public void EnginePasses()
 		{
-			TestStore.PointAtCentralStandIn(MachineConfig.Current);
-			BrokerEngine engine = EngineTests.EngineWithShippedProfile();
-			engine.Initialize();
-			EngineTests.RunUntil(engine, () => false, 10);
-			Assert.True(engine.BrokerId > 0);
+			EngineTests.RunUntil(Engine, () => false, 10);
+			Assert.True(Engine.BrokerId > 0);
 			foreach (string log in Directory.GetFiles(MachineConfig.Current.LogPath))
 			{
 				Assert.DoesNotContain("Invalid object name", File.ReadAllText(log));
 			}
+		}
+
+		/// <summary>An item added at HQ reaches central at the price of the price store the replication stores form saved.</summary>
+		public void ItemUpload()
+		{
+			HQConnectorConfig config = HQConnectorConfig.Current;
+			config.PriceStoreId = 2;
+			config.SaveSettings();
+			int id = Convert.ToInt32(Scalar("insert into Item (ItemLookupCode, Description, Price) values ('TEA-1', 'Green tea', 3.5); select @@IDENTITY"));
+			Scalar("insert into ItemDynamic (ItemID, StoreID, Price) values (@p0, 1, 3.5); insert into ItemDynamic (ItemID, StoreID, Price) values (@p0, 2, 4.25)", id);
+			Assert.True(EngineTests.RunUntil(Engine, () => Scalar("select GarlavexId from garlavex_Product where RmsId = @p0", id) is int central && central > 0, 20));
+			string uploaded = File.ReadAllText(Path.Combine(Path.Combine(Path.Combine(TestStore.CentralData, "entities"), "ProductItem"),
+				Scalar("select GarlavexId from garlavex_Product where RmsId = @p0", id) + ".xml"));
+			Assert.Contains("<PriceBase>4.2500</PriceBase>", uploaded);
+			Assert.Contains("<Description>Green tea</Description>", uploaded);
 		}
 
 		public void Install()
@@ -79,7 +109,7 @@ namespace GARLAVEX.Tests
 		{
 			Product p = BusinessRegistry.Factory.CreateEntity<Product>();
 			p.LookupCode = new BusinessString("HQ-100");
-			p.Name = new BusinessString("Blue Mug");
+			p.Description = new BusinessString("Blue Mug");
 			p.Price = new Price();
 			p.Price.Base = new BusinessMoney(9.5m);
 			Save(p);
@@ -100,7 +130,7 @@ namespace GARLAVEX.Tests
 			Assert.Equal(7m, (decimal)loaded.Price.Level1);
 			Assert.Equal(5, (int)loaded.TaxId);
 			Assert.Equal(4.0, loaded.Quantity);
-			Assert.Equal("Blue Mug", (string)BusinessRegistry.Factory.LoadByDomainId<Product>("HQ-100").Name);
+			Assert.Equal("Blue Mug", (string)BusinessRegistry.Factory.LoadByDomainId<Product>("HQ-100").Description);
 		}
 
 		public void Customer()
