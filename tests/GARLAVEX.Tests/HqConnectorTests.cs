@@ -88,9 +88,9 @@ namespace GARLAVEX.Tests
 			config.SaveSettings();
 			int id = Convert.ToInt32(Scalar("insert into Item (ItemLookupCode, Description, Price) values ('TEA-1', 'Green tea', 3.5); select @@IDENTITY"));
 			Scalar("insert into ItemDynamic (ItemID, StoreID, Price) values (@p0, 1, 3.5); insert into ItemDynamic (ItemID, StoreID, Price) values (@p0, 2, 4.25)", id);
-			Assert.True(EngineTests.RunUntil(Engine, () => Scalar("select GarlavexId from garlavex_Product where RmsId = @p0", id) is int central && central > 0, 20));
-			string uploaded = File.ReadAllText(Path.Combine(Path.Combine(Path.Combine(TestStore.CentralData, "entities"), "ProductItem"),
-				Scalar("select GarlavexId from garlavex_Product where RmsId = @p0", id) + ".xml"));
+			int central = 0;
+			Assert.True(EngineTests.RunUntil(Engine, () => (central = Scalar("select GarlavexId from garlavex_Product where RmsId = @p0", id) as int? ?? 0) > 0, 20));
+			string uploaded = File.ReadAllText(Path.Combine(Path.Combine(Path.Combine(TestStore.CentralData, "entities"), "ProductItem"), central + ".xml"));
 			Assert.Contains("<PriceBase>4.2500</PriceBase>", uploaded);
 			Assert.Contains("<Description>Green tea</Description>", uploaded);
 		}
