@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
@@ -103,7 +104,7 @@ namespace GARLAVEX.StoreConnector
 		{
 			DateTime now = DateTime.Now;
 			DateTime oldest = now.Subtract(TimeSpan.FromDays(daysToKeep));
-			string expression = string.Format("Delete from garlavex_BrokerOperation where LastUpdated < '{0}'", oldest.ToString());
+			string expression = string.Format("Delete from garlavex_BrokerOperation where LastUpdated < '{0}'", oldest.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture));
 			using (DataAccess da = new DataAccess(DbTransactionScope.Ambient))
 			{
 				da.Execute(expression);

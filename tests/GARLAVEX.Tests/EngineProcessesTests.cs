@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
@@ -49,6 +51,28 @@ namespace GARLAVEX.Tests
 		private static int Unique()
 		{
 			return 80000 + (int)(DateTime.Now.Ticks / 10000 % 10000000);
+		}
+
+		[Fact]
+		public void NightlyCleanupDropsOnlyOperationsOlderThanItKeeps()
+		{
+			Assert.NotNull(Engine);
+			string insert = "insert into garlavex_BrokerOperation (OpState, Created, LastUpdated) values (0, GETDATE(), DATEADD(day, {0}, GETDATE())); select @@IDENTITY";
+			int old = Convert.ToInt32(Scalar(string.Format(insert, -20)));
+			int recent = Convert.ToInt32(Scalar(string.Format(insert, -10)));
+			// A store machine that writes dates day first.
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+			try
+			{
+				new OperationCleanupProcess().Execute();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(0, Convert.ToInt32(Scalar("select count(*) from garlavex_BrokerOperation where Id = @p0", old)));
+			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from garlavex_BrokerOperation where Id = @p0", recent)));
 		}
 
 		[Fact]
