@@ -2,6 +2,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 #endregion
 #region GARLAVEX Framework Includes
 using GARLAVEX.RetailFramework;
@@ -148,7 +149,7 @@ namespace GARLAVEX.StoreConnector
             request.SourceAddress = NetUtils.GetIPAddress();
             request.CentralRev = 18;
             request.FormatRev = 19;
-            request.RemoteTime = DateTime.Now.ToString("M/d/yyyy HH:mm:ss");
+            request.RemoteTime = DateTime.Now.ToString("M/d/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             request.AccessKey = vsfStatus.AccessKey;
             request.SiteKey = vsfStatus.SiteKey;
             request.BrokerID = MachineConfig.Current.BrokerGarlavexId;
@@ -281,8 +282,8 @@ namespace GARLAVEX.StoreConnector
             try
             {
                 DateTime remoteTimeStart = DateTime.Now;
-                checkIn.RemoteTime = remoteTimeStart.ToString("M/d/yyyy HH:mm:ss");
-                checkIn.CentralTime = Timeline.AdjustToCentralTime(remoteTimeStart, timeDifference).ToString("M/d/yyyy HH:mm:ss");
+                checkIn.RemoteTime = remoteTimeStart.ToString("M/d/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                checkIn.CentralTime = Timeline.AdjustToCentralTime(remoteTimeStart, timeDifference).ToString("M/d/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 checkout = garlavexCentral.Checkpoint(checkIn);
                 TimeSpan centerCallDuration = DateTime.Now - remoteTimeStart;
                 if (checkout == null)
@@ -540,7 +541,7 @@ namespace GARLAVEX.StoreConnector
             if (lastCentralSyncTime == Timeline.NullDate)
                 sb.AppendFormat("/Entity:{0} /Owner:{1} /Format:{2} /Action:{3}", etoken, syncOwner, ftoken, atoken);
             else
-                sb.AppendFormat("/Entity:{0} /Owner:{1} /Format:{2} /Action:{3} /Since:{4}", etoken, syncOwner, ftoken, atoken, lastCentralSyncTime);
+                sb.AppendFormat("/Entity:{0} /Owner:{1} /Format:{2} /Action:{3} /Since:{4}", etoken, syncOwner, ftoken, atoken, lastCentralSyncTime.ToString("M/d/yyyy hh:mm:ss.fff tt", CultureInfo.InvariantCulture));
 
             if (optionToken != 0)
             {
@@ -617,7 +618,7 @@ namespace GARLAVEX.StoreConnector
             if (lastCentralSyncTime == Timeline.NullDate)
                 parmsStr = String.Format("/Entity:{0} /Owner:{1} /Format:{2} /Action:{3}", etoken, syncOwner, ftoken, atoken);
             else
-                parmsStr = String.Format("/Entity:{0} /Owner:{1} /Format:{2} /Action:{3} /Since:{4}", etoken, syncOwner, ftoken, atoken, lastCentralSyncTime.ToString("M/d/yyyy hh:mm:ss.fff tt"));
+                parmsStr = String.Format("/Entity:{0} /Owner:{1} /Format:{2} /Action:{3} /Since:{4}", etoken, syncOwner, ftoken, atoken, lastCentralSyncTime.ToString("M/d/yyyy hh:mm:ss.fff tt", CultureInfo.InvariantCulture));
             op.Params = parmsStr;
             return op;
         }
