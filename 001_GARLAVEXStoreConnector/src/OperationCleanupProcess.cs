@@ -8,10 +8,11 @@ namespace GARLAVEX.StoreConnector
     public class OperationCleanupProcess : BusinessProcess
     {
         static BusinessDateTime dateLastRan = (BusinessDateTime)DateTime.MinValue;
+        static readonly object dateLastRanLock = new object();
 
         public override bool IsProcessReady()
         {
-            lock (dateLastRan)
+            lock (dateLastRanLock)
             {
                 if (DateTime.Now.Date > (DateTime)dateLastRan)
                 {
@@ -26,7 +27,7 @@ namespace GARLAVEX.StoreConnector
 
         public override void Execute()
         {
-            lock (dateLastRan)
+            lock (dateLastRanLock)
             {
                 BrokerOperation op = new BrokerOperation();
                 op.DeleteOldOperations(15);
