@@ -142,7 +142,7 @@ namespace GARLAVEX.StoreConnector.Operations
 
             try
             {
-                if (IsInitializing)
+                if (IsInitializing || Parameters.ActionToken == CentralTokens.Actions.Refresh)
                 {
                     syncType = DataSyncType.Refresh;
                 }
@@ -226,6 +226,11 @@ namespace GARLAVEX.StoreConnector.Operations
                     throw new VSFApplicationException("Not all entities uploaded.  Operation will be requeued.");
                 }
 
+            }
+            catch
+            {
+                allUploaded = false;
+                throw;
             }
             finally
             {
