@@ -83,8 +83,9 @@ namespace GARLAVEX.StoreConnector.Processes
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.LogException(LogCategory.None, ex, "BackupProcess.RemoveOlderBackups");
             }
         }
 
