@@ -99,13 +99,14 @@ namespace GARLAVEX.StoreConnector.Processes
             {
                 Central.FtpClient.SendFile(filename, siteOp.PayloadPath);
                 TimeSpan duration = DateTime.Now.Subtract(startTime);
-                Central.ConfirmOperationSuccess(siteOp, brokerOp, null, false, duration.Seconds, f.Length);
+                Central.ConfirmOperationSuccess(siteOp, brokerOp, null, false, (int)duration.TotalSeconds, f.Length);
                 success = true;
             }
             catch (Exception e)
             {
                 TimeSpan duration = DateTime.Now.Subtract(startTime);
-                Central.ConfirmOperationFail(siteOp, brokerOp, e.Message, false, duration.Seconds, f.Length);
+                f.Refresh();
+                Central.ConfirmOperationFail(siteOp, brokerOp, e.Message, false, (int)duration.TotalSeconds, f.Exists ? f.Length : 0);
             }
             finally
             {
