@@ -1343,6 +1343,7 @@ namespace GARLAVEX.StoreConnector.Processes
             catch (Exception ex)
             {
                 Logger.LogException(LogCategory.Sync, ex, "EntitySyncProcess.ImportDeletedEntities");
+                return false;
             }
             finally
             {

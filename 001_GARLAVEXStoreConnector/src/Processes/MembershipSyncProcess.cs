@@ -25,9 +25,15 @@ namespace GARLAVEX.StoreConnector.Processes
             // We have to process Memberships table manually
             DBEntityMapper tmpMapper = this.EntityMapper;
             this.EntityMapper = this.GroupEntityMapper;
-            bool ret = base.ProcessDownloadObjects(syncType, inputPath, resultsPath);
-
-            this.EntityMapper = tmpMapper;
+            bool ret;
+            try
+            {
+                ret = base.ProcessDownloadObjects(syncType, inputPath, resultsPath);
+            }
+            finally
+            {
+                this.EntityMapper = tmpMapper;
+            }
             return ret;
         }
         #region Properties
@@ -339,6 +345,7 @@ namespace GARLAVEX.StoreConnector.Processes
             catch (Exception ex)
             {
                 Logger.LogException(LogCategory.Communications, ex, "EntitySyncProcess.ImportDeletedEntities");
+                return false;
             }
             finally
             {
