@@ -93,7 +93,7 @@ namespace GARLAVEX.StoreConnector.Processes
 
 					//Action and ItemID
 					DiscountTransAction action = (DiscountTransAction)Enum.ToObject( typeof(DiscountTransAction), Convert.ToInt32( dr[ "Action" ] ) ); //Action is an Int column
-					trans.Timestamp = ((DateTime)dr[ "Created" ]).ToString( "MM/dd/yyyy HH:mm:ss" );
+					trans.Timestamp = ((DateTime)dr[ "Created" ]).ToString( "MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture );
 					trans.Action = action.ToString(); //We send the Action as string
 					if( action == DiscountTransAction.Earn || action == DiscountTransAction.Void ) //Only set the ItemID for Earn and Void transactions
 					{
