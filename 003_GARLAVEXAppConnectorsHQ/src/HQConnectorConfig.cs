@@ -47,11 +47,13 @@ namespace GARLAVEX.AppConnectors.HQ
         {
             get
             {
-                if (_instance == null)
+                HQConnectorConfig current = _instance;
+                if (current == null)
                 {
-                    _instance = CreateSettings();
+                    current = CreateSettings();
+                    _instance = current;
                 }
-                return _instance;
+                return current;
             }
         }
 
