@@ -71,7 +71,7 @@ namespace GARLAVEX.AppConnectors.HQ {
                         }
                         if (notesDTO != null) {
                             DataTasks.WriteEntitiesToStream((object)collection, notesStream,  ref notesDTO);
-                            fieldXml = Encoding.UTF8.GetString(notesStream.GetBuffer());
+                            fieldXml = Encoding.UTF8.GetString(notesStream.GetBuffer(), 0, (int)notesStream.Length);
                             StrUtil.RemoveTrailingNewLine(ref fieldXml);
                         }
                     }
