@@ -44,17 +44,11 @@ namespace GARLAVEX.RetailFramework.Admin
         /// <param name="path">Fullpath to the folder to create</param>
         private void CreateDirectory(string path)
         {
-            try
+            // Need to create additional data folders for Client module since the ServicePing is 
+            // looking for it before it has been ran when executing a request.
+            if (!Directory.Exists(path))
             {
-                // Need to create additional data folders for Client module since the ServicePing is 
-                // looking for it before it has been ran when executing a request.
-                if (!Directory.Exists(path))
-                {
-                    Directory.CreateDirectory(path);
-                }
-            }
-            catch
-            {
+                Directory.CreateDirectory(path);
             }
         }
 
