@@ -112,6 +112,10 @@ namespace GARLAVEX.RetailFramework
 
             // check 2: does this object have this property?
             Type propertyType = this.GetPropertyType(propertyName);
+            if (propertyType == null)
+            {
+                throw new InvalidPropertyException("BusinessObject.SetPropValue", null, this, propertyName, (Exception)null);
+            }
 
             // check 2.5: is this a custom BusinessType?
             if (propertyType.IsSubclassOf(typeof(BusinessType)))
