@@ -120,7 +120,7 @@ namespace GARLAVEX.RetailFramework
 						//
 						if(condition.LeftProperty == "true")
 						{
-							satisfied = true;
+							satisfied &= true;
 						}
 						else
 						{
