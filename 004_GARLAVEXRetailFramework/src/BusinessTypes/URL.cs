@@ -77,7 +77,7 @@ namespace GARLAVEX.RetailFramework.BusinessTypes
 
 		public static string ToString(URL value)
 		{
-			if (value != null)
+			if (value != null && value.Value != null)
 				return value.Value.ToString();
 			else
 				return NullType;
