@@ -75,7 +75,7 @@ namespace GARLAVEX.RetailFramework.BusinessTypes
 
 		public static string ToString(UnitOfMeasure value)
 		{
-			if (value != null)
+			if (value != null && value.Value != null)
 				return value.Value.ToString();
 			else
 				return NullType;
