@@ -103,9 +103,22 @@ namespace GARLAVEX.RetailFramework
 		{
 			bool eval = false;
 
+			int parsed;
+
 			if (leftValue.GetType() == typeof(string))
 			{
-				eval = this.EvaluateString((string)leftValue, this.strValue);
+				if (this.strValue == null && int.TryParse((string)leftValue, out parsed))
+				{
+					eval = this.EvaluateInt(parsed, this.intValue);
+				}
+				else
+				{
+					eval = this.EvaluateString((string)leftValue, this.strValue);
+				}
+			}
+			else if (leftValue.GetType() == typeof(int))
+			{
+				eval = this.EvaluateInt((int)leftValue, this.intValue);
 			}
 			else
 			{
@@ -114,6 +127,25 @@ namespace GARLAVEX.RetailFramework
 
 			return eval;
 
+		}
+
+		private bool EvaluateInt(int leftValue, int rightValue)
+		{
+			switch (this.Operator)
+			{
+				case OpType.EQ:
+					return leftValue == rightValue;
+				case OpType.LT:
+					return leftValue < rightValue;
+				case OpType.GT:
+					return leftValue > rightValue;
+				case OpType.LTEQ:
+					return leftValue <= rightValue;
+				case OpType.GTEQ:
+					return leftValue >= rightValue;
+				default:
+					return false;
+			}
 		}
 
 		private bool EvaluateString(string leftValue, string rightValue)
