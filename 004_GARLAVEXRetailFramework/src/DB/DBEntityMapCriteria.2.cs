@@ -126,7 +126,7 @@ namespace GARLAVEX.RetailFramework.DB
                 DBTable table = _mapper.TablesToMap[i];
                 if (table.JoinType == JoinType.PrimaryTable)
                 {
-                    sb.AppendFormat("[{0}] {1}", _mapper.TablesToMap[0].Name, _mapper.TablesToMap[0].Alias);
+                    sb.AppendFormat("[{0}] {1}", table.Name, table.Alias);
                     break;
                 }
             }
