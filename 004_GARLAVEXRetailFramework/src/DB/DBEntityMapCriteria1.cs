@@ -43,7 +43,7 @@ namespace GARLAVEX.RetailFramework.DB
             get { return pageSize; }
             set
             {
-                if (pageSize < 0 || pageSize > 100)
+                if (value < 0 || value > 100)
                 {
                     throw new ArgumentOutOfRangeException("PageSize");
                 }
@@ -289,7 +289,7 @@ namespace GARLAVEX.RetailFramework.DB
                     throw new InvalidPropertyException("DBEntityMapCriteria.GetJoinClause()", "{NullPropMapField}", _dbem, sMsg);
                 }
 
-                joinClause = pm.Table.Alias + @".[" + pm.Field.Name + @"]='" + SearchValue.ToString().Replace(@"'", @"''") + @"'";
+                joinClause = pm.Table.Alias + @".[" + pm.Field.Name + @"]='" + Convert.ToString(SearchValue).Replace(@"'", @"''") + @"'";
                 if (TablesToMap.Count > 1)
                 {
                     if (pm.Table.TableType == TableType.External)
@@ -327,7 +327,7 @@ namespace GARLAVEX.RetailFramework.DB
                 throw new InvalidPropertyException("DBEntityMapCriteria.AppendOrderClause()", null, _dbem, OrderProperty);
             }
             builder.Append(@" ORDER BY ");
-            builder.Append(pm.Field.Name);
+            builder.AppendFormat("[{0}].[{1}]", pm.Table.Alias, pm.Field.Name);
         }        
 
         public virtual void AppendTableNames(StringBuilder builder)
@@ -402,7 +402,12 @@ namespace GARLAVEX.RetailFramework.DB
 
             if (!String.IsNullOrEmpty(SearchProperty))
             {
-                builder.AppendFormat(" where [{0}] = '{1}'", SearchProperty.Replace("]", "]]"), Convert.ToString(SearchValue).Replace("'", "''"));
+                DBPropertyMap pm = GetPropertyMap(SearchProperty);
+                if (pm == null || pm.Field == null)
+                {
+                    throw new InvalidPropertyException("DBEntityMapCriteria.BuildSelectCountStatement()", null, _dbem, SearchProperty);
+                }
+                builder.AppendFormat("{0}[{1}].[{2}] = '{3}'", string.IsNullOrEmpty(joinClause) ? DBEntityMapCriteriaOld.WhereKeyword : " AND ", pm.Table.Alias, pm.Field.Name.Replace("]", "]]"), Convert.ToString(SearchValue).Replace("'", "''"));
             }
 
             return builder.ToString();
