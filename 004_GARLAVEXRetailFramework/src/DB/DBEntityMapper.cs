@@ -755,6 +755,7 @@ namespace GARLAVEX.RetailFramework.DB
                 this._entityAssocMaps[i] = new EntityAssociationMap( mapper2Name, lockProperty, keyProperty, indexProperty, propName, assocMap.DeleteAction );
                 i++;
             }
+            if ( i < count ) Array.Resize( ref this._entityAssocMaps, i );
             // Set Mapping for Components
             SetComponentMaps( mapName, entityMap );
             return true;
@@ -945,6 +946,9 @@ namespace GARLAVEX.RetailFramework.DB
                 if ( propMap.IsBusinessKey )
                     return LoadById( entity, propMap, businessKey.ToString() );
             }
+            DBPropertyMap globalIdMap = GetPropertyMap( "GlobalId" );
+            if ( globalIdMap != null )
+                return LoadById( entity, globalIdMap, businessKey.ToString() );
             return false;
         }
 
@@ -1860,7 +1864,7 @@ namespace GARLAVEX.RetailFramework.DB
                     return true;
                 }
             }
-            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "DBEntityMapper.VerifyGlobalIdentifiers", "Returning false - no evtid and globalid site is not 0 or local ({1})", GlobalRegistry.SiteId);
+            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "DBEntityMapper.VerifyGlobalIdentifiers", "Returning false - no evtid and globalid site is not 0 or local ({0})", GlobalRegistry.SiteId);
             return false;
         }
 
