@@ -28,6 +28,10 @@ namespace GARLAVEX.RetailFramework.DB
 		/// </summary>
 		public static DBFieldType Find(Type dataType, SqlDbType sqlType, bool isIdentity)
 		{
+			if (fieldTypes == null)
+			{
+				GetFieldType(FieldType.Int);
+			}
 			foreach(DBFieldType dbType in fieldTypes.Values)
 			{
 				if (dbType.DotNetType == dataType && 
