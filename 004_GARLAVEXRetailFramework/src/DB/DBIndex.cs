@@ -74,7 +74,7 @@ namespace GARLAVEX.RetailFramework.DB
 
 		public override int GetHashCode()
 		{
-			return Name.GetHashCode();
+			return StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
 		}
 	}
 }
