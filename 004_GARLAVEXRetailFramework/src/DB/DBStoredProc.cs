@@ -110,8 +110,8 @@ namespace GARLAVEX.RetailFramework.DB
 		/// <summary>
 		/// Rewrites the first $Name{text} macro and then calls itself on the text that follows.
 		/// Only Comment is handled: "SELECT 1 $Comment{x} FROM t" becomes "SELECT 1  -- x", a line
-		/// break, then " FROM t". A missing { or } gives null. An unknown macro is logged, and an
-		/// empty string is returned.
+		/// break, then " FROM t". A missing { or } gives null. An unknown macro is logged, and null
+		/// is returned.
 		/// </summary>
 		private string RemoveMacros(string procedure)
 		{
@@ -151,9 +151,13 @@ namespace GARLAVEX.RetailFramework.DB
 
 					int nleft = procedure.Length - ri - 1;
 					string procleft = nleft <= 0 ? null : procedure.Substring(ri + 1, nleft);
-					// A tail that is absent, or whose own macro is malformed, comes back null, and
-					// nothing more is appended.
+					// A tail that is absent comes back null, and nothing more is appended; a tail
+					// whose own macro is malformed makes the whole result null.
 					string removemacros = RemoveMacros(procleft);
+					if (procleft != null && removemacros == null)
+					{
+						return null;
+					}
 					if (removemacros != null)
 					{
 						updatedProcedure.Append(removemacros);
@@ -162,6 +166,7 @@ namespace GARLAVEX.RetailFramework.DB
 				else
 				{
 					Logger.LogError(LogCategory.DB, "DBStoredProc.RemoveMacros", "Unhandled Stored Procedure Macro {0} for {1}!", macroName, Name);
+					return null;
 				}
 			}
 			else
@@ -209,7 +214,7 @@ namespace GARLAVEX.RetailFramework.DB
 				foreach (StoredParmDefinition parm in Parameters)
 				{
 					DBFieldType type = DBFieldType.GetFieldType(parm.FieldType);
-					if (type.SqlType == SqlDbType.NVarChar)
+					if (type.SqlType == SqlDbType.NVarChar || type.SqlType == SqlDbType.VarChar || type.SqlType == SqlDbType.NChar)
 					{
 						queryText.AppendFormat("{0}@{1} {2}({3})", nParms == 0 ? "(" : ",", parm.Name, type.DbType, parm.Length);
 					}
@@ -258,6 +263,10 @@ namespace GARLAVEX.RetailFramework.DB
 
 			// Create Procedure Sql - SprocText
 			string createSproc = this.CreateStoredProcQuery();
+			if (createSproc == null)
+			{
+				throw new VSFException(VSFLayer.Platform, String.Format("No create script for Stored Procedure {0}!", Name));
+			}
 
 			// Transaction with scope not needed
 			using (DataAccess dataAccess = new DataAccess(DbTransactionScope.Supress))
