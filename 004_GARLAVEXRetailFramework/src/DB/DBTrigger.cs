@@ -32,7 +32,7 @@ namespace GARLAVEX.RetailFramework.DB
         private string _statement;
         /// <summary>
         /// The assembly, class and entry point are set together from a definition's External block;
-        /// a non-empty assembly name makes CreateTrigger build a CLR trigger.
+        /// when all three are non-empty, CreateTrigger builds a CLR trigger.
         /// </summary>
         private string _assemblyName;
         private string _class;
@@ -206,6 +206,7 @@ namespace GARLAVEX.RetailFramework.DB
                 else
                 {
                     Logger.LogError(LogCategory.DB, "DBTrigger.RemoveMacros", "Unhandled Trigger Macro {0} for {1}!", sMacroName, this.Name);
+                    sb.Append(trigger);
                 }
             }
             else
@@ -267,9 +268,9 @@ namespace GARLAVEX.RetailFramework.DB
             {
                 trigger.Delete = true;
             }
-            // A non-empty assembly name alone selects the CLR path, and any Statement is then
-            // ignored.
-            if (!String.IsNullOrEmpty(this.AssemblyName))
+            // Non-empty assembly, class and entry point together select the CLR path, and any
+            // Statement is then ignored.
+            if (!String.IsNullOrEmpty(this.AssemblyName) && !String.IsNullOrEmpty(this.Class) && !String.IsNullOrEmpty(this.EntryPoint))
             {
                 trigger.ImplementationType = ImplementationType.SqlClr;
                 trigger.AssemblyName = this.AssemblyName;
