@@ -186,8 +186,9 @@ namespace GARLAVEX.RetailFramework.DB
                 if (sEx.Number == 18456)
                 {
                     GlobalRegistry.AppConnector.ImpersonationContext = null;
+                    throw new VSFException(VSFLayer.Platform, "Cannot login.  Impersonation context login failure.");
                 }
-                throw new VSFException(VSFLayer.Platform, "Cannot login.  Impersonation context login failure.");
+                throw;
             }
         }
 
@@ -593,18 +594,24 @@ namespace GARLAVEX.RetailFramework.DB
             if (currentContext.Count == 0)
             {
                 ContextStack.Pop();
-                if (currentContext.Transaction != null)
+                try
                 {
-                    if (this.isComplete)
+                    if (currentContext.Transaction != null)
                     {
-                        Commit();
-                    }
-                    else
-                    {
-                        Rollback();
+                        if (this.isComplete)
+                        {
+                            Commit();
+                        }
+                        else
+                        {
+                            Rollback();
+                        }
                     }
                 }
-                CloseConnection(currentContext.Connection);
+                finally
+                {
+                    CloseConnection(currentContext.Connection);
+                }
             }
             GC.SuppressFinalize(this);
         }
