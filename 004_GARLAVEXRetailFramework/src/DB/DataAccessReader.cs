@@ -24,7 +24,7 @@ namespace GARLAVEX.RetailFramework.DB {
 		/// </summary>
 		/// <returns>SqlConnection</returns>
 		private SqlConnection OpenConnection() {
-			if (cn == null) {
+			if (cn == null || cn.State == ConnectionState.Closed) {
 				try {
 					string cstring = MachineConfig.Current.DatabaseConfig.ConnectionString;
 					cn = new SqlConnection(cstring);
