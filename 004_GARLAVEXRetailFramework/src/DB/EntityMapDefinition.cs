@@ -76,7 +76,7 @@ namespace GARLAVEX.RetailFramework.DB
 			get 
 			{ 
 				if (String.IsNullOrEmpty(_displayName))
-					return _name;
+					return Name;
 				return _displayName; 
 			}
 			set { _displayName = value; }
