@@ -57,6 +57,11 @@ namespace GARLAVEX.RetailFramework.DB
 
 		public static void InitProcLibrary(bool fResetConfigurations)
 		{
+			if(fResetConfigurations && _dbStoredProcs != null)
+			{
+				_dbStoredProcs.Clear();
+			}
+
 			if(_dbStoredProcs == null || _dbStoredProcs.Count == 0)
 			{
                 // Get the root connector path (should only be for read/list) and read in map config file
