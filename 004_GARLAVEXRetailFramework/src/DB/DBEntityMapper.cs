@@ -1273,6 +1273,7 @@ namespace GARLAVEX.RetailFramework.DB
                     }
                 }
             }
+            switchDirective.Dispose();
             return count;
         }
 
@@ -1336,6 +1337,7 @@ namespace GARLAVEX.RetailFramework.DB
             {
                 dataAccess.Fill( sqlCmd, dataSet );
             }
+            switchDirective.Dispose();
             return dataSet;
         }
 
@@ -1381,6 +1383,7 @@ namespace GARLAVEX.RetailFramework.DB
                 foreach ( Entity addEntity in entities )
                     OnPostLoadEntity( addEntity );
             }
+            switchDirective.Dispose();
             return entities;
         }
 
@@ -1969,6 +1972,7 @@ namespace GARLAVEX.RetailFramework.DB
                 finally
                 {
                     ClearPropertyMapStorage(); // Don't Hold Onto Stale References
+                    switchDirective.Dispose();
                 }
             }
             // Perform Special Actions Related to Save on an Entity

@@ -3,7 +3,7 @@ namespace GARLAVEX.RetailFramework.DB
     /// <summary>
     /// Temporarily switches the execute directive of a DBEntityMapper and restores the saved one.
     /// </summary>
-    public class SwitchDirective
+    public class SwitchDirective : System.IDisposable
     {
         DBEntityMapper _mapper;
         ExecuteDirectives _saveDirective;
@@ -20,6 +20,12 @@ namespace GARLAVEX.RetailFramework.DB
         ~SwitchDirective()
         {
             RestoreDirective();
+        }
+
+        public void Dispose()
+        {
+            RestoreDirective();
+            System.GC.SuppressFinalize(this);
         }
 
         public SwitchDirective(DBEntityMapper mapper, ExecuteDirectives ed)
