@@ -50,6 +50,7 @@ namespace GARLAVEX.RetailFramework.Data
                 entities = null;
                 entity = null;
                 Logger.LogError(LogCategory.Process, "DataTasks.ReadStreamEntities", e.Message);
+                throw;
             }
 
             return entities;
