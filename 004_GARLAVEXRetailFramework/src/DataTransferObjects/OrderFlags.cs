@@ -8,6 +8,6 @@ namespace GARLAVEX.RetailFramework.DataTransferObjects
 		DeliverableOrder	= 0x0000,
 		ShippedEmailSend	= 0x0001,
 		CleanupCompleted	= 0x0002,
-		BalancesRecorded	= 0x0003
+		BalancesRecorded	= 0x0004
 	}
 }
