@@ -115,6 +115,7 @@ namespace GARLAVEX.RetailFramework.Entities
 					if ( cat.LoadByGarlavexId( new BusinessId ( value ))  )
 					{
 						parentId = cat.Id.Value;
+						parent = cat;
 					}
 				}
 			}
