@@ -56,7 +56,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 // make sure we have the right ruleId
                 if (rule != null && !BusinessId.NullId(rule.Id))
                     RuleId = rule.Id;
-                else //stay in sync
+                else if (rule != null) //stay in sync
                 {
                     DiscountRule newRule = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
                     if (!BusinessId.NullId(rule.GarlavexId) && newRule.LoadByGarlavexId(rule.GarlavexId))
@@ -87,7 +87,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 // make sure we have the right categoryId
                 if (category != null && !BusinessId.NullId(category.Id))
                     CategoryId = category.Id;
-                else //stay in sync
+                else if (category != null) //stay in sync
                 {
                     Category newCategory = BusinessRegistry.Factory.CreateEntity<Category>();
                     if (!BusinessId.NullId(category.GarlavexId) && newCategory.LoadByGarlavexId(category.GarlavexId))
