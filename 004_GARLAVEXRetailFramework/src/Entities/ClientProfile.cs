@@ -22,12 +22,12 @@ namespace GARLAVEX.RetailFramework.Entities
 
     [DTOXmlElement(DTOPurpose.Payload, "ClientProfile", "ListCustomCodes", typeof(ArrayList), "ListCustomCodes")]
     [DTOXmlElement(DTOPurpose.Payload, "ListCustomCodes", "[]", typeof(CustomCode), "CustomCode", UniqueId = "ListCustomCodes")]
-    [DTOXmlElement(DTOPurpose.Payload, "CustomCode", "Items", typeof(ArrayList), "Codes", ParentUniqueId = "ListCustomerCodes", UniqueId = "ListCodes")]
+    [DTOXmlElement(DTOPurpose.Payload, "CustomCode", "Items", typeof(ArrayList), "Codes", ParentUniqueId = "ListCustomCodes", UniqueId = "ListCodes")]
     [DTOXmlElement(DTOPurpose.Payload, "Codes", "[]", typeof(CustomCodeItem), "Code", ParentUniqueId = "ListCodes")]
 
     [DTOXmlElement(DTOPurpose.Payload, "ClientProfile", "SubscriberCustomCodes", typeof(ArrayList), "SubscriberCustomCodes")]
     [DTOXmlElement(DTOPurpose.Payload, "SubscriberCustomCodes", "[]", typeof(CustomCode), "CustomCode", UniqueId = "SubscriberCustomCodes")]
-    [DTOXmlElement(DTOPurpose.Payload, "CustomCode", "Items", typeof(ArrayList), "Codes", ParentUniqueId = "SubscriberCustomerCodes", UniqueId = "SubscriberCodes")]
+    [DTOXmlElement(DTOPurpose.Payload, "CustomCode", "Items", typeof(ArrayList), "Codes", ParentUniqueId = "SubscriberCustomCodes", UniqueId = "SubscriberCodes")]
     [DTOXmlElement(DTOPurpose.Payload, "Codes", "[]", typeof(CustomCodeItem), "Code", ParentUniqueId = "SubscriberCodes")]
 
     [DTOXmlElement(DTOPurpose.Payload, "ClientProfile", "ClubCodes", typeof(ArrayList), "ClubCustomCodes")]
