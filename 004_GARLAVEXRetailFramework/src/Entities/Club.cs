@@ -55,6 +55,7 @@ namespace GARLAVEX.RetailFramework.Entities
             {
                 clubTo.ClubType = ClubType;
                 clubTo.ClubInterval = ClubInterval;
+                clubTo.PriceLevel = PriceLevel;
                 clubTo.LastProcessed = new BusinessDateTime( LastProcessed );
                 clubTo.NextScheduled = new BusinessDateTime( NextScheduled );
             }
