@@ -104,7 +104,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 // make sure we have the right ruleId
                 if (rule != null && !BusinessId.NullId(rule.Id))
                     RuleId = rule.Id.Value;
-                else //stay in sync
+                else if (rule != null) //stay in sync
                 {
                     DiscountRule newRule = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
                     if (!BusinessId.NullId(rule.GarlavexId) && newRule.LoadByGarlavexId(rule.GarlavexId))
@@ -114,6 +114,8 @@ namespace GARLAVEX.RetailFramework.Entities
                     if (rule != null && !BusinessId.NullId(rule.Id))
                         RuleId = rule.Id.Value;
                 }
+                else
+                    RuleId = 0;
             }
         }
 
