@@ -110,15 +110,16 @@ namespace GARLAVEX.RetailFramework.Entities
         /// </summary>
         public void DeleteAll(string strEntityType)
         {
+            string strSql = "delete from garlavex_DeletedEntity";
             if (strEntityType.Length > 0)
             {
-                string strSql = String.Format("delete from garlavex_DeletedEntity where Name='{0}'", strEntityType.Replace("'", "''"));
+                strSql = String.Format("delete from garlavex_DeletedEntity where Name='{0}'", strEntityType.Replace("'", "''"));
+            }
 
-                using (DataAccess da = new DataAccess())
-                {
-                    da.Execute(strSql);
-                    da.Complete();
-                }
+            using (DataAccess da = new DataAccess())
+            {
+                da.Execute(strSql);
+                da.Complete();
             }
         }
     }
