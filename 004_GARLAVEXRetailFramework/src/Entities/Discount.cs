@@ -15,7 +15,7 @@ namespace GARLAVEX.RetailFramework.Entities
         #region IComparer<OrderLine> Members
         int IComparer<OrderLine>.Compare(OrderLine sourceLine, OrderLine destLine)
         {
-            decimal d = (decimal)sourceLine.Price - (decimal)destLine.Price;
+            decimal d = (decimal)destLine.Price - (decimal)sourceLine.Price;
             if (d == 0m) return 0;
             if (!descending) { if (d < 0) return 1; return -1; }
             if (d > 0) return 1; return -1;
