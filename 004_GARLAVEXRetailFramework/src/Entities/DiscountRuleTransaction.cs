@@ -100,7 +100,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 {
                     CustomerId = new BusinessId(customer.Id);
                 }
-                else
+                else if (customer != null)
                 {                   
                     Customer temp = BusinessRegistry.Factory.CreateEntity<Customer>();
                     if (!BusinessId.NullId(customer.GarlavexId) && temp.LoadByGarlavexId(customer.GarlavexId))
@@ -143,7 +143,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 {
                     RuleId = new BusinessId(this.rule.Id);
                 }
-                else
+                else if (this.rule != null)
                 {
                     DiscountRule temp = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
                     if (!BusinessId.NullId(this.rule.GarlavexId) && temp.LoadByGarlavexId(this.rule.GarlavexId))
