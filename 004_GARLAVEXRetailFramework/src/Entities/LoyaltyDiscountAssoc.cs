@@ -82,7 +82,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 {
                     this.ProgramId = this.program.Id;
                 }  
-                else
+                else if (this.program != null)
                 {                   
                     LoyaltyProgram temp = BusinessRegistry.Factory.CreateEntity<LoyaltyProgram>();
                     if (!BusinessId.NullId(this.program.GarlavexId) && temp.LoadByGarlavexId(this.program.GarlavexId))
@@ -125,7 +125,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 {
                     this.RuleId = this.rule.Id;
                 }  
-                else
+                else if (this.rule != null)
                 {                   
                     DiscountRule temp = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
                     if (!BusinessId.NullId(this.rule.GarlavexId) && temp.LoadByGarlavexId(this.rule.GarlavexId))
