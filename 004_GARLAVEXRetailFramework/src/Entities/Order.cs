@@ -659,7 +659,10 @@ namespace GARLAVEX.RetailFramework.Entities
                 if (receivers == null)
                 {
                     receivers = new ArrayList();
-                    receivers.Add(this.receiver);
+                    if (this.receiver != null)
+                    {
+                        receivers.Add(this.receiver);
+                    }
                 }
                 return receivers;
             }
@@ -831,7 +834,12 @@ namespace GARLAVEX.RetailFramework.Entities
         /// </summary>
         public Customer Customer
         {
-            set { _customer = value; }
+            set
+            {
+                _customer = value;
+                _customerId = null;
+                _customerAccountNumber = null;
+            }
             get
             {
                 if (_customer == null)
