@@ -51,7 +51,7 @@ namespace GARLAVEX.RetailFramework.Entities
 		{
 			get 
 			{
-				return _discountReason != null || DiscountApplied != null;
+				return _discountReason != null || !BusinessId.IsNull(_discountReasonId) || !BusinessString.IsNullOrEmpty(_discountReasonCode) || DiscountApplied != null;
 			}
 		}
 
