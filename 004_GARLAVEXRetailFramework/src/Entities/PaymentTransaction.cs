@@ -95,7 +95,12 @@ namespace GARLAVEX.RetailFramework.Entities
 				}
 				return _tender;
 			}
-			set { _tender = value; }
+			set
+			{
+				_tender = value;
+				_tenderId = null;
+				_tenderCode = null;
+			}
 		}
 
 	}
