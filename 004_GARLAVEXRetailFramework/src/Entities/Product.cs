@@ -357,6 +357,7 @@ namespace GARLAVEX.RetailFramework.Entities
             productTo.Price = this.Price;
             productTo.Cost = this.Cost;
             productTo.UpperPriceBound = this.UpperPriceBound;
+            productTo.LowerPriceBound = this.LowerPriceBound;
 
             productTo.Quantity = this.Quantity;
             productTo.QuantityCommitted = this.QuantityCommitted;
