@@ -60,7 +60,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 // make sure we have the right ruleId
                 if (rule != null && !BusinessId.NullId(rule.Id))
                     RuleId = rule.Id;
-                else //stay in sync
+                else if (rule != null) //stay in sync
                 {
                     DiscountRule newRule = BusinessRegistry.Factory.CreateEntity<DiscountRule>();
                     if (!BusinessId.NullId(rule.GarlavexId) && newRule.LoadByGarlavexId(rule.GarlavexId))
@@ -92,7 +92,7 @@ namespace GARLAVEX.RetailFramework.Entities
                 // make sure we have the right productId
                 if (product != null && !BusinessId.NullId(product.Id))
                     ProductId = product.Id;
-                else //stay in sync
+                else if (product != null) //stay in sync
                 {
                     Product newProduct = BusinessRegistry.Factory.CreateEntity<Product>();
                     if (!BusinessId.NullId(product.GarlavexId) && newProduct.LoadByGarlavexId(product.GarlavexId))
