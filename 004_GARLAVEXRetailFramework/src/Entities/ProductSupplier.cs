@@ -99,7 +99,7 @@ namespace GARLAVEX.RetailFramework.Entities
             set
             {
                 productMember = value;
-                if ( ProductId == null && productMember != null &&  productMember.Id != null )
+                if ( productMember != null &&  productMember.Id != null )
                 {
                     ProductId = productMember.Id;
                 }
