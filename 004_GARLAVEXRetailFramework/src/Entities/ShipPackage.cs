@@ -111,6 +111,7 @@ namespace GARLAVEX.RetailFramework.Entities
 			{
 				this._shippingService = value;
 				this._shippingServiceId = (this._shippingService != null ? _shippingService.Id : BusinessId.Null);
+				this._shippingServiceCode = null;
 			}
 		}
 
