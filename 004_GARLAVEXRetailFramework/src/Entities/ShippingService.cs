@@ -95,22 +95,24 @@ namespace GARLAVEX.RetailFramework.Entities
                 throw new System.ArgumentNullException("searchService");
             }
 
+            ShippingService globalMatch = null;
+            ShippingService nameMatch = null;
             foreach(ShippingService service in services)
             {
                 if (service.GarlavexId == searchService.GarlavexId)
                 {
                     return service;
                 }
-                else if (service.GlobalId == searchService.GlobalId)
+                else if (globalMatch == null && service.GlobalId == searchService.GlobalId)
                 {
-                    return service;
+                    globalMatch = service;
                 }
-                else if (service.Name == searchService.Name)
+                else if (nameMatch == null && service.Name == searchService.Name)
                 {
-                    return service;
+                    nameMatch = service;
                 }
             }
-            return null;
+            return globalMatch != null ? globalMatch : nameMatch;
         }
 
         public override void DataSyncCopyTo(Entity entityTo)
