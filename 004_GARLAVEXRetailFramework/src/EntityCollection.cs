@@ -164,9 +164,12 @@ namespace GARLAVEX.RetailFramework
 					throw new ArgumentException("value must derive from the Entity class");
 				}
 
-				// The key is the current count: with three entries keyed "0" to "2", the new one
-				// gets "3" and 3 is returned.
-				int key = this.BaseGetAllKeys().Length;
+				// The key starts at the current count and skips keys already in use: with three
+				// entries keyed "0" to "2", the new one gets "3" and 3 is returned.
+				string[] keys = this.BaseGetAllKeys();
+				int key = keys.Length;
+				while (Array.IndexOf(keys, key.ToString()) >= 0)
+					key++;
 				this.BaseAdd(key.ToString(), value);
 				return key;
 			}
