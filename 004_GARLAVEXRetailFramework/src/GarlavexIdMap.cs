@@ -51,12 +51,13 @@ namespace GARLAVEX.RetailFramework
 
 			using (DataAccess da = new DataAccess())
 			{
-				string command = string.Format("SELECT GarlavexId FROM garlavex_GarlavexIdMap WHERE ReferenceNumber={0} AND MapObject='{1}'", referenceNumber, mapType.Name);
+				string escapedReferenceNumber = Convert.ToString(referenceNumber).Replace("'", "''");
+				string command = string.Format("SELECT GarlavexId FROM garlavex_GarlavexIdMap WHERE ReferenceNumber='{0}' AND MapObject='{1}'", escapedReferenceNumber, mapType.Name);
 				object id = da.ExecuteScalar(command);
 				
 				if (id == null)
 				{
-					string insertCommand = string.Format("INSERT garlavex_GarlavexIdMap (ReferenceNumber, MapObject) VALUES({0}, '{1}') SELECT @@IDENTITY", referenceNumber, mapType.Name);
+					string insertCommand = string.Format("INSERT garlavex_GarlavexIdMap (ReferenceNumber, MapObject) VALUES('{0}', '{1}') SELECT @@IDENTITY", escapedReferenceNumber, mapType.Name);
 					id = da.ExecuteScalar(insertCommand);
 				}
 
