@@ -81,10 +81,12 @@ namespace GARLAVEX.RetailFramework
 
         public void Impersonate()
         {
-            WindowsIdentity wid = new WindowsIdentity(this._tokenHandle);
-            WindowsPrincipal p = new WindowsPrincipal(wid);
+            using (WindowsIdentity wid = new WindowsIdentity(this._tokenHandle))
+            {
+                WindowsPrincipal p = new WindowsPrincipal(wid);
 
-            this._impersonatedUser = wid.Impersonate();
+                this._impersonatedUser = wid.Impersonate();
+            }
         }
 
         public void Revert()
@@ -97,6 +99,10 @@ namespace GARLAVEX.RetailFramework
 
         public void Dispose()
         {
+            if (this._impersonatedUser != null)
+            {
+                Revert();
+            }
             if (this._tokenHandle != IntPtr.Zero)
             {
                 CloseHandle(this._tokenHandle);
