@@ -186,7 +186,7 @@ namespace GARLAVEX.RetailFramework.Services
                 OrderBalance balance = balances[index];
 
                 CItemTrans itemTran = new CItemTrans();
-                itemTran.Timestamp = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
+                itemTran.Timestamp = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                 itemTran.Action = balance.Action.ToString();
                 itemTran.ItemID = balance.ItemId;
