@@ -25,7 +25,7 @@ namespace GARLAVEX.RetailFramework.Services
 
         #region Events
 
-        public event ExportEntityCompleted OnExportEntityCompleted;
+        public event ExportEntityCompleted OnExportEntityCompleted = delegate { };
 
         #endregion
 
@@ -187,8 +187,8 @@ namespace GARLAVEX.RetailFramework.Services
             if (BusinessString.IsNullOrEmpty(entity.GlobalId))
                 submit.Params += " /Options:AddRemoteID";
 
-            Logger.LogTrace(LogCategory.Sync, "ExportEntity", "Request: Broker {0} ({1}, {2}, {3}), Operation = {4}, Params = {5}",
-                submit.BrokerID, submit.BrokerKey, submit.AccessKey, submit.RemoteKey, submit.Operation, submit.Params);
+            Logger.LogTrace(LogCategory.Sync, "ExportEntity", "Request: Broker {0}, Operation = {1}, Params = {2}",
+                submit.BrokerID, submit.Operation, submit.Params);
             Logger.LogTrace(LogCategory.Sync, "ExportEntity", "Request Payload: {0}", submit.Payload);
 
             ExportEntityState userStateEx = new ExportEntityState();
@@ -207,7 +207,7 @@ namespace GARLAVEX.RetailFramework.Services
             ExportEntityState userState = e.UserState as ExportEntityState;
             ExportEntityCompleteArgs args = new ExportEntityCompleteArgs();
             args.Cancelled = e.Cancelled;
-            args.UserState = e.UserState;
+            args.UserState = userState.UserState;
             args.Error = e.Error;
 
             if (args.Cancelled || args.Error != null)
