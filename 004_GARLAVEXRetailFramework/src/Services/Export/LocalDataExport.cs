@@ -68,7 +68,7 @@ namespace GARLAVEX.RetailFramework.Services.Export
 						object[] paramValues = new object[exportMap.Query.methodParams.Length];
 						for(int i = 0; i < exportMap.Query.methodParams.Length; ++i)
 						{
-							paramValues[i] = exportMap.Query.methodParams[i].Param;
+							paramValues[i] = Convert.ChangeType(exportMap.Query.methodParams[i].Param, paramTypes[i]);
 						}
 
 						//retrieve all of the entities. The number of database types in VSF is limited and this
@@ -170,7 +170,7 @@ namespace GARLAVEX.RetailFramework.Services.Export
 						}
 						
 						object exportValue = entity.GetPropertyValue(exportMap.ExportProperties[i].Name);
-						if (exportValue.GetType()==typeof(string) && exportMap.QuotedStrings)
+						if (exportValue is string && exportMap.QuotedStrings)
 						{
 							string s;
 							s = string.Format("\"{0}\"",exportValue.ToString().Replace("\"","\"\""));
@@ -178,7 +178,7 @@ namespace GARLAVEX.RetailFramework.Services.Export
 						}
 						else
 						{
-							writer.Write(exportValue.ToString());
+							writer.Write(exportValue);
 						}
 					}
 					writer.WriteLine();
