@@ -74,15 +74,11 @@ namespace GARLAVEX.RetailFramework.Services
 
 		private static string GetDeviceProperty(SiteDevice device, string propertyName)
 		{
-			try
+			foreach(DeviceProperty property in device.Properties)
 			{
-				foreach(DeviceProperty property in device.Properties)
-				{
-					if(propertyName == (string)property.Name)
-						return (string)property.Value;
-				}
+				if(propertyName == (string)property.Name)
+					return (string)property.Value;
 			}
-			catch(Exception) { } //ignore any exceptions
 			//return null if the property doesn't exist
 			return null;
 		}
