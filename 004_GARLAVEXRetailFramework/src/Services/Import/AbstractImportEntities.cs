@@ -336,6 +336,8 @@ namespace GARLAVEX.RetailFramework.Services.Import
 				if(_method == null)
 				{
 					Type type = FunctionAssembly.GetType(_namespace + "."+ _class);
+					if(type == null)
+						throw new VSFApplicationException(string.Format("Unable to find function class {0}.{1}.", _namespace, _class));
 					_method = type.GetMethod(_name);
 				}
 				return _method;
