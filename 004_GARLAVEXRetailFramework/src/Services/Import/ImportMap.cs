@@ -493,6 +493,11 @@ namespace GARLAVEX.RetailFramework.Services.Import
 				if (_method == null)
 				{
 					Type classType = FunctionAssembly.GetType(_namespace + "." + _class);
+					if (classType == null)
+					{
+						string msg = string.Format("Unable to find class {0}.{1} for function {2}.", _namespace, _class, Name);
+						throw new VSFApplicationException(msg);
+					}
 					_method = classType.GetMethod(_functionName);
 				}
 				return _method;
