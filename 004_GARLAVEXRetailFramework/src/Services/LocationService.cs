@@ -155,7 +155,7 @@ namespace GARLAVEX.RetailFramework.Services
 			// cases are reported before Result is read.
 			if (_e.Cancelled || _e.Error != null)
 			{
-				GetLocationsCompleteEvent(this, _e);
+				RaiseGetLocationsCompleted(_e);
 				return;
 			}
 
@@ -164,7 +164,7 @@ namespace GARLAVEX.RetailFramework.Services
 			if (e.Result.ResultCode != CTRLResult.Success)
 			{
 				_e.Error = new VSFApplicationException(e.Result.Comment);
-				GetLocationsCompleteEvent(this, _e);
+				RaiseGetLocationsCompleted(_e);
 				return;
 			}
 
@@ -221,7 +221,16 @@ namespace GARLAVEX.RetailFramework.Services
                 _e.Error = ex;
             }
 
-			GetLocationsCompleteEvent(this, _e);
+			RaiseGetLocationsCompleted(_e);
+		}
+
+		private void RaiseGetLocationsCompleted(GetLocationCompleteEventArgs e)
+		{
+			GetLocationsCompleted handler = GetLocationsCompleteEvent;
+			if (handler != null)
+			{
+				handler(this, e);
+			}
 		}
     }
 }
