@@ -197,6 +197,10 @@ namespace GARLAVEX.RetailFramework.Services
 
                 return orderOut;
             }
+            catch (VSFApplicationException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 if (ex is System.Net.WebException)
@@ -354,6 +358,7 @@ namespace GARLAVEX.RetailFramework.Services
                 COrderIn orderIn = new COrderIn();
 
                 VSFStatus status = VSFStatus.GetCurrent();
+                orderIn.AccessKey = status.AccessKey;
                 orderIn.SiteID = status.SiteId;
                 orderIn.SiteKey = status.SiteKey;
                 orderIn.Action = CTRLOrderAction.CaptureOrder.ToString();
