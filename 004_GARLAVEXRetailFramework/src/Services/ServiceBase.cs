@@ -457,7 +457,8 @@ namespace GARLAVEX.RetailFramework.Services
             // Returns the string value of the first node the XPath selects, evaluated relative to
             // nav.
             XPathNodeIterator i = nav.Select(xPath);
-            i.MoveNext();
+            if (!i.MoveNext())
+                return null;
             return i.Current.Value;
         }   // end method
 
