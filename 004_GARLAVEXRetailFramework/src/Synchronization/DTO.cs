@@ -567,7 +567,7 @@ namespace GARLAVEX.RetailFramework.Synchronization
                 DTOXmlElementAttribute map = GetDTOElementMap(CurrentContainerElement, m_xmlReader.Name);
 
                 object obj = null;
-                if (map.ChildType != null)
+                if (map != null && map.ChildType != null)
                 {
                     // Create the object
                     obj = CreateObject(map.ChildType);
