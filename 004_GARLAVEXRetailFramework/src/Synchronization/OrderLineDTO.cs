@@ -125,9 +125,9 @@ namespace GARLAVEX.RetailFramework.Synchronization
 			Product prod = null;
 
 			// First try to load by the EVTID (if present)
-			if (!BusinessType.IsNull(line.GarlavexId))
+			if (!BusinessType.IsNull(line.ProductGarlavexId))
 			{
-				prod = BusinessRegistry.Factory.LoadByGarlavexId<Product>(line.GarlavexId);
+				prod = BusinessRegistry.Factory.LoadByGarlavexId<Product>(line.ProductGarlavexId);
 				if (prod != null)
 				{
 					line.ProductId = prod.Id;
