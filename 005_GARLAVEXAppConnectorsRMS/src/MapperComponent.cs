@@ -416,7 +416,7 @@ namespace GARLAVEX.AppConnectors.RMS
             {
                 int[] taxIds = new int[TAXES_SLOTS];
 
-                for (int i = 0; i < tg.Taxes.Count; i++)
+                for (int i = 0; i < tg.Taxes.Count && i < TAXES_SLOTS; i++)
                 {
                     taxIds[i] = (int)tg.Taxes[i].Id;
                 }
