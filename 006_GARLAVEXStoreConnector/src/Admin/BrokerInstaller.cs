@@ -67,8 +67,10 @@ namespace GARLAVEX.StoreConnector.Admin
 
 			try
 			{
-				ServiceController sc = new ServiceController(BrokerServiceName);
-				sc.Start();
+				using (ServiceController sc = new ServiceController(BrokerServiceName))
+				{
+					sc.Start();
+				}
 			}
 			catch (Exception ex)
 			{
