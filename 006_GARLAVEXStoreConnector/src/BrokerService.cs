@@ -19,12 +19,18 @@ namespace GARLAVEX.StoreConnector
 		private BrokerEngine serviceBroker;
 		private TcpChannel tcpChannel;
 		private DateTime nextExecute = DateTime.MinValue;
+		private readonly object timerLock = new object();
+		private bool stopped;
 
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing && components != null)
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				DisconnectRemoting();
 			}
 			base.Dispose(disposing);
 		}
@@ -46,6 +52,10 @@ namespace GARLAVEX.StoreConnector
 		{
 			Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
 
+			lock (timerLock)
+			{
+				stopped = false;
+			}
 			timer = new System.Timers.Timer();
 			timer.Elapsed += new ElapsedEventHandler(this.timer_Elapsed);
 			timer.Interval = 5000;
@@ -56,7 +66,11 @@ namespace GARLAVEX.StoreConnector
 
 		protected override void OnStop()
 		{
-			timer.Stop();
+			lock (timerLock)
+			{
+				stopped = true;
+				timer.Stop();
+			}
 
 			Logger.LogNotice(LogCategory.Status, "BeldaVex Store Connector Stopped.");
 		}
@@ -91,6 +105,7 @@ namespace GARLAVEX.StoreConnector
 			if (tcpChannel != null)
 			{
 				ChannelServices.UnregisterChannel(tcpChannel);
+				tcpChannel = null;
 			}
 		}
 
@@ -116,10 +131,19 @@ namespace GARLAVEX.StoreConnector
 			}
 			finally
 			{
-				nextExecute = nextExecute.AddMinutes(1);
+				if (DateTime.Now > nextExecute)
+				{
+					nextExecute = DateTime.Now.AddMinutes(1);
+				}
 
-				timer.Interval = 12000;
-				timer.Enabled = true;
+				lock (timerLock)
+				{
+					if (!stopped)
+					{
+						timer.Interval = 12000;
+						timer.Enabled = true;
+					}
+				}
 			}
 		}
 	}
