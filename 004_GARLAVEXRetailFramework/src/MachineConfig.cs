@@ -167,10 +167,14 @@ namespace GARLAVEX.RetailFramework
         {
             get
             {
-                if (instance == null)
-                    instance = CreateSettings();
+                MachineConfig current = instance;
+                if (current == null)
+                {
+                    current = CreateSettings();
+                    instance = current;
+                }
 
-                return instance ;
+                return current;
             }
         }
 
