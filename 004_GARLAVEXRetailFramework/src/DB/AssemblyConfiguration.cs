@@ -191,6 +191,11 @@ namespace GARLAVEX.RetailFramework.DB
         /// </summary>
         public static void InitAssemblyLibrary(bool fResetConfigurations)
         {
+            if (fResetConfigurations && _dbAssemblies != null)
+            {
+                _dbAssemblies.Clear();
+            }
+
             if (_dbAssemblies == null || _dbAssemblies.Count == 0)
             {
                 string defFile = System.IO.Path.Combine(MachineConfig.Current.ConnectorPath, _definitionFile);

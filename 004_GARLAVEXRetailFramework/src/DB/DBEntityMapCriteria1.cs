@@ -614,6 +614,11 @@ namespace GARLAVEX.RetailFramework.DB
         //-------------------------------------------------------------------
         public static void InitTriggerLibrary(bool fResetConfigurations)
         {
+            if (fResetConfigurations && _dbTriggers != null)
+            {
+                _dbTriggers.Clear();
+            }
+
             if (_dbTriggers == null || _dbTriggers.Count == 0)
             {
                 string triggerDefPath = System.IO.Path.Combine(MachineConfig.Current.ConnectorPath, _definitionFile);
