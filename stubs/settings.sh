@@ -9,7 +9,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 folder=${1:-/tmp/garlavex}
 connector=${2:-RMS}
 mkdir -p "$folder/Machine/Config"
-csharp -r:"$here/../004_GARLAVEXRetailFramework/bin/Debug/net48/GARLAVEX.RetailFramework.dll" -e "
+csharp -r:"$here/../GARLAVEX.RetailFramework/bin/Debug/net48/GARLAVEX.RetailFramework.dll" -e "
 Microsoft.Win32.Registry.LocalMachine.CreateSubKey(\"SOFTWARE\\\\BeldaVex\\\\Settings\");
 GARLAVEX.RetailFramework.Registry.SetStringKey(\"SOFTWARE\\\\BeldaVex\", \"Settings\", \"Folder\", \"$folder\");
 GARLAVEX.RetailFramework.Registry.SetStringKey(\"SOFTWARE\\\\BeldaVex\", \"Settings\", \"ConnectorName\", \"$connector\");
@@ -22,5 +22,5 @@ config.ProxyType = GARLAVEX.RetailFramework.ProxyType.None;
 config.SaveSettings();
 "
 # The broker's profile as central would hand it out, unless one is there already.
-[ -f "$folder/Machine/Config/BrokerProfile.xml" ] || cp "$here/../001_GARLAVEXStoreConnector/Config/BrokerProfile.xml" "$folder/Machine/Config/"
+[ -f "$folder/Machine/Config/BrokerProfile.xml" ] || cp "$here/../GARLAVEX.StoreConnector/Config/BrokerProfile.xml" "$folder/Machine/Config/"
 echo "Folder=$folder ConnectorName=$connector"

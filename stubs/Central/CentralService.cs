@@ -1,5 +1,5 @@
 // Stands in for the central web service (CentralV18/Central.asmx): the web methods the framework's
-// proxy (004 CentralWebService/Central.cs) calls, with its parameter names, on the framework's own
+// proxy (GARLAVEX.RetailFramework CentralWebService/Central.cs) calls, with its parameter names, on the framework's own
 // C* types. Each answer is computed from the request and the state in the data folder (State.cs).
 using System;
 using System.IO;

@@ -1,6 +1,6 @@
 -- Point-of-sale tables of the store database (the host's own schema, which the connectors only
 -- read and write), for the SQL Server stand-in: each table and column that the SQL of the HQ and
--- RMS connectors (003, 005) and the broker's clean-up (001) names. Run on a new database by
+-- RMS connectors and the broker's clean-up names. Run on a new database by
 -- GARLAVEX.Stubs.SqlServer --seed pos-seed.sql.
 CREATE TABLE [dbo].[Item] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, ItemLookupCode nvarchar(25) NOT NULL DEFAULT(''),
     Description nvarchar(30) NOT NULL DEFAULT(''), DepartmentID int NOT NULL DEFAULT(0), CategoryID int NOT NULL DEFAULT(0),
@@ -55,7 +55,7 @@ CREATE TABLE [dbo].[InventoryTransferLog] (ID int IDENTITY(1,1) NOT NULL PRIMARY
     Quantity float NOT NULL DEFAULT(0), DateTransferred datetime NULL, StoreID int NOT NULL DEFAULT(0), ReferenceID int NOT NULL DEFAULT(0),
     ReasonCodeID int NOT NULL DEFAULT(0), CashierID int NOT NULL DEFAULT(0), Type int NOT NULL DEFAULT(0),
     ReferenceEntryID int NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0), BatchNumber int NOT NULL DEFAULT(0))
--- HQ connector (003): the columns its table library (HQTables.xml) verifies and its maps and SQL use.
+-- HQ connector: the columns its table library (HQTables.xml) verifies and its maps and SQL use.
 ALTER TABLE [Store] ADD Name nvarchar(30) NOT NULL DEFAULT(''), StoreCode nvarchar(10) NOT NULL DEFAULT('')
 ALTER TABLE [Department] ADD Name nvarchar(30) NOT NULL DEFAULT(''), Code nvarchar(17) NOT NULL DEFAULT('')
 ALTER TABLE [Category] ADD DepartmentID int NOT NULL DEFAULT(0), Name nvarchar(30) NOT NULL DEFAULT(''), Code nvarchar(17) NOT NULL DEFAULT('')
@@ -74,10 +74,10 @@ ALTER TABLE [PurchaseOrder] ADD PONumber nvarchar(20) NOT NULL DEFAULT(''), POTi
 ALTER TABLE [PurchaseOrderEntry] ADD ItemDescription nvarchar(30) NOT NULL DEFAULT(''), QuantityOrdered float NOT NULL DEFAULT(0)
 INSERT INTO [Store] (Name, StoreCode) VALUES ('Headquarters', 'HQ')
 INSERT INTO [Store] (Name, StoreCode) VALUES ('Main Street', 'S01')
--- RMS connector (005): the columns its table library (RMSTables.xml) verifies and its maps use.
+-- RMS connector: the columns its table library (RMSTables.xml) verifies and its maps use.
 ALTER TABLE [ReasonCode] ADD Code nvarchar(17) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT(''), Type int NOT NULL DEFAULT(0)
 ALTER TABLE [ShippingService] ADD Code nvarchar(17) NOT NULL DEFAULT(''), Description nvarchar(30) NOT NULL DEFAULT('')
--- RMS connector (005), its posting of sales orders and its other maps (RMSEntityMaps.xml).
+-- RMS connector, its posting of sales orders and its other maps (RMSEntityMaps.xml).
 ALTER TABLE [Customer] ADD TotalSales money NOT NULL DEFAULT(0), TotalSavings money NOT NULL DEFAULT(0), TotalVisits int NOT NULL DEFAULT(0),
     LastVisit datetime NULL, AccountBalance money NOT NULL DEFAULT(0), SalesRepID int NOT NULL DEFAULT(0)
 ALTER TABLE [Item] ADD LastSold datetime NULL, SupplierID int NOT NULL DEFAULT(0)
@@ -117,7 +117,7 @@ CREATE TABLE [dbo].[PhysicalInventory] (ID int IDENTITY(1,1) NOT NULL PRIMARY KE
 CREATE TABLE [dbo].[PhysicalInventoryEntry] (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, PhysicalInventoryID int NOT NULL DEFAULT(0),
     ItemID int NOT NULL DEFAULT(0), QuantityCounted float NOT NULL DEFAULT(0), Price money NOT NULL DEFAULT(0), Cost money NOT NULL DEFAULT(0),
     BinLocation nvarchar(20) NOT NULL DEFAULT(''), LastUpdated datetime NULL)
--- RMS connector (005): the register map's columns, and the store's first register (its current batch
+-- RMS connector: the register map's columns, and the store's first register (its current batch
 -- open, as at a store whose register has been opened) and cashier (the ones a user names in the
 -- broker's Order Import Settings).
 ALTER TABLE [Register] ADD Number int NOT NULL DEFAULT(0), Description nvarchar(30) NOT NULL DEFAULT('')

@@ -1,5 +1,5 @@
 /* Stand-in for Windows' WinInet (wininet.dll): the nine FTP entry points that
- * 004_GARLAVEXRetailFramework/src/FTPClient.cs declares through DllImport, done with libcurl.
+ * GARLAVEX.RetailFramework/src/FTPClient.cs declares through DllImport, done with libcurl.
  * Strings come in as UTF-16 (CharSet.Unicode) and go to libcurl as UTF-8. The last error is left
  * in errno, which Mono reads for SetLastError=true imports (Marshal.GetLastWin32Error).
  * Remote names may be Windows-style ('\' becomes '/'); local file names are used as given. */

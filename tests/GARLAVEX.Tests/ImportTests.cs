@@ -86,7 +86,7 @@ namespace GARLAVEX.Tests
 			Assert.Equal("1 \"Main\" St", ann.Address.Address1);
 			Assert.Equal("", ann.Address.Address2);
 			Assert.Equal(new[] { "Springfield", "IL", "62701", "US" }, new[] { ann.Address.City, ann.Address.State, ann.Address.Zip, ann.Address.Country });
-			// 008: with no first line the second one moves up
+			// customer import helper: with no first line the second one moves up
 			Assert.Equal("Suite 5", bob.Address.Address1);
 			Assert.Null(bob.Address.Address2);
 			Assert.Equal("Two" + Environment.NewLine + "Lines", (string)cy.LastName);
@@ -160,7 +160,7 @@ namespace GARLAVEX.Tests
 				+ "<SaveFunctionMap><SaveFunction Name=\"SynchronizeCustomer\" AssemblyName=\"GARLAVEX.DirectorImportHelper\" Namespace=\"GARLAVEX.DirectorImportHelper\" Class=\"SynchronizeEntity\" /></SaveFunctionMap>"
 				+ "<EntityList Name=\"None\"><Entity Name=\"Customer\" SaveFunction=\"Record\"><Lookup NotFound=\"None\" /></Entity></EntityList>"
 				+ "<EntityList Name=\"Fail\"><Entity Name=\"Customer\" SaveFunction=\"Record\"><Lookup NotFound=\"Fail\" /></Entity></EntityList>"
-				// 002 saves only the entity type it is named for
+				// the Director import helper saves only the entity type it is named for
 				+ "<EntityList Name=\"Wrong\"><Entity Name=\"OrderLine\" SaveFunction=\"SynchronizeCustomer\"><Lookup NotFound=\"Insert\" /></Entity></EntityList>"
 				+ "<Masks>" + Mask("n*.csv", "None") + Mask("f*.csv", "Fail") + Mask("w*.csv", "Wrong")
 				+ "<Mask Pattern=\"d*.csv\" FileType=\"Text\" EntityList=\"None\" MoveSuccess=\"Delete\" /></Masks>";

@@ -10,8 +10,8 @@ namespace GARLAVEX.Tests
 {
 	/// <summary>
 	/// The engine's on-site pass with ImportData and ExportData set: the shipped definitions in
-	/// Machine/Config import a dropped customer CSV and order CSV through the helpers (008 address,
-	/// 009 amounts, 002 save) into the RMS point-of-sale tables, and the export writes its file.
+	/// Machine/Config import a dropped customer CSV and order CSV through the helpers (customer helper: address,
+	/// order helper: amounts, Director helper: save) into the RMS point-of-sale tables, and the export writes its file.
 	/// </summary>
 	public class LocalImportEngineTests
 	{
@@ -41,7 +41,7 @@ namespace GARLAVEX.Tests
 			config.PosCashierId = config.WebStoreCashierId = 1;
 			config.PosDepleteInventory = config.WebStoreDepleteInventory = false;
 			config.SaveSettings();
-			// a running engine: registered with central, which 002 exports each entity to
+			// a running engine: registered with central, which the Director import helper exports each entity to
 			EngineTests.RunUntil(engine, () => engine.BrokerId > 0, 6);
 			MachineConfig.Current.ImportData = MachineConfig.Current.ExportData = true;
 			string account = "IMP" + DateTime.Now.Ticks.ToString().Substring(9), number = int.Parse(account.Substring(3)).ToString();
@@ -63,9 +63,9 @@ namespace GARLAVEX.Tests
 			DataRow customer = Row("select FirstName, LastName, Address, Address2, City, State, Zip, Country from Customer where AccountNumber = @p", account);
 			Assert.Equal(new object[] { "Ann", "O'Neil, Jr.", "12 St James Sq", "Flat 2", "Ogden", "UT", "84401", "US" }, customer.ItemArray);
 			Assert.NotNull(order);
-			Assert.Equal(25.2m, Convert.ToDecimal(order["Total"]));                 // 009: 8 * 3 + 1.2
-			Assert.Equal("Import Reference " + number, order["Comment"]);           // 009
-			Assert.Equal(new DateTime(2024, 3, 5), Convert.ToDateTime(order["Time"])); // 009: the day only
+			Assert.Equal(25.2m, Convert.ToDecimal(order["Total"]));                 // order helper: 8 * 3 + 1.2
+			Assert.Equal("Import Reference " + number, order["Comment"]);           // order helper
+			Assert.Equal(new DateTime(2024, 3, 5), Convert.ToDateTime(order["Time"])); // order helper: the day only
 			Assert.Empty(Directory.GetFiles(dir, "*-" + account + ".csv"));
 			Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "Imported"), "*-" + account + "*").Length);
 			Assert.Contains(account + ",Ann,", File.ReadAllText(Path.Combine(dir, "export-customers.csv")));

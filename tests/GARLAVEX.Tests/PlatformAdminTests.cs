@@ -8,7 +8,7 @@ using Xunit;
 namespace GARLAVEX.Tests
 {
 	/// <summary>
-	/// The platform admin (004 Admin, ModuleAdmin, SolutionManifest, DatabaseConfig). SolutionManifest
+	/// The platform admin (the framework's Admin, ModuleAdmin, SolutionManifest, DatabaseConfig). SolutionManifest
 	/// saves to Machine\Config under TestStore.Folder; DatabaseConfig tests use a registry root of
 	/// their own so the suite's store settings stay as TestStore wrote them.
 	/// </summary>
