@@ -1,5 +1,5 @@
 // Stands in for the *CompletedEventArgs classes of the central web service proxy (wsdl.exe
-// output), one per delegate in CentralWebService.2.cs. Result throws as wsdl.exe's do when the
+// output), one per delegate in CompletedEventHandlers.cs. Result throws as wsdl.exe's do when the
 // call failed or was cancelled.
 namespace GARLAVEX.RetailFramework.CentralWebService {
     using System.ComponentModel;
