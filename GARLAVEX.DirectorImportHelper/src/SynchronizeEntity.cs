@@ -169,7 +169,7 @@ namespace GARLAVEX.DirectorImportHelper
 
                     ess.ExportMembership(club);
 
-                    EntityContext2.Save(clubMem);
+                    EntityContext.Save(clubMem);
 
                     break;
                 }
@@ -215,7 +215,7 @@ namespace GARLAVEX.DirectorImportHelper
                     
                     ess.ExportMembership(group);
 
-                    EntityContext2.Save(groupMem);
+                    EntityContext.Save(groupMem);
 
                     break;
                 }

@@ -16,7 +16,7 @@ namespace GARLAVEX.StoreConnector.Processes
 			
 			if ((dstLoc == null) && (BusinessType.IsNull(srcLoc.SystemId) == false))
 			{
-				dstLoc = EntityContext2.Find<Location>("SystemId", (int)srcLoc.SystemId);
+				dstLoc = EntityContext.Find<Location>("SystemId", (int)srcLoc.SystemId);
 			}
 
 			return dstLoc;

@@ -7,7 +7,7 @@ namespace GARLAVEX.RetailFramework.DB
     /// <summary>
     /// Static class used to load and save entities.
     /// </summary>
-    public static class EntityContext2
+    public static class EntityContext
     {
         /// <summary>
         /// Loads an entity from the database using its internal id.
@@ -23,15 +23,15 @@ namespace GARLAVEX.RetailFramework.DB
             }
 
             T entity = new T();
-            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Verbose, "EntityContext2.Load<T>", "Loading Entity {0} - Id = {1}", entity.EntityName, id);
+            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Verbose, "EntityContext.Load<T>", "Loading Entity {0} - Id = {1}", entity.EntityName, id);
             if (DBEntityMapper.GetMapper<T>().Load(entity, (int)id))
             {
-                Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "EntityContext2.Load<T>", "Found entity {0} - Id = {1}, GarlavexId = {2}, GlobalId = {3}", entity.EntityName, entity.Id, entity.GarlavexId, entity.GlobalId);
+                Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "EntityContext.Load<T>", "Found entity {0} - Id = {1}, GarlavexId = {2}, GlobalId = {3}", entity.EntityName, entity.Id, entity.GarlavexId, entity.GlobalId);
                 return entity;
             }
             else
             {
-                Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "EntityContext2.Load<T>", "Entity {0} not found", entity.EntityName);
+                Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "EntityContext.Load<T>", "Entity {0} not found", entity.EntityName);
                 return null;
             }
         }
@@ -92,7 +92,7 @@ namespace GARLAVEX.RetailFramework.DB
         /// <param name="entity">The entity to save</param>
         public static void Save(Entity entity)
         {
-            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Verbose, "EntityContext2.Save", "Saving Entity {0}", entity.EntityName);
+            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Verbose, "EntityContext.Save", "Saving Entity {0}", entity.EntityName);
             Save(entity, false);
         }
 
@@ -109,14 +109,14 @@ namespace GARLAVEX.RetailFramework.DB
             {
                 throw new ArgumentNullException("entity");
             }
-            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Verbose, "EntityContext2.Save", "Entering Save: Entity {0} - Id ({1}), GarlavexId ({2}), GlobalId ({3})", entity.EntityName, entity.Id, entity.GarlavexId, entity.GlobalId);
+            Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Verbose, "EntityContext.Save", "Entering Save: Entity {0} - Id ({1}), GarlavexId ({2}), GlobalId ({3})", entity.EntityName, entity.Id, entity.GarlavexId, entity.GlobalId);
             
             //Only save if the entity has been updated.
             if (entity.Modified)
             {
                 entity.EntityMapper.Save(entity, isEntitySync, EntitySaveType.Full);
 
-                Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "EntityContext2.Save", "Post Save: Entity {0} - Id ({1}), GarlavexId ({2}), GlobalId ({3})", entity.EntityName, entity.Id, entity.GarlavexId, entity.GlobalId);
+                Logger.LogTrace(LogCategory.DataMapper, LogTraceLevel.Debug, "EntityContext.Save", "Post Save: Entity {0} - Id ({1}), GarlavexId ({2}), GlobalId ({3})", entity.EntityName, entity.Id, entity.GarlavexId, entity.GlobalId);
 
                 entity.Reset();
             }
