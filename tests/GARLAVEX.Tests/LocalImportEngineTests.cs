@@ -58,6 +58,8 @@ namespace GARLAVEX.Tests
 			finally
 			{
 				MachineConfig.Current.ImportData = MachineConfig.Current.ExportData = false;
+				// Mono's registry reaches its file 3 s after a change, and each store domain reads the file.
+				Microsoft.Win32.Registry.LocalMachine.OpenSubKey(TestStore.Root + "\\Settings", true).Flush();
 			}
 
 			DataRow customer = Row("select FirstName, LastName, Address, Address2, City, State, Zip, Country from Customer where AccountNumber = @p", account);
