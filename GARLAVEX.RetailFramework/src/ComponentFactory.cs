@@ -417,8 +417,8 @@ namespace GARLAVEX.RetailFramework
             }
             catch (Exception ex)
             {
-                Logger.LogError(LogCategory.Component, "ComponentFactory.ExecuteComponent", "Component Object Method Execute Failed for Component {0} and Entity {1} (Library={2}, Namespace={3}, Class={4}, Method={5}).  Exception={6}!", ComponentName, EntityName, LibraryName, NamespaceName, ClassName, MethodName, ex.Message);
                 string sMsg = String.Format("Component Object Method Execute Failed for Component {0} and Entity {1} (Library={2}, Namespace={3}, Class={4}, Method={5}).  Exception={6}!", ComponentName, EntityName, LibraryName, NamespaceName, ClassName, MethodName, ex.Message);
+                Logger.LogError(LogCategory.Component, "ComponentFactory.ExecuteComponent", "{0}", sMsg);
                 throw (new VSFException(VSFLayer.Connector, sMsg));
             }
             _componentHandler.SaveReturnValue(objReturn);
