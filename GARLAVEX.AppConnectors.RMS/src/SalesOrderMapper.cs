@@ -566,6 +566,7 @@ namespace GARLAVEX.AppConnectors.RMS
                     orderlineShipping.QuantityOrdered = new BusinessQuantity(1);
 
                     orderlineShipping.Description = new BusinessString(p.Name);
+                    order.OrderLines.Add(orderlineShipping);
                 }
 
                 orderlineShipping.FullPrice = new BusinessMoney(shippingCharge);
@@ -581,8 +582,6 @@ namespace GARLAVEX.AppConnectors.RMS
                 {
                     orderlineShipping.PriceSource = PriceSource.ServerPricing;
                 }
-
-                order.OrderLines.Add(orderlineShipping);
             }
         }
 
@@ -1603,6 +1602,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 return;
             }
 
+            _storeId = BusinessRegistry.LocalConfiguration.StoreId;
             using (DataAccess accessor = new DataAccess())
             {
                 object trxNumber = accessor.ExecuteScalar(
@@ -1618,24 +1618,28 @@ namespace GARLAVEX.AppConnectors.RMS
 
                     // Retrieve the batch of the sale transaction
                     TransactionBatch batch = GetBatchFromTransaction(salesTransaction);
+                    _batch = batch;   // the totals lookups below read the batch of the transaction
 
                     DeleteTransactionLines(batch, salesTransaction);
                     DeleteTenderEntries(batch, salesTransaction);
                     DeleteTaxLines(batch, salesTransaction);
                     DeleteOrderHistory(batch, salesTransaction);
                     DeleteJournalEntry(batch, salesTransaction);
+                    batch.EntityMapper.Save(batch);
 
                     List<SalesTransaction> refundTransactions = this.GetRefundTransactionsFromTransaction(salesTransaction);
                     foreach (SalesTransaction refundTransaction in refundTransactions)
                     {
                         // Retrieve the batch of the refund transaction
                         batch = GetBatchFromTransaction(refundTransaction);
+                        _batch = batch;
 
                         DeleteTransactionLines(batch, refundTransaction);
                         DeleteTenderEntries(batch, refundTransaction);
                         DeleteTaxLines(batch, refundTransaction);
                         DeleteOrderHistory(batch, refundTransaction);
                         DeleteJournalEntry(batch, refundTransaction);
+                        batch.EntityMapper.Save(batch);
                     }
                 }
 
@@ -1767,7 +1771,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 p.EntityMapper.Save(p);
             }
             
-            batch.CostOfGoodsSold -= p.Cost;
+            batch.CostOfGoodsSold = (BusinessMoney)(batch.CostOfGoodsSold - p.Cost * (decimal)line.Quantity);
 
             BusinessId customerBalanceEmployeeOrderId = BusinessId.Null;
             if (!BusinessType.IsNull(trx.CustomerId)) 
@@ -1801,6 +1805,7 @@ namespace GARLAVEX.AppConnectors.RMS
                 totals.ShiftForeign -= entry.Amount;
 
                 batch.TotalTendered -= entry.Amount;
+                totals.EntityMapper.Save(totals);
 
                 entry.EntityMapper.DeleteEntity(entry, false);
             }
@@ -1812,16 +1817,16 @@ namespace GARLAVEX.AppConnectors.RMS
             List<TaxLine> taxLines = GetTaxLinesFromTransaction(trx);
             foreach(TaxLine taxLine in taxLines )
             {
-                DeleteFromTaxTotals(batch, trx, taxLine.TaxId);
+                DeleteFromTaxTotals(batch, trx, taxLine);
                 taxLine.EntityMapper.DeleteEntity(taxLine, false);
             }
         }
 
-        private void DeleteFromTaxTotals(TransactionBatch batch, SalesTransaction trx, BusinessId taxId)
+        private void DeleteFromTaxTotals(TransactionBatch batch, SalesTransaction trx, TaxLine taxLine)
         {
             // Update tax entry records
-            TaxTotals taxTotals = this.FindTaxTotalsForBatch(taxId, new BusinessDateTime(trx.Time.Value.Date));
-            taxTotals.Tax -= trx.SalesTax;
+            TaxTotals taxTotals = this.FindTaxTotalsForBatch(taxLine.TaxId, new BusinessDateTime(trx.Time.Value.Date));
+            taxTotals.Tax -= taxLine.Tax;
 
             taxTotals.EntityMapper.Save(taxTotals);
         }

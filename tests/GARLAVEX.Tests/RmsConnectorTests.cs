@@ -309,18 +309,18 @@ namespace GARLAVEX.Tests
 			MachineConfig.Current.DepleteInventory[(int)SalesChannel.WebStore] = true;
 			Customer c = NewCustomer("Mary", "Somerville");
 			Product p = NewProduct("RMS-600", 5m);
-			Scalar("update Item set Quantity = 10 where ID = @p0", (int)p.Id);
+			Scalar("update Item set Quantity = 10, Cost = 3 where ID = @p0", (int)p.Id);
 
-			// The order as central hands it out: its line, at Price 5 less a Discount of 1, sells at 4.
+			// The order as central hands it out: its line, at Price 5 less a Discount of 1, sells at 4; tax is 1.
 			SalesOrderDTO dto = new SalesOrderDTO(DTOPurpose.Payload);
 			dto.BeginDeserialization(new StringReader("<SalesOrders><SalesOrder><Channel>WebStore</Channel><PaymentStatus>PaidInFull</PaymentStatus>"
-				+ "<Price>8</Price><Tax>0</Tax><Total>8</Total><Items><Item><LookupCodeVal>RMS-600</LookupCodeVal><Quantity>2</Quantity>"
+				+ "<Price>8</Price><Tax>1</Tax><Total>9</Total><Items><Item><LookupCodeVal>RMS-600</LookupCodeVal><Quantity>2</Quantity>"
 				+ "<Price>5</Price><Discount>1</Discount></Item></Items></SalesOrder></SalesOrders>"), TimeSpan.Zero);
 			SalesOrder order = (SalesOrder)dto.DeserializeNextObject();
 			order.CustomerId = c.Id;
 			TenderEntry payment = BusinessRegistry.Factory.CreateEntity<TenderEntry>();
 			payment.TenderId = new BusinessId(tender);
-			payment.AmountIn = new BusinessMoney(8m);
+			payment.AmountIn = new BusinessMoney(9m);
 			payment.Captured = true;
 			order.TenderEntries.Add(payment);
 			Save(order);
@@ -328,19 +328,40 @@ namespace GARLAVEX.Tests
 			SalesTransaction trx = BusinessRegistry.Factory.CreateEntity<SalesTransaction>().Query.GetSalesOrderTransactionFromOrderId(order.Id);
 			Assert.Equal(cashier, (int)trx.CashierId);
 			Assert.Equal((int)c.Id, (int)trx.CustomerId);
-			Assert.Equal(8m, (decimal)trx.SalesTotal);
+			Assert.Equal(9m, (decimal)trx.SalesTotal);
 			Assert.Equal(Convert.ToInt32(Scalar("select CurrentBatchNumber from Register where ID = @p0", register)), (int)trx.BatchId);
 			Assert.Equal(register, Convert.ToInt32(Scalar("select RegisterID from Batch where BatchNumber = @p0", (int)trx.BatchId)));
 			Assert.Equal(2.0, Convert.ToDouble(Scalar("select Quantity from TransactionEntry where TransactionNumber = @p0 and ItemID = @p1", (int)trx.Id, (int)p.Id)));
 			Assert.Equal(4m, Convert.ToDecimal(Scalar("select Price from TransactionEntry where TransactionNumber = @p0", (int)trx.Id)));
 			Assert.Equal(4m, Convert.ToDecimal(Scalar("select Price from OrderEntry where OrderID = @p0", (int)order.Id)));
-			Assert.Equal(8m, Convert.ToDecimal(Scalar("select Amount from TenderEntry where TransactionNumber = @p0 and TenderID = @p1", (int)trx.Id, tender)));
+			Assert.Equal(9m, Convert.ToDecimal(Scalar("select Amount from TenderEntry where TransactionNumber = @p0 and TenderID = @p1", (int)trx.Id, tender)));
 			Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from Journal where ReferenceID = @p0 and CashierID = @p1", (int)trx.Id, cashier)));
 			Assert.Equal(8.0, BusinessRegistry.Factory.Load<Product>(p.Id).Quantity);   // inventory depleted
 			Assert.Equal(1, BusinessRegistry.Factory.Load<Customer>(c.Id).TotalVisits);
 			SalesOrder loaded = BusinessRegistry.Factory.Load<SalesOrder>(order.Id);
 			Assert.True(loaded.Closed);
 			Assert.Equal(2.0, (double)((OrderLine)Assert.Single(loaded.OrderLines)).QuantityReceived);
+
+			// Deleted by a mapper that saved nothing before, as after a restart, the sale leaves the batch of its transaction.
+			Assert.Equal(6m, Convert.ToDecimal(Scalar("select CostOfGoods from Batch where BatchNumber = @p0", (int)trx.BatchId)));
+			new SalesOrderMapper().DeleteEntity(loaded, false);
+			Assert.Equal(0m, Convert.ToDecimal(Scalar("select CostOfGoods from Batch where BatchNumber = @p0", (int)trx.BatchId)));
+			Assert.Equal(0m, Convert.ToDecimal(Scalar("select TotalTendered from Batch where BatchNumber = @p0", (int)trx.BatchId)));
+			Assert.Equal(0m, Convert.ToDecimal(Scalar("select Shift from TenderTotals where BatchNumber = @p0 and TenderID = @p1", (int)trx.BatchId, tender)));
+			Assert.Equal(0m, Convert.ToDecimal(Scalar("select sum(Tax) from TaxTotals where BatchNumber = @p0", (int)trx.BatchId)));
+
+			// Saved again, an order keeps the one shipping line it holds.
+			NewProduct("EVTSHIPSERVICE", 0m);
+			dto = new SalesOrderDTO(DTOPurpose.Payload);
+			dto.BeginDeserialization(new StringReader("<SalesOrders><SalesOrder><Channel>WebStore</Channel><PaymentStatus>OnOrder</PaymentStatus>"
+				+ "<Items><Item><LookupCodeVal>RMS-600</LookupCodeVal><Quantity>1</Quantity><Price>5</Price></Item></Items></SalesOrder></SalesOrders>"), TimeSpan.Zero);
+			SalesOrder open = (SalesOrder)dto.DeserializeNextObject();
+			ShipPackage package = BusinessRegistry.Factory.CreateEntity<ShipPackage>();
+			package.ShippingCharge = new BusinessMoney(3m);
+			open.Packages.Add(package);
+			Save(open);
+			Save(open);
+			Assert.Equal(2, open.OrderLines.Count);
 		}
 	}
 }
