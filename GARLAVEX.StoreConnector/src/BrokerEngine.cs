@@ -640,12 +640,15 @@ namespace GARLAVEX.StoreConnector
 			else
 			{
 				DateTime now = DateTime.Now;
-				if ((now.Hour >= BrokerProfile.Current.OffHoursStart.Hour) && (now.Hour < BrokerProfile.Current.OffHoursEnd.Hour) && (brokerState != BrokerState.OffHours) && (brokerState != BrokerState.Initializing) && (_offHoursOverrideIterations <= 0))
+				int startHour = BrokerProfile.Current.OffHoursStart.Hour, endHour = BrokerProfile.Current.OffHoursEnd.Hour;
+				// off hours may run past midnight, from an evening start to a morning end
+				bool inOffHours = startHour <= endHour ? (now.Hour >= startHour && now.Hour < endHour) : (now.Hour >= startHour || now.Hour < endHour);
+				if (inOffHours && (brokerState != BrokerState.OffHours) && (brokerState != BrokerState.Initializing) && (_offHoursOverrideIterations <= 0))
 				{
 					SetBrokerState(BrokerState.OffHours);
 					Logger.LogNotice(LogCategory.Application, "BrokerEngine.CheckAndSetSyncMode entering OffHours Sync Mode.  StartHour={0}, EndHour={1}", BrokerProfile.Current.OffHoursStart.Hour.ToString(), BrokerProfile.Current.OffHoursEnd.Hour.ToString());
 				}
-				else if (!(((now.Hour >= BrokerProfile.Current.OffHoursStart.Hour) && (now.Hour < BrokerProfile.Current.OffHoursEnd.Hour))) && (BrokerState == BrokerState.OffHours))
+				else if (!inOffHours && (BrokerState == BrokerState.OffHours))
 				{
 					SetBrokerState(BrokerState.Processing);
 					Logger.LogNotice(LogCategory.Application, "BrokerEngine.CheckAndSetSyncMode - Broker going from OffHours Sync Mode to Processing state");

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Reflection;
 using GARLAVEX.RetailFramework;
 using GARLAVEX.RetailFramework.BusinessTypes;
 using GARLAVEX.RetailFramework.DB;
@@ -99,6 +100,14 @@ namespace GARLAVEX.Tests
 			customer.LastName = new BusinessString(last);
 			customer.GarlavexId = new BusinessId(70000 + DateTime.Now.Millisecond);
 			customer.GlobalId = new BusinessString("C." + last);
+			customer.CentralSync = new BusinessDateTime(new DateTime(2090, 1, 1));
+			// One before it carries its remote time but no central sync time.
+			Customer first = BusinessRegistry.Factory.CreateEntity<Customer>();
+			first.FirstName = new BusinessString("Charles");
+			first.LastName = new BusinessString(last + "B");
+			first.GarlavexId = new BusinessId(customer.GarlavexId.Value + 1000);
+			first.GlobalId = new BusinessString("C." + last + "B");
+			first.Updated = new BusinessDateTime(DateTime.Now);
 			string outbox = Path.Combine(TestStore.CentralData, "outbox");
 			Directory.CreateDirectory(outbox);
 			string file = Path.Combine(outbox, "Customer.xml");
@@ -106,14 +115,19 @@ namespace GARLAVEX.Tests
 			{
 				CustomerDTO dto = new CustomerDTO(DTOPurpose.Payload);
 				dto.BeginSerialization(writer, TimeSpan.Zero, null);
+				dto.SerializeObject(first);
 				dto.SerializeObject(customer);
 				dto.EndSerialization();
 			}
+			// and a record after them that cannot be read
+			File.WriteAllText(file + ".tmp", File.ReadAllText(file + ".tmp").Replace("</Customers>", "<Customer><FName>Bad</FName><LoyaltyPoints>many</LoyaltyPoints></Customer></Customers>"));
 			File.Move(file + ".tmp", file);
 
 			Assert.True(RunUntil(() => Convert.ToInt32(Scalar("select count(*) from Customer where LastName = @p", last)) == 1));
 			Assert.Equal(customer.GarlavexId.Value, Convert.ToInt32(Scalar(
 				"select g.GarlavexId from garlavex_Customer g join Customer c on c.ID = g.RMSId where c.LastName = @p", last)));
+			// A download that broke off does not move the customers' central export time on to the time it read.
+			Assert.NotEqual(2090, (Scalar("select CentralLastExport from garlavex_EntitySyncStatus where Name = @p", "Customer") as DateTime?)?.Year ?? 0);
 		}
 
 		[Fact]
@@ -130,6 +144,29 @@ namespace GARLAVEX.Tests
 			Assert.True(RunUntil(() => !BusinessId.NullId(BusinessRegistry.Factory.Load<Product>(product.Id).GarlavexId)));
 			int centralId = BusinessRegistry.Factory.Load<Product>(product.Id).GarlavexId.Value;
 			Assert.True(File.Exists(Path.Combine(Path.Combine(Path.Combine(TestStore.CentralData, "entities"), "ProductItem"), centralId + ".xml")));
+		}
+
+		[Fact]
+		public void OffHoursFromAnEveningStartRunPastMidnight()
+		{
+			Assert.NotNull(Engine);
+			BrokerEngine fresh = EngineWithShippedProfile();
+			BrokerProfile profile = BrokerProfile.Current;
+			int hour = DateTime.Now.Hour;
+			try
+			{
+				// from this hour to the hour before it, through midnight
+				profile.SyncMode = SyncMode.OffHours;
+				profile.OffHoursStart = DateTime.Today.AddHours(hour);
+				profile.OffHoursEnd = DateTime.Today.AddHours((hour + 23) % 24);
+				typeof(BrokerEngine).GetMethod("CheckAndSetSyncMode", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fresh, new object[] { false });
+				Assert.Equal(BrokerState.OffHours, fresh.BrokerState);
+			}
+			finally
+			{
+				profile.SyncMode = SyncMode.AllHours;
+				profile.OffHoursStart = profile.OffHoursEnd = DateTime.MinValue;
+			}
 		}
 
 		[Fact]

@@ -861,7 +861,7 @@ namespace GARLAVEX.StoreConnector.Processes
                             }
                             else if (this.ProcessDownloadObject(syncType, bo))
                             {
-                                if(entity != null && entity.Updated != null && entity.CentralSync.Value > latestCentralUpdate)
+                                if(entity != null && entity.CentralSync != null && entity.CentralSync.Value > latestCentralUpdate)
                                 {
                                     latestCentralUpdate = entity.CentralSync.Value;
                                 }
@@ -967,7 +967,7 @@ namespace GARLAVEX.StoreConnector.Processes
             }
 
 
-            if (_numProcessed > 0)
+            if (_numProcessed > 0 && !fullSyncFailure)
             {
                 if (latestCentralUpdate > DateTime.MinValue)
                 {
@@ -978,7 +978,7 @@ namespace GARLAVEX.StoreConnector.Processes
                     this.SetLastExportDateFromOperation();
                 }
             }
-            return true;
+            return !fullSyncFailure;
         }
 
 
