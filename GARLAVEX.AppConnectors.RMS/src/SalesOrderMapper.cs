@@ -1603,6 +1603,7 @@ namespace GARLAVEX.AppConnectors.RMS
             }
 
             _storeId = BusinessRegistry.LocalConfiguration.StoreId;
+            _depleteInventory = DepleteInventoryFromSalesChannel(order.SalesChannel);
             using (DataAccess accessor = new DataAccess())
             {
                 object trxNumber = accessor.ExecuteScalar(

@@ -346,6 +346,7 @@ namespace GARLAVEX.Tests
 			Assert.Equal(6m, Convert.ToDecimal(Scalar("select CostOfGoods from Batch where BatchNumber = @p0", (int)trx.BatchId)));
 			new SalesOrderMapper().DeleteEntity(loaded, false);
 			Assert.Equal(0m, Convert.ToDecimal(Scalar("select CostOfGoods from Batch where BatchNumber = @p0", (int)trx.BatchId)));
+			Assert.Equal(10.0, BusinessRegistry.Factory.Load<Product>(p.Id).Quantity);   // inventory given back
 			Assert.Equal(0m, Convert.ToDecimal(Scalar("select TotalTendered from Batch where BatchNumber = @p0", (int)trx.BatchId)));
 			Assert.Equal(0m, Convert.ToDecimal(Scalar("select Shift from TenderTotals where BatchNumber = @p0 and TenderID = @p1", (int)trx.BatchId, tender)));
 			Assert.Equal(0m, Convert.ToDecimal(Scalar("select sum(Tax) from TaxTotals where BatchNumber = @p0", (int)trx.BatchId)));
